@@ -1,0 +1,6 @@
+public enum BuildMode
+{
+	final,
+	release,
+	debug
+}

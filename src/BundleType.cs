@@ -1,0 +1,6 @@
+public enum BundleType
+{
+	Level,
+	Assets,
+	Music
+}

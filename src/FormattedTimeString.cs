@@ -1,0 +1,54 @@
+using System.Collections.Generic;
+
+/// <summary>
+/// Turns whole seconds into m:ss strings and caches each one so HUD updates do not build new
+/// strings every frame.
+/// </summary>
+public class FormattedTimeString
+  {
+    private static Dictionary<int, string> _secondsTimeConversion;
+
+    private static Dictionary<int, string> secondsTimeConversion
+    {
+      get
+      {
+        if (FormattedTimeString._secondsTimeConversion == null)
+          FormattedTimeString._secondsTimeConversion = new Dictionary<int, string>();
+        return FormattedTimeString._secondsTimeConversion;
+      }
+    }
+
+    /// <summary>
+    /// Example: 125 gives "2:05". The cache grows by one entry for each new value and is never
+    /// cleared.
+    /// </summary>
+    public static string GetStringInDictionary(int seconds)
+    {
+      if (!FormattedTimeString.secondsTimeConversion.ContainsKey(seconds))
+        FormattedTimeString.secondsTimeConversion[seconds] = string.Format("{0}:{1:00}", (object) (seconds / 60), (object) (seconds % 60));
+      return FormattedTimeString.secondsTimeConversion[seconds];
+    }
+
+    /// <summary>
+    /// Multiplies by 1000 before formatting, so the value is treated as thousands of the unit
+    /// passed in.
+    /// </summary>
+    public static string GetString(float ms)
+    {
+      return FormattedTimeString.GetStringInDictionary((int) ((double) ms * 1000.0));
+    }
+
+    public static string GetStringForSeconds(float seconds)
+    {
+      return FormattedTimeString.GetStringInDictionary((int) seconds);
+    }
+
+    /// <summary>
+    /// Example: 65.37 gives "1:05:37"; the hundredths are truncated, not rounded.
+    /// </summary>
+    public static string GetStringForSecondsWithHundredths(float seconds)
+    {
+      int seconds1 = (int) seconds;
+      return string.Format("{0}:{1:00}", (object) FormattedTimeString.GetStringInDictionary(seconds1), (object) ((int) (((double) seconds - (double) seconds1) * 100.0) % 100));
+    }
+  }

@@ -1,0 +1,5 @@
+public enum HorzClipType
+{
+	Left,
+	Right
+}

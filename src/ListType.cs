@@ -1,0 +1,5 @@
+public enum ListType
+{
+	Horizontal,
+	Vertical
+}

@@ -1,0 +1,1 @@
+public delegate bool MUICallback( MUIElement element, MUIEvent ev );

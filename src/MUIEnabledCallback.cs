@@ -1,0 +1,1 @@
+public delegate bool MUIEnabledCallback( MUIElement element, bool enabled );

@@ -1,0 +1,20 @@
+public enum MUIEvent
+{
+	Click,
+	DoubleClick,
+	MouseDown,
+	MouseUp,
+	MouseOver,
+	MouseLeave,
+	MouseMoveOver,
+	Drag,
+	ScrollDown,
+	ScrollUp,
+	SliderChanged,
+	MomentumScrollStarted,
+	MomentumScrollSettled,
+	ButtonOnChanged,
+	ListChanged,
+	DialogOK,
+	DialogCancel
+}

@@ -1,0 +1,7 @@
+public enum MUISlideDirection
+{
+	Bottom,
+	Top,
+	Left,
+	Right
+}

@@ -1,0 +1,6 @@
+public enum MUISoundType
+{
+	Default,
+	Quiet,
+	Custom
+}

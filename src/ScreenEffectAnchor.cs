@@ -1,0 +1,6 @@
+public enum ScreenEffectAnchor
+{
+	None,
+	HUD_HealthBar,
+	HUD_ShieldBar
+}

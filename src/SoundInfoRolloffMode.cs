@@ -1,0 +1,6 @@
+public enum SoundInfoRolloffMode
+{
+	Linear,
+	Logarithmic,
+	Custom
+}

@@ -1,0 +1,8 @@
+public enum SoundInfoTypeEnum
+{
+	Start,
+	Loop,
+	End,
+	BreakableDestroyed,
+	BreakableBounce
+}

@@ -1,0 +1,6 @@
+public enum SoundRolloffMode
+{
+	Linear,
+	Logarithmic,
+	Custom
+}

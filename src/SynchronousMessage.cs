@@ -1,0 +1,6 @@
+internal struct SynchronousMessage
+{
+	public string obj;
+	public string callback;
+	public string message;
+}

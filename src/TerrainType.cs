@@ -1,0 +1,12 @@
+public enum TerrainType
+{
+	Default,
+	Rock,
+	MetalPipe,
+	Powder,
+	SheetMetal,
+	Plywood,
+	Tree,
+	PlasticBarrel,
+	Banner
+}

@@ -1,0 +1,5 @@
+public enum VertClipType
+{
+	Bottom,
+	Top
+}

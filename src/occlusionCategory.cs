@@ -1,0 +1,8 @@
+public enum occlusionCategory
+{
+	ExtAmbience,
+	IntAmbience,
+	Hallway,
+	Custom1,
+	Custom2
+}
