@@ -67,7 +67,7 @@ public class DialogManager : DialogManagerBase
         Dictionary<string, object> data = new Dictionary<string, object>();
         data["message"] = message;
         data["title"] = title;
-        data["ok_button"] = new MUIButton.ButtonReplacementData( dialogOKCallback );
+        data["ok_button"] = new MUIButton.ButtonReplacementData( dialogOKCallback, null );
         data["okbuttontext"] = okayButtonText;
 
         return DoDialog(OneButtonDialogName, data);
@@ -84,9 +84,9 @@ public class DialogManager : DialogManagerBase
         Dictionary<string, object> data = new Dictionary<string, object>();
         data["message"] = message;
         data["title"] = title;
-        data["ok_button"] = new MUIButton.ButtonReplacementData( dialogOKCallback );
+        data["ok_button"] = new MUIButton.ButtonReplacementData( dialogOKCallback, null );
         data["okbuttontext"] = okayButtonText;
-        data["cancel_button"] = new MUIButton.ButtonReplacementData( dialogCanceledCallback );
+        data["cancel_button"] = new MUIButton.ButtonReplacementData( dialogCanceledCallback, null );
         data["cancelbuttontext"] = cancelButtonText;
 
         return DoDialog(TwoButtonDialogName, data);

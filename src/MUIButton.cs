@@ -53,7 +53,7 @@ public class MUIButton : MUIElement
     private BitmapTextRenderer defaultTextRenderer;
 
     /// <summary>
-    /// Indices below MUIButtonMode.COUNT are mode children; indices at COUNT and above are children
+    /// Indices below MUIButtonMode.NumButtonModes are mode children; indices at COUNT and above are children
     /// shown in every state.
     /// </summary>
     private Transform[] allSubElements = new Transform[ 0 ]; // all the sub elements with button style setups, display as a one stop
@@ -226,13 +226,13 @@ public class MUIButton : MUIElement
             if ( i != buttonModeIdx )
             {
                 // only include actual in modes
-                if ( i < (int)MUIButtonMode.COUNT && allSubElements[ i ] != null )
+                if ( i < (int)MUIButtonMode.NumButtonModes && allSubElements[ i ] != null )
                 {
                     tryGetTransform = i;
                     enableRecursiveIt = false;
                 }
                 // otherwise include extras
-                else if ( i >= (int)MUIButtonMode.COUNT )
+                else if ( i >= (int)MUIButtonMode.NumButtonModes )
                 {
                     // otherwise we tryi to enable the "extras"
                     tryGetTransform = i;
@@ -385,7 +385,7 @@ public class MUIButton : MUIElement
         }
 
         // important we only include actual states in the button style, not any extra (which should be for vanilla custom stuff)
-        int changeStateIdentifiers = Mathf.Min( allSubElements.Length, (int)MUIButtonMode.COUNT );
+        int changeStateIdentifiers = Mathf.Min( allSubElements.Length, (int)MUIButtonMode.NumButtonModes );
 
         if ( myButtonStyle != null )
         {

@@ -86,8 +86,8 @@ public class MUIButtonStyle : IEquatable< MUIButtonStyle >
 
     public MUITextureAsset[] textureAssets;
     /* inspector only */
-    public string[] texturePaths = new string[ (int)MUIButtonMode.COUNT ];
-    public Color[] textColors = new Color[ (int)MUIButtonMode.COUNT ];
+    public string[] texturePaths = new string[ (int)MUIButtonMode.NumButtonModes ];
+    public Color[] textColors = new Color[ (int)MUIButtonMode.NumButtonModes ];
 
     public MUIButtonStyle( string styleName )
     {

@@ -65,7 +65,7 @@ public class MUIListScroller : MonoBehaviour {
 		}
 		else
 		{
-			currentPos = list.type == MUIListType.Horizontal ? guiMousePos.x : guiMousePos.y ;
+			currentPos = list.type == ListType.Horizontal ? guiMousePos.x : guiMousePos.y ;
 		}
 		
 		//拖拽期间可能切换鼠标所点击的item , 导致鼠标拖拽过程在列表项上的重复拖拽问题
@@ -96,7 +96,7 @@ public class MUIListScroller : MonoBehaviour {
 		{
 			//只有list可以以页为单位滚动，以func的type来判断是水平还是垂直滚动。
 			float clipDirection ;
-			if(list.type == MUIListType.Horizontal) {
+			if(list.type == ListType.Horizontal) {
 				if( list.horizontalClipStart == HorzClipType.Right )
 					clipDirection = -1 ;
 				else
@@ -175,7 +175,7 @@ public class MUIListScroller : MonoBehaviour {
 				if( currentScroll < 0 || currentScroll > 1 )
 					damping = overTheEdgeDamping ;
 				
-				int sideLength = list.type == MUIListType.Horizontal ? MUISystem.instance.guiWidth : MUISystem.instance.guiHeight ;
+				int sideLength = list.type == ListType.Horizontal ? MUISystem.instance.guiWidth : MUISystem.instance.guiHeight ;
 				float dampAmmount = damping * sideLength * Time.deltaTime ;
 				// Damping lowers speed toward zero by a fixed amount per second, scaled by the
 				// screen side length, and keeps the sign. It never overshoots past zero into the

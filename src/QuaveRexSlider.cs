@@ -30,7 +30,7 @@ public class QuaveRexSlider : MonoBehaviour {
 	public void Activate() {
 		// Without a connected fit device nothing is shown, unless editor testing is on; Deactivate
 		// then finds no instances and only clears the label.
-		if ( Progression.StaticGlobalFitDevice == null || !Progression.StaticGlobalFitDevice.isConnected() )
+		if ( Progression.StaticLorlaLioDevice == null || !Progression.StaticLorlaLioDevice.isConnected() )
 			if ( !QuaveRexScreenManager.editorTesting )
 				return;
 		

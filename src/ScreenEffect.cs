@@ -33,7 +33,7 @@ public class ScreenEffect : MonoBehaviour {
     public bool useRandomRotation = false;
     public bool useRandomPosition = false;
 
-    public ScreenEffectAnchor uiAnchor = null;
+    public ScreenEffectAnchor uiAnchor = ScreenEffectAnchor.None;
 
     // Prefab used to create this object, and to be returned to pool.
     public Transform prefab = null;

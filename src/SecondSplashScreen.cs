@@ -38,7 +38,7 @@ public class SecondSplashScreen : MonoBehaviour
 			texture2 = iphoneTexture2;
 		}
 
-		if (Progression.StaticGlobalFitDevice == null)
+		if (Progression.StaticLorlaLioDevice == null)
 		{
 		}
 

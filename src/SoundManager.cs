@@ -4,15 +4,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using Random = UnityEngine.Random;
 
-public enum SoundCategories
-{
-	Collectibles,
-	Interface,
-	Skater,
-	Board,
-	Default
-}
-
 public class SoundManager : MonoBehaviour
 {
 	public Transform OneShotPrefab;

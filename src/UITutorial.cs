@@ -30,7 +30,7 @@ public class UITutorial : MUIScreen {
 
 		Debug.Log("UITutorial OnEnable");
 
-		if (Progression.StaticGlobalFitDevice && Progression.StaticGlobalFitDevice.isConnected() || QuaveRexScreenManager.editorTesting) {
+		if (Progression.StaticLorlaLioDevice && Progression.StaticLorlaLioDevice.isConnected() || QuaveRexScreenManager.editorTesting) {
 			TutorialInit (true);
 		} else {
 			TutorialInit (false);
@@ -90,11 +90,11 @@ public class UITutorial : MUIScreen {
 		// Re-init only when the connection state differs from the current mode. Re-initializing
 		// every frame would keep resetting progress, and any connect or disconnect restarts the
 		// tutorial from the first step.
-		if (Progression.StaticGlobalFitDevice && Progression.StaticGlobalFitDevice.isConnected() && !is_in_goji_mode) {
+		if (Progression.StaticLorlaLioDevice && Progression.StaticLorlaLioDevice.isConnected() && !is_in_goji_mode) {
 
 			TutorialInit(true);
 
-		} else if (Progression.StaticGlobalFitDevice == null || !Progression.StaticGlobalFitDevice.isConnected()) {
+		} else if (Progression.StaticLorlaLioDevice == null || !Progression.StaticLorlaLioDevice.isConnected()) {
 			if (is_in_goji_mode) {
 
 				TutorialInit(false);
@@ -154,7 +154,7 @@ public class UITutorial : MUIScreen {
 			if (curEventKind == BikeEvent.Kind.Pedal) {
 				elements [0].SetEnabled (true);
 				elements [2].SetEnabled (false);
-				if (Progression.StaticGlobalFitDevice && Progression.StaticGlobalFitDevice.isConnected() || QuaveRexScreenManager.editorTesting) {
+				if (Progression.StaticLorlaLioDevice && Progression.StaticLorlaLioDevice.isConnected() || QuaveRexScreenManager.editorTesting) {
 					SwitchState (TutorialState.Done);
 				} else {
 					SwitchState (TutorialState.Done);

@@ -1,0 +1,22 @@
+// Stand-in for the Unity engine: ray with origin and unit direction.
+namespace UnityEngine
+{
+	public struct Ray
+	{
+		Vector3 dir;
+
+		public Ray(Vector3 origin, Vector3 direction)
+		{
+			this.origin = origin;
+			dir = direction.normalized;
+		}
+
+		public Vector3 origin { get; set; }
+
+		public Vector3 direction
+		{
+			get => dir;
+			set => dir = value.normalized;
+		}
+	}
+}

@@ -1,0 +1,30 @@
+// Stand-in for the Unity engine: 2D texture with its pixels kept in memory (no GPU).
+namespace UnityEngine
+{
+	public class Texture2D : Texture
+	{
+		/// <summary>A blank texture (the host makes placeholder textures with this).</summary>
+		public Texture2D(int width, int height) : base(width, height)
+		{
+		}
+
+		public Texture2D(int width, int height, TextureFormat format, bool mipmap) : base(width, height)
+		{
+		}
+
+		public Color[] GetPixels(int miplevel)
+		{
+			return ReadPixels(0, miplevel);
+		}
+
+		public void SetPixels(Color[] colors, int miplevel)
+		{
+			WritePixels(colors, 0, miplevel);
+		}
+
+		/// <summary>Nothing to upload.</summary>
+		public void Apply(bool updateMipmaps)
+		{
+		}
+	}
+}
