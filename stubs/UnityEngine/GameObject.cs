@@ -94,10 +94,16 @@ namespace UnityEngine
 		public Animation animation { get { return GetComponent<Animation>(); } }
 		public Light light { get { return GetComponent<Light>(); } }
 
+		/// <summary>By name, or by a path from a root object such as "Audio/Music".</summary>
 		public static GameObject Find(string name)
 		{
+			string[] path = name.Split(new char[] { '/' }, 2);
 			foreach (GameObject go in EngineLoop.sceneObjects)
-				if (!go.destroyed && go.activeSelf && go.name == name) return go;
+			{
+				if (go.destroyed || go.name != path[0] || (path.Length > 1 && go.transform.parent != null)) continue;
+				Transform t = path.Length > 1 ? go.transform.Find(path[1]) : go.transform;
+				if (t != null && t.gameObject.activeSelf) return t.gameObject;
+			}
 			return null;
 		}
 
