@@ -39,6 +39,8 @@ public static class Scenes
 
 	static void Dialogs()
 	{
+		Ui.System();
+		Ui.MainCamera();
 		Object.Instantiate(Resources.Load("Prefabs/MasterObject")).name = "MasterObject";
 		Build.Object("DialogTester", null, typeof(DialogTester));
 	}

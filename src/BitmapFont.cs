@@ -29,6 +29,13 @@ public class BitmapFont
 	Dictionary<char, BitmapCharInfo> chars = new Dictionary<char, BitmapCharInfo>();
 	Dictionary<int, int> kernings = new Dictionary<int, int>();
 
+	/// <summary>
+	/// For the serializer, which copies the fields of a font held by a cloned text renderer.
+	/// </summary>
+	BitmapFont()
+	{
+	}
+
 	public BitmapFont(TextAsset fontData)
 	{
 		this.fontData = fontData;

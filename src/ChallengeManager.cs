@@ -65,7 +65,7 @@ public class ChallengeManager : Saveable
 			// name leave only the later id reachable.
 			challengesNames[pair.Value.displayName] = pair.Key;
 			// IsComplete returns false here because isInitialized is still false, so every
-			// challenge starts marked incomplete.
+			// challenge starts marked incomplete until Load reads the saved scores.
 			challengesCompleted[pair.Value.displayName] = IsComplete(pair.Key);
 		}
 
@@ -139,11 +139,11 @@ public class ChallengeManager : Saveable
 
 		if (score == challenges[id].requiredScore)
 		{
-			// The completed flag is set and the sound played only when a listener is attached; the
-			// save happens either way.
+			// The sound is played only when a listener is attached; the flag and the save happen
+			// either way.
+			challengesCompleted[challenges[id].displayName] = true;
 			if (challengeCompleted != null)
 			{
-				challengesCompleted[challenges[id].displayName] = true;
 				challengeCompleted(challenges[id]);
 				if (challengeComplete != null && MUISounds.instance != null)
 				{
@@ -195,6 +195,10 @@ public class ChallengeManager : Saveable
 	public override void Load()
 	{
 		challengeSaveDataDict = ConvertToDictionary((Hashtable)GetDictionaryValue(SAVE_DATA_KEY));
+		foreach (KeyValuePair<int, ChallengeEntry> pair in challenges)
+		{
+			challengesCompleted[pair.Value.displayName] = IsComplete(pair.Key);
+		}
 	}
 
 	Hashtable ConvertToHashtable(Dictionary<int, int> dictionary)

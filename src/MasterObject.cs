@@ -31,6 +31,8 @@ public class MasterObject : MonoBehaviour
 		Screen.sleepTimeout = SleepTimeout.NeverSleep;
         if (DialogManager.instance != null)
             DialogManager.instance.Init();
+        if (BundleManager.instance != null)
+            BundleManager.instance.Init();
 
         // The dialog manager is set up before the save data, and initialized is set last so
         // waiters see a completed startup.

@@ -23,8 +23,7 @@ public class UIStats : MUIScreen
 		this["TotalGamesTotal"].SetText(((int)SaveDataInterface.Get("TotalGamesTotal")).ToString());
         this["TotalDistanceTotal"].SetText(((int)SaveDataInterface.Get("TotalDistanceTotal")).ToString());
 		this["TotalDiamondsTotal"].SetText(((int)SaveDataInterface.Get("TotalDiamondsTotal")).ToString());
-		// The finishes label is filled from TotalNeedlesTotal.
-		this["TotalFinishesTotal"].SetText(((int)SaveDataInterface.Get("TotalNeedlesTotal")).ToString());
+		this["TotalFinishesTotal"].SetText(((int)SaveDataInterface.Get("TotalFinishesTotal")).ToString());
 		this["TotalRoundVictories"].SetText(((int)SaveDataInterface.Get("TotalRoundVictories")).ToString());
 		
 		int totalGamesTotal = (int)SaveDataInterface.Get("TotalGamesTotal");

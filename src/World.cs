@@ -684,6 +684,8 @@ public class World : MonoBehaviour
 		foreach (Bike bike in bikes) {
 			if(bike.replayMode)
 				continue;
+			// Destroy waits for the end of the frame; the old bike must not update against the new track.
+			bike.enabled = false;
 			DestroyObject(bike.gameObject);
 			break;
 		}

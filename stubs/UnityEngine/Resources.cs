@@ -25,14 +25,27 @@ namespace UnityEngine
 		/// <summary>Folder of shipped resource files; by default "Resources" beside the program.</summary>
 		public static string root = Path.Combine(AppContext.BaseDirectory, "Resources");
 
+		static readonly HashSet<Object> loaded = new HashSet<Object>();
+
 		public static void Register(string path, Object asset) { registered[path] = asset; }
 
-		internal static void Clear() { registered.Clear(); }
+		internal static void Clear() { registered.Clear(); loaded.Clear(); }
+
+		/// <summary>A registered asset is in memory only once it has been loaded, as in the player.</summary>
+		static bool InMemory(GameObject go)
+		{
+			Object root = go.transform.root.gameObject;
+			return loaded.Contains(root) || !registered.ContainsValue(root);
+		}
 
 		public static Object Load(string path)
 		{
 			Object found;
-			if (registered.TryGetValue(path, out found) && found != null) return found;
+			if (registered.TryGetValue(path, out found) && found != null)
+			{
+				loaded.Add(found);
+				return found;
+			}
 			string dir = Path.GetDirectoryName(Path.Combine(root, path));
 			string file = Path.GetFileName(path);
 			if (!Directory.Exists(dir)) return null;
@@ -62,7 +75,7 @@ namespace UnityEngine
 			foreach (List<GameObject> list in new List<GameObject>[] { EngineLoop.sceneObjects, EngineLoop.assetObjects })
 				foreach (GameObject go in list)
 				{
-					if (go.destroyed) continue;
+					if (go.destroyed || (go.isAsset && !InMemory(go))) continue;
 					if (type.IsInstanceOfType(go)) found.Add(go);
 					foreach (Component c in go.components)
 						if (!c.destroyed && type.IsInstanceOfType(c)) found.Add(c);
