@@ -114,6 +114,7 @@ public static class GameUi
 		Setting<MouseSensitivity>(t, "MouseSensitivity", "Mouse Sensitivity", -30);
 		Setting<MouseInversion>(t, "MouseInversion", "Invert Mouse", -100);
 		Setting<MouseScrollInversion>(t, "MouseScrollInversion", "Invert Scroll", -170);
+		Setting<CMSliderMusic>(t, "CMSliderMusic", "Music Player", -240);
 		return s;
 	}
 
@@ -286,7 +287,6 @@ public static class DemoUi
 		rows.elementSpacing = 50;
 		MUIList tiles = Ui.List(s.transform, "HorizontalList", -400, -120, 800, 120);
 		tiles.type = ListType.Horizontal;
-		tiles.scrollDirection = MUIListDirection.Horizontal;
 		tiles.listElement = Row("ListTile", 120, 120);
 		tiles.numElements = 8;
 		tiles.elementSpacing = 130;

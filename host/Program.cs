@@ -67,13 +67,22 @@ public static class Commands
 		}
 	}
 
-	/// <summary>Mouse over, down and up on the centre of the enabled UI element with that name.</summary>
+	/// <summary>Mouse over, down and up on the centre of the enabled UI element with that name
+	/// ("NAME N": the Nth such element from the top, e.g. a list row's button).</summary>
 	public static void Click(string name, TextWriter output)
 	{
+		int nth = 0, space = name.LastIndexOf(' ');
+		if (space > 0 && int.TryParse(name.Substring(space + 1), out nth)) name = name.Substring(0, space);
+		List<MUIElement> found = new List<MUIElement>();
 		MUIElement target = null;
 		foreach (MUIElement e in MUISystem.enabledElements.Values)
-			if (e != null && e.name == name && e.enabled && e.gameObject.active && e.acceptsInput && (target == null || e.transform.position.z < target.transform.position.z))
-				target = e;
+			if (e != null && e.name == name && e.enabled && e.gameObject.active && e.acceptsInput)
+			{
+				found.Add(e);
+				if (target == null || e.transform.position.z < target.transform.position.z) target = e;
+			}
+		found.Sort((a, b) => b.transform.position.y.CompareTo(a.transform.position.y));
+		if (nth > 0) target = nth <= found.Count ? found[nth - 1] : null;
 		if (target == null)
 		{
 			output.WriteLine("no enabled element '" + name + "'");

@@ -19,13 +19,16 @@ public static class Scenes
 		EngineLoop.RegisterScene("dialogs", Dialogs);
 		EngineLoop.RegisterScene("sdk-demo", () => Build.Object("BasicGame", null, typeof(BasicGame)));
 		EngineLoop.RegisterScene("bundles", Bundles);
+		global::Bundles.Register();
 	}
 
 	/// <summary>The splash scene: the second splash screen, which loads the race level.</summary>
 	static void Splash()
 	{
 		Build.Object("SystemIdentifier", null, typeof(BikeSystemIdentifier));
-		Build.Object("SplashScreen", null, typeof(SecondSplashScreen));
+		SecondSplashScreen splash = Build.Object<SecondSplashScreen>("SplashScreen", null);
+		splash.iphoneTexture1 = splash.ipadTexture1 = Importer.Texture("SplashLogo", 1024, 768);
+		splash.iphoneTexture2 = splash.ipadTexture2 = Importer.Texture("SplashBackground", 1024, 768);
 	}
 
 	/// <summary>"TopDown_6Lanes": the spawner with the world, the UI with Progression's screens.</summary>

@@ -136,7 +136,6 @@ public static class Ui
 	{
 		MUIList list = Element<MUIList>(parent, name, x, y);
 		list.type = ListType.Vertical;
-		list.scrollDirection = MUIListDirection.Vertical;
 		list.verticalClipStart = VertClipType.Top;
 		list.clippingWidth = w;
 		list.clippingHeight = h;

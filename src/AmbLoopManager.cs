@@ -128,13 +128,6 @@ public class AmbLoopManager : MonoBehaviour {
 			
 			//Set the audio's maxDistance (for use all around the code)
 			maxDistance = audio.maxDistance;
-			
-			//Reset the Low Pass Filter, if it exists.
-			if(lpf != null) {
-				lpf.enabled = false;
-				lpf.cutoffFrequency = originalFreq;
-				lpf.lowpassResonaceQ = resonance;
-			}
 		}
 		
 		//Find the music manager object (checking the volume of music)
@@ -163,6 +156,13 @@ public class AmbLoopManager : MonoBehaviour {
 				//Otherwise, we create an LPF component.
 				lpf = gameObject.AddComponent<AudioLowPassFilter>();
 			}
+		}
+		
+		//Reset the Low Pass Filter, if it exists.
+		if(lpf != null) {
+			lpf.enabled = false;
+			lpf.cutoffFrequency = originalFreq;
+			lpf.lowpassResonaceQ = resonance;
 		}
 		
 		//Check to see if this object has an animation component added to it and if there was an ambient loopcue set (since it could
@@ -332,21 +332,21 @@ public class AmbLoopManager : MonoBehaviour {
 				//First, determine if player is within X, Y, and Z ranges, here we start off
 				//by checking x, then we proceed with y, then z.
 				if((player.transform.position.x - gameObject.transform.position.x <= maxDistance && 
-				   player.transform.position.x - gameObject.transform.position.x > 0) ||
+				   player.transform.position.x - gameObject.transform.position.x >= 0) ||
 				   (player.transform.position.x - gameObject.transform.position.x >= -maxDistance &&
 				   player.transform.position.x - gameObject.transform.position.x < 0)) {
-					// Same test for y. A difference of exactly 0 on an axis fails that axis.
+					// Same test for y.
 					if((player.transform.position.y - gameObject.transform.position.y <= maxDistance && 
-					   player.transform.position.y - gameObject.transform.position.y > 0) ||
+					   player.transform.position.y - gameObject.transform.position.y >= 0) ||
 					   (player.transform.position.y - gameObject.transform.position.y >= -maxDistance &&
 					   player.transform.position.y - gameObject.transform.position.y < 0)) {
 						if((player.transform.position.z - gameObject.transform.position.z <= maxDistance && 
-						   player.transform.position.z - gameObject.transform.position.z > 0) ||
+						   player.transform.position.z - gameObject.transform.position.z >= 0) ||
 						   (player.transform.position.z - gameObject.transform.position.z >= -maxDistance &&
 						   player.transform.position.z - gameObject.transform.position.z < 0)) {
 						
 							//Set up clip and call animation.
-							if(audio.isPlaying == false && Time.timeScale != 0) {
+							if((audio.isPlaying == false || fadeIn) && Time.timeScale != 0) {
 								//Check to see if this object is intended to fade in and the SFX volume is set above 0.
 								if(fadeIn && PlayerPrefs.GetFloat("SFX Volume") > 0) {
 									//Update fadeIn timer
@@ -497,9 +497,8 @@ public class AmbLoopManager : MonoBehaviour {
 						//Create a control curve, so we can transition the LPF value
 						float airControl = 1 - (airFXTimer - airFXTransitionTime)/airFXTransitionTime;
 						// Example with 14000 Hz and 0.85 s: at t 0 the control is 2 and the cutoff
-						// 14000; at 0.425 s it is 7000; at 0.85 s it is 0 before the floor below.
-						lpf.cutoffFrequency = originalFreq * airControl - originalFreq;
-						Mathf.Clamp(lpf.cutoffFrequency, cutoffFreq, originalFreq);
+						// 14000; at 0.425 s it is 7000; at 0.85 s it is held at the 250 Hz floor.
+						lpf.cutoffFrequency = Mathf.Clamp(originalFreq * airControl - originalFreq, cutoffFreq, originalFreq);
 					}
 				
 					//To keep it from going muddy, we clamp it down at a specified point.
@@ -534,10 +533,9 @@ public class AmbLoopManager : MonoBehaviour {
 					if(airFXTimer <= airFXTransitionTime) {
 						//Create a control curve, so we can transition the LPF value
 						float airControl = 1 - (airFXTransitionTime - airFXTimer)/airFXTransitionTime;
-						// The cutoff is 14000 * airFXTimer / 0.85: 7000 Hz at 0.425 s, reaching
-						// 14000 at 0.85 s.
-						lpf.cutoffFrequency = originalFreq * airControl;
-						Mathf.Clamp(lpf.cutoffFrequency, curFreq, originalFreq);
+						// The cutoff is 14000 * airFXTimer / 0.85, never below curFreq: 7000 Hz at
+						// 0.425 s, reaching 14000 at 0.85 s.
+						lpf.cutoffFrequency = Mathf.Clamp(originalFreq * airControl, curFreq, originalFreq);
 					}
 					else {
 						//Otherwise, if the timer has surpassed the transition time, then we clean up.

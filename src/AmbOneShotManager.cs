@@ -127,11 +127,11 @@ public class AmbOneShotManager : MonoBehaviour {
 			delayTime = Random.Range(minDelay, maxDelay);
 		
 			//Determine the spawning position
-			newPosition.x = Random.Range(positionOffset.x - positionOffset.x, positionOffset.x + positionOffset.x);
-			// x and z span 0 to twice the offset (0 to 60 with the defaults), so sounds land only
-			// on the positive side of origPosition. y spans 0 to positionOffset.y.
+			newPosition.x = Random.Range(-positionOffset.x, positionOffset.x);
+			// x and z span minus to plus the offset (-30 to 30 with the defaults) around
+			// origPosition. y spans 0 to positionOffset.y.
 			newPosition.y = Random.Range(0, positionOffset.y);
-			newPosition.z = Random.Range(positionOffset.z - positionOffset.z, positionOffset.z + positionOffset.z);
+			newPosition.z = Random.Range(-positionOffset.z, positionOffset.z);
 		
 			//Finally, add the new vector positions because we've satisfied the random conditional
 			newPosition = origPosition + newPosition;		
@@ -155,15 +155,15 @@ public class AmbOneShotManager : MonoBehaviour {
 			// The same per-axis box test as the loop manager, centred on origPosition with
 			// maxDistance.
 			if((player.transform.position.x - origPosition.x <= maxDistance && 
-			   player.transform.position.x - origPosition.x > 0) ||
+			   player.transform.position.x - origPosition.x >= 0) ||
 			   (player.transform.position.x - origPosition.x >= -maxDistance &&
 			   player.transform.position.x - origPosition.x < 0)) {
 				if((player.transform.position.y - origPosition.y <= maxDistance && 
-				   player.transform.position.y - origPosition.y > 0) ||
+				   player.transform.position.y - origPosition.y >= 0) ||
 				   (player.transform.position.y - origPosition.y >= -maxDistance &&
 				   player.transform.position.y - origPosition.y < 0)) {
 					if((player.transform.position.z - origPosition.z <= maxDistance && 
-					   player.transform.position.z - origPosition.z > 0) ||
+					   player.transform.position.z - origPosition.z >= 0) ||
 					   (player.transform.position.z - origPosition.z >= -maxDistance &&
 					   player.transform.position.z - origPosition.z < 0)) {
 						//Update our timer

@@ -130,9 +130,7 @@ public class AssetManager : MonoBehaviour
 
                 if (assets.ContainsKey(name))
                 {
-                    // This cast gives null for a GameObject entry, so the bundle parent comes only
-                    // from Resources.
-                    obj = assets[name] as T;
+                    obj = (assets[name] is GameObject ? ((GameObject)assets[name]).transform : assets[name]) as T;
                 }
 
                 obj = GetAsset<T>(obj, name, typeof(T)) as T;

@@ -913,6 +913,7 @@ public class Bike : MonoBehaviour {
         Collectable var = Pool.Instantiate(headStartInvincibility, Vector3.zero, Quaternion.identity).GetComponent<Collectable>();
         var.duration = 1f;
         var.Hit(false);
+        var.duration = headStartInvincibility.GetComponent<Collectable>().duration;
 
         crashed = false;
         crashed_time = -1f;

@@ -43,6 +43,7 @@ public class BikeInput : MonoBehaviour
         if (BikeCamera.instance.GetState() == BikeCamera.State.Game)
         {
             theBike.currentVelocityFromHw = currentVelocity * SliderSpeedFactor.SpeedFactor;
+            if (currentVelocity > 0) theBike.last_pedal_time = World.instance.GetCurrentTime();
         }
         else
         {

@@ -213,18 +213,14 @@ public class BundleManager : MonoBehaviour {
             }
         }
 
-        // Plain bundles are looked up by name plus ".assetbundle"; level bundles go through
-        // GetFilename.
         if (Caching.enabled && !authorizationFailed) {
-            string ext = ".assetbundle";
             foreach(string filename in dir.bundleNames) {
                 BundleDescription bd = dir.bundles[filename];
-                bd.cached = Caching.IsVersionCached(GetURL(filename + ext), bd.version);
+                bd.cached = Caching.IsVersionCached(GetURL(bd.GetFilename()), bd.version);
             }
         } else if (useLocalCache) {
-            string ext = ".assetbundle";
             foreach(string filename in dir.bundleNames) {
-                if (File.Exists(GetLocalCachePath() + filename + ext)) {
+                if (File.Exists(GetLocalCachePath() + dir.bundles[filename].GetFilename())) {
                     GeneratedPlugin.DebugLog("bundle already in cache: " + filename);
                     BundleDescription bd = dir.bundles[filename];
                     bd.cached = true;

@@ -61,7 +61,7 @@ public class Car : MonoBehaviour
 	{
 		if (isSteamroller && World.instance != null && World.instance.player != null)
 		{
-			float t = World.instance.GetCurrentTime();
+			float t = Math.Max(World.instance.GetCurrentTime() - pauseTime, 0);
 			float mydist = startDistance + speed * t + acceleration * t * t;
 			float desiredDistance = World.instance.player.rpdistance - steamrollerBoostOffset;
 			steamrollerDist = (desiredDistance - mydist);

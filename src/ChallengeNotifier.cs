@@ -15,8 +15,7 @@ public class ChallengeNotifier : MonoBehaviour
 
 	public void Start()
 	{
-		// Rewards are paid only through this handler, and ChallengeManager only sets the completed
-		// flag while a handler is attached.
+		// Rewards are paid only through this handler.
 		ChallengeManager.challengeCompleted += (DoChallengeNotification);
 	}
 

@@ -88,9 +88,9 @@ public class DelayedSoundEffect : MonoBehaviour {
             // If the saved SFX Volume is 0, the fade is skipped and the sound starts at once.
             if (fadeIn && PlayerPrefs.GetFloat("SFX Volume") > 0) {
                 if (fadeInTime >= 0) {
-                    // The ramp is measured from enable, not from when the sound starts. With
-                    // fadeInTime 2 and timer 0.5, volume is 0.25 of initialVolume.
-                    float pctDone = 1 - ((fadeInTime - timer) / fadeInTime);
+                    // The ramp is measured from the end of the wait, when the sound starts. With
+                    // fadeInTime 2 and 0.5 s after the wait, volume is 0.25 of initialVolume.
+                    float pctDone = 1 - ((fadeInTime - (timer - waitTime)) / fadeInTime);
                     audio.volume = initialVolume * pctDone;
                     if (!audio.isPlaying) {
                         SoundManager.PlayAudioSource(audio);

@@ -83,6 +83,7 @@ public class EquippableEntry : SimplePurchasableData
 		{
 			EquipmentManager.instance.equipmentSlots[slot.id] = (int)item;
 		}
+		SaveDataInterface.Save();
 		// Refresh runs whatever the outcome, so the list shows the new ownership and active state.
 		RefreshEntries(element);
 	}

@@ -58,7 +58,6 @@ public class MUIList : MUIElement
     private float totalElementHeight;
     private Vector3 initialListPosition;
     private MUIMultiBounds _boundsObject;
-    public MUIListDirection scrollDirection;
     private GameObject listParent;
 
     private List<MUIElement> allSubElements = new List<MUIElement>();
@@ -266,7 +265,7 @@ public class MUIList : MUIElement
 
     public void AddListElement(GameObject newListElement)
     {
-        boundsObject.AddBoundsObject(newListElement, scrollDirection == MUIListDirection.Vertical);
+        boundsObject.AddBoundsObject(newListElement, type == ListType.Vertical);
 
         MUIElement element = newListElement.GetComponent<MUIElement>();
 
@@ -310,7 +309,7 @@ public class MUIList : MUIElement
             int selectedIndex = boundsObject.boundsObjects.FindIndex(s => s == selectedListElement);
             Bounds selectedBounds = MUIMultiBounds.GetBoundsFromObject(boundsObject.boundsObjects[selectedIndex]);
 
-            if (scrollDirection != MUIListDirection.Horizontal)
+            if (type != ListType.Horizontal)
             {
                 float elementHeight = 0;
                 float totalHeight = 0;
@@ -368,10 +367,12 @@ public class MUIList : MUIElement
 
     public void Clear()
     {
-        // Null entries are skipped and the rest go back through Pool.Destroy.
+        // Null entries are skipped and the rest leave the list's children (so enabling the list
+        // again does not show them) and go back through Pool.Destroy.
         foreach (MUIElement element in dynamicElements)
         {
             if (element == null) { continue; }
+            UnregisterChild(element);
             Pool.Destroy(element.gameObject);
         }
 
@@ -770,6 +771,13 @@ public class MUIList : MUIElement
 
     void UpdateClipping()
     {
+        // Rows are clipped to the view rect, given in world position as MUIElement.Clip takes it.
+        Rect view = GetCollisionBounds();
+        Rect wpView = new Rect(transform.position.x + view.x, transform.position.y + view.y, view.width, view.height);
+        for (int i = 0; i < childElements.Count; ++i)
+        {
+            if (childElements[i] != null) { childElements[i].Clip(wpView); }
+        }
     }
 
     private void UpdateCustomElementPositions()

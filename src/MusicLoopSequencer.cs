@@ -53,16 +53,11 @@ public class MusicLoopSequencer : MonoBehaviour {
     private bool transitionPlayed = false;
 
     /// <summary>
-    /// With no delay and no fade, the first clip starts here. With a fade but no delay, nothing
-    /// plays until timer reaches triggerTime.
+    /// The first clip starts in Update once the delay has passed (on the first frame with no delay).
     /// </summary>
     void Start() {
-        if (initialDelay <= 0)
-            delayFinished = true;
         if (initialFadeIn <= 0)
             fadeFinished = true;
-        if (initialDelay <= 0 && initialFadeIn <= 0)
-            InitAudio();
     }
 
     void Update() {       
@@ -82,9 +77,9 @@ public class MusicLoopSequencer : MonoBehaviour {
         }
 
 
-        // The transition one-shot plays once while the source is idle. It can play again only
-        // after a new cycle resets transitionPlayed.
-        if (!audio.isPlaying && delayFinished && fadeFinished && !transitionPlayed) {
+        // The transition one-shot plays once while the source is idle or its clip is due to end
+        // this frame. It can play again only after a new cycle resets transitionPlayed.
+        if ((!audio.isPlaying || timer + Time.deltaTime >= triggerTime) && delayFinished && fadeFinished && !transitionPlayed) {
             if (transitionOneShot != null) {
                 if (transitionOneShot.Length > 0) {
                     transitionPlayed = true;

@@ -72,11 +72,13 @@ public class MusicPlaylist : MonoBehaviour {
                 AttemptMusicManagerLoad();
             }
 
+            // Refills the used-up tracks and runs the cue timer, so that Update issues the next cue.
             if ((musicManager != null) &&
                 (musicPlaylist != null) &&
                 (musicPlaylist.soundCueStrings.Length > 0) &&
-                (SoundManager.instance.audio.isPlaying == true) &&
                 (musicManager.playedTracks.Count == 0)) {
+                musicManager.playedTracks.AddRange(musicPlaylist.soundCueStrings);
+                musicManager.beginCueTimer = true;
             }
         }
     }
@@ -163,7 +165,7 @@ public class MusicPlaylist : MonoBehaviour {
             }
 
             if (!musicManager.useiTunes) {
-                // While the manager has no tracks left in game, Init runs again every frame.
+                // Once the manager has no tracks left in game, Init refills them.
                 if ((musicManager.playedTracks.Count == 0) && !isMenu) {
                     init = false;
                     Init();

@@ -15,6 +15,7 @@ public abstract class SliderBase : MonoBehaviour
 
     private void Awake()
     {
+        Init();
         // Inactive children are searched as well; when there are several sliders, only the first
         // one is used.
         MUISlider[] sliders = transform.GetComponentsInChildren<MUISlider>(true);

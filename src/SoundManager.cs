@@ -409,16 +409,11 @@ public class SoundManager : MonoBehaviour
 	public GameObject PlayOneShotBunny(AudioClip clip, Vector3 pos, float volume, SoundCategories cat,
 	                                       int priority, float minDistance, float maxDistance, bool bypassFx)
 	{
-		// The category limit is checked first and may evict another sound. The per-clip cap is
-		// checked next and may reject the new one, so a sound can be evicted without a replacement
-		// being played.
-		if (!CanPlayCategory(cat, priority))
-			return null;
-
         List<AudioSource> managedAudioSources = null;
-        // The list returned here is handed to PlayAudioSource, so ManageSrc does not recount the
-        // cap a second time.
-        if (!ManageSrc(clip, ref managedAudioSources))
+        // The per-clip cap is checked before the category limit, so no sound is evicted for one
+        // that is then refused. The list returned here is handed to PlayAudioSource, so ManageSrc
+        // does not recount the cap a second time.
+        if (!ManageSrc(clip, ref managedAudioSources) || !CanPlayCategory(cat, priority))
             return null;
 
 		Transform onShotInstance = (Transform)Pool.Instantiate(OneShotPrefab, pos, Quaternion.identity);
@@ -459,6 +454,8 @@ public class SoundManager : MonoBehaviour
 	public GameObject PlayOneShotBunny(AudioClip clip, Vector3 pos, float volume, float pitch, SoundCategories cat,
 	                                       int priority, float minDistance, float maxDistance, bool bypassFx)
 	{
+		List<AudioSource> managedAudioSources = null;
+		if (!ManageSrc(clip, ref managedAudioSources)) return null;
 		if (!CanPlayCategory(cat, priority))
 		{
 			GeneratedPlugin.DebugLog("canplaycat failed");
@@ -480,7 +477,7 @@ public class SoundManager : MonoBehaviour
 		if (cat == SoundCategories.Interface) src.dopplerLevel = 0;
 		else src.dopplerLevel = 1;
         
-		PlayAudioSource(src);
+		PlayAudioSource(src, managedAudioSources);
         
 		PooledAudioOneShot script = onShotInstance.GetComponent<PooledAudioOneShot>();
 		// Playback time scales inversely with pitch. For example, a 2 s clip at pitch 2 lasts 1 s,
@@ -505,6 +502,8 @@ public class SoundManager : MonoBehaviour
 	public GameObject PlayOneShotBunny(AudioClip clip, Vector3 pos, float volume, float pitch, SoundCategories cat,
 	                                       int priority, float minDistance, float maxDistance, float cutoffFreq, bool bypassFx)
 	{
+		List<AudioSource> managedAudioSources = null;
+		if (!ManageSrc(clip, ref managedAudioSources)) return null;
 		if (!CanPlayCategory(cat, priority))
 		{
 			GeneratedPlugin.DebugLog("canplaycat failed");
@@ -532,7 +531,7 @@ public class SoundManager : MonoBehaviour
 		if (cat == SoundCategories.Interface) src.dopplerLevel = 0;
 		else src.dopplerLevel = 1;
         
-		PlayAudioSource(src);
+		PlayAudioSource(src, managedAudioSources);
         
 		
 		script.killTime = clip.length / src.pitch;

@@ -6,6 +6,7 @@ public class UIBase : MonoBehaviour
 
     void Awake()
     {
+        Initialize();
     }
 
     /// <summary>

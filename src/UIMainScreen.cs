@@ -29,6 +29,9 @@ public class UIMainScreen : MUIScreen
 		this["BtnObjectives"].AddClickCallback( OnBtnObjectivesClicked );
 		this["BtnStore"].AddClickCallback( OnBtnStoreClicked );
 		this["BtnOptions"].AddClickCallback( OnBtnOptionsClicked );
+		this["BtnStats"].AddClickCallback( OnBtnStatsClicked );
+		this["BtnAbout"].AddClickCallback( OnBtnAboutGameClicked );
+		this["BtnMoreGames"].AddClickCallback( OnBtnMoreGamesClicked );
 		this["BGButtonLoggedIn"].AddClickCallback( OnBtnShowOverlay );
 		this["BGButtonLogin"].AddClickCallback( OnBtnShowOverlay );
 		this["BtnTutorial"].AddClickCallback( OnBtnTutorialClicked );
@@ -58,7 +61,7 @@ public class UIMainScreen : MUIScreen
 	/// * Update
 	public override void MUIUpdate()
     {
-		base.Update();
+		base.MUIUpdate();
 		
 		if( !UnityEngine.Application.isPlaying || !gameObject.active ){
 			return;
@@ -144,6 +147,16 @@ public class UIMainScreen : MUIScreen
 	private void OnBtnOptionsClicked(MUIElement elem) {
 		SetEnabled(false);
 		progression.options.SetEnabled(true);
+	}
+	
+	private void OnBtnStatsClicked(MUIElement elem) {
+		SetEnabled(false);
+		progression.stats.SetEnabled(true);
+	}
+	
+	private void OnBtnMoreGamesClicked(MUIElement elem) {
+		SetEnabled(false);
+		progression.moreGames.SetEnabled(true);
 	}
 	
 	 private void OnBtnShowOverlay(MUIElement elem){

@@ -57,15 +57,10 @@ public class UIPauseMenu : MUIScreen {
 	}
 	
 	/// <summary>
-	/// Unpause first so the restarted world does not start paused. A restart counts as a new game
-	/// and is saved at once.
+	/// Unpause first so the restarted world does not start paused.
 	/// </summary>
 	private void OnRestartClicked( MUIElement elem ) {
 		World.instance.UnPause();
-		int totalGamesTotal = (int)SaveDataInterface.Get("TotalGamesTotal");
-		SaveDataInterface.Set("TotalGamesTotal", totalGamesTotal+1);
-		SaveDataInterface.Save();
-		
 		World.instance.Restart();
 		SetEnabled( false );
 		Progression.instance.inGame.SetEnabled( true );
@@ -77,6 +72,7 @@ public class UIPauseMenu : MUIScreen {
 	private void OnMainMenuClicked( MUIElement elem ) {
 		World.instance.UnPause();
         SetEnabled(false);
+		SpinOrDieMusicPlayer.instance.track = 0;
 		World.instance.StopWorld();
         Progression.instance.mainScreen.SetEnabled(true);
 		Progression.instance.inGame.SetEnabled(false);
@@ -95,7 +91,7 @@ public class UIPauseMenu : MUIScreen {
 	public override void MUIUpdate()
     {
 		// Buttons are touched only when the state crosses between logged-in and not.
-		base.Update();
+		base.MUIUpdate();
 		
 		if( !UnityEngine.Application.isPlaying || !gameObject.active ){
 			return;

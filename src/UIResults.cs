@@ -142,8 +142,8 @@ public class UIResults : MUIScreen
 	}
 	
 	/// <summary>
-	/// Leaving before the leaderboard reply arrives cancels it, so the callback finds wasCancelled
-	/// and does not fill the list.
+	/// Leaving before the leaderboard reply arrives cancels it, so the callback gets null and does
+	/// not fill the list.
 	/// </summary>
 	void OnDisable(){
 		if( !UnityEngine.Application.isPlaying ) {
@@ -174,15 +174,10 @@ public class UIResults : MUIScreen
 	}
 	
 	/// <summary>
-	/// Counts the new game and saves before restarting. Clearing crashed lets Restart go ahead
-	/// after a death.
+	/// Clearing crashed lets Restart go ahead after a death.
 	/// </summary>
 	private void RestartGame() {
 		SpinOrDieMusicPlayer.instance.track = 1;
-		
-		int totalGamesTotal = (int)SaveDataInterface.Get("TotalGamesTotal");
-		SaveDataInterface.Set("TotalGamesTotal", totalGamesTotal+1);
-        SaveDataInterface.Save();
 		
         // Force Restart on death
         World.instance.player.crashed = false;
@@ -267,26 +262,26 @@ public class UIResults : MUIScreen
         SaveDataInterface.Set("TotalNeedlesTotal", roundNeedles+totalNeedles);
         
 		SaveDataInterface.Save();
-		// Cleared after saving, so SetUpResultsContinue reads only end_distance into finalScore.
+		// Cleared after saving; the score reported below already holds it.
 		World.instance.player.end_bonus = 0;
 		
 		//Send qualification score of local run
 		cancelReportScore = BGUser.ReportScore( score, ""+score, null, delegate(BGUser.BGLeaderboard leaderboard){
 			cancelReportScore = null;
             World.instance.completeReplay();
-            if (leaderboard.wasCancelled)
+            if (leaderboard == null || leaderboard.wasCancelled)
 				return;
 			
 			Debug.Log("The ReportScore request completed.");
 			
-			SetUpResultsContinue( victory, distance, leaderboard );
+			SetUpResultsContinue( victory, score, leaderboard );
 		});
 	}
 	
 	/// <summary>
 	/// Runs only when the leaderboard reply was not cancelled.
 	/// </summary>
-	private void SetUpResultsContinue( bool victory, int distance, BGUser.BGLeaderboard leaderboard ){
+	private void SetUpResultsContinue( bool victory, int score, BGUser.BGLeaderboard leaderboard ){
         results_done = true;
 		if( list == null ) {
 			list = (MUIList)GetComponentInChildren( typeof(MUIList) );
@@ -301,7 +296,7 @@ public class UIResults : MUIScreen
 		}
 		
 		
-		double finalScore = World.instance.player.end_bonus+World.instance.player.end_distance;
+		double finalScore = score;
 		int i = -1;
 		for(int j = 0; j < leaderboard.entries.Count; j++){
 			BGUser.BGLeaderboardEntry element = leaderboard.entries[j];
@@ -321,7 +316,7 @@ public class UIResults : MUIScreen
 		if( i == -1 || leaderboard.entries[i].score != finalScore ){
 			BGUser.BGLeaderboardEntry entry = new BGUser.BGLeaderboardEntry();
 			entry.userId = BGUser.bgUserInfo.userId;
-			if( i == -1 )
+			if( i == -1 || finalScore < leaderboard.entries[i].score )
 				entry.username = "Your Current Run";
 			else
 				entry.username = "YOUR NEW BEST!";

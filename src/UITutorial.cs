@@ -60,6 +60,7 @@ public class UITutorial : MUIScreen {
 			is_in_goji_mode = false;
 		}
 		stateTimer = 0;
+		has_started = false;
 		state = TutorialState.SwipeRight;
 		nextState = TutorialState.SwipeRight;
 		foreach (MUIElement elem in elements)

@@ -625,7 +625,7 @@ public class World : MonoBehaviour
 		if (randomStartingLane && !tutorial_mode) {
 			// Picks a lane from the frame count rather than UnityEngine.Random, so the seeded
 			// track layout is not disturbed.
-			int ret = ((Time.frameCount % numPaths) - (numPaths - 1)) / 2;
+			int ret = (Time.frameCount % numPaths) - (numPaths - 1) / 2;
 			return ret;
 		} else {
 			return 0;

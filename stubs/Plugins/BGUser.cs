@@ -104,23 +104,23 @@ public static class BGUser
 		public List<BGLeaderboardEntry> entries = new List<BGLeaderboardEntry>();
 	}
 
-	/// <summary>A pending leaderboard answer; Cancel makes the callback get null instead.</summary>
+	/// <summary>A pending leaderboard answer; Cancel makes the callback get null on the next frame instead.</summary>
 	public class BGCancel
 	{
 		internal Action<BGLeaderboard> callback;
 		internal BGLeaderboard answer;
-		internal int frame;
+		internal float due;
 		internal bool cancelled;
 
 		public void Cancel() { cancelled = true; }
 	}
 
-	/// <summary>Hidden object that delivers pending answers on a frame after the request.</summary>
+	/// <summary>Hidden object that delivers pending answers once due, as replies from the online service.</summary>
 	internal sealed class Courier : MonoBehaviour
 	{
 		void Update()
 		{
-			foreach (BGCancel p in pending.Where(p => p.frame < Time.frameCount).ToList())
+			foreach (BGCancel p in pending.Where(p => p.cancelled || p.due <= Time.realtimeSinceStartup).ToList())
 			{
 				pending.Remove(p);
 				p.callback(p.cancelled ? null : p.answer);
@@ -133,11 +133,14 @@ public static class BGUser
 	public static event Action UserStatusUpdated;
 	public static event Action<BGMoment> bgReplayMoment;
 
-	static readonly Dictionary<string, BGUserInfo> users = new Dictionary<string, BGUserInfo>();
-	static readonly Dictionary<string, Dictionary<string, BGLeaderboardEntry>> boards = new Dictionary<string, Dictionary<string, BGLeaderboardEntry>>();
-	static readonly List<BGCancel> pending = new List<BGCancel>();
-	static readonly List<BGMoment> outstanding = new List<BGMoment>();
+	// Not readonly, so that a fresh program state (the tests' restart) can put them back.
+	static Dictionary<string, BGUserInfo> users = new Dictionary<string, BGUserInfo>();
+	static Dictionary<string, Dictionary<string, BGLeaderboardEntry>> boards = new Dictionary<string, Dictionary<string, BGLeaderboardEntry>>();
+	static List<BGCancel> pending = new List<BGCancel>();
+	static List<BGMoment> outstanding = new List<BGMoment>();
 	static Courier courier;
+	// Seconds the online service takes to answer a score report.
+	const float ReplyDelay = 1f;
 	static int sessionSteps;
 	static double sessionMetres, sessionSeconds;
 
@@ -177,7 +180,7 @@ public static class BGUser
 			UserStatusUpdated();
 	}
 
-	/// <summary>Keeps the user's best score on the board (null id: the default board) and answers on a later frame.</summary>
+	/// <summary>Keeps the user's best score on the board (null id: the default board) and answers a second later.</summary>
 	public static BGCancel ReportScore(int score, string scoreText, object leaderboardId, Action<BGLeaderboard> callback)
 	{
 		BGLeaderboard answer = new BGLeaderboard { leaderboardId = leaderboardId };
@@ -202,7 +205,7 @@ public static class BGUser
 			UnityEngine.Object.DontDestroyOnLoad(go);
 			courier = go.AddComponent<Courier>();
 		}
-		BGCancel request = new BGCancel { callback = callback, answer = answer, frame = Time.frameCount };
+		BGCancel request = new BGCancel { callback = callback, answer = answer, due = Time.realtimeSinceStartup + ReplyDelay };
 		pending.Add(request);
 		return request;
 	}

@@ -26,11 +26,11 @@ namespace UnityEngine
 			matrix = Matrix4x4.TRS(Vector3.zero, Quaternion.identity, Vector3.one);
 		}
 
-		/// <summary>Records a button and tells whether it was pressed.</summary>
+		/// <summary>Records a button and tells whether it was pressed (text compared without outer spaces, as the host's command line is trimmed).</summary>
 		internal static bool Pressed(string text)
 		{
 			drawn.Add((enabled ? "button: " : "button (disabled): ") + text);
-			if (!enabled || press == null || text != press)
+			if (!enabled || press == null || text.Trim() != press.Trim())
 				return false;
 			press = null;
 			return true;
@@ -50,7 +50,7 @@ namespace UnityEngine
 
 		public static void DrawTexture(Rect position, Texture image, ScaleMode scaleMode)
 		{
-			drawn.Add("texture: " + (image != null ? image.name : "(none)"));
+			drawn.Add("texture: " + (image != null ? image.name : "(none)") + (color.a < 1f ? " (alpha " + color.a.ToString("0.00", System.Globalization.CultureInfo.InvariantCulture) + ")" : ""));
 		}
 	}
 }

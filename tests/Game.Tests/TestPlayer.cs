@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using UnityEngine;
 
@@ -16,13 +17,15 @@ static class TestPlayer
 		Restart(scene, args);
 	}
 
-	/// <summary>The game's static fields as the program starts, collections copied.</summary>
+	static readonly MethodInfo memberwiseClone = typeof(object).GetMethod("MemberwiseClone", BindingFlags.Instance | BindingFlags.NonPublic);
+
+	/// <summary>The game's and the plug-ins' static fields as the program starts, collections copied.</summary>
 	static readonly List<KeyValuePair<FieldInfo, object>> initialStatics = Snapshot();
 
 	static List<KeyValuePair<FieldInfo, object>> Snapshot()
 	{
 		List<KeyValuePair<FieldInfo, object>> fields = new List<KeyValuePair<FieldInfo, object>>();
-		foreach (Type t in typeof(MasterObject).Assembly.GetTypes())
+		foreach (Type t in typeof(MasterObject).Assembly.GetTypes().Concat(typeof(BGUser).Assembly.GetTypes()))
 		{
 			if (t.ContainsGenericParameters) continue;
 			foreach (FieldInfo f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
@@ -33,7 +36,16 @@ static class TestPlayer
 
 	static object Copy(object value)
 	{
-		if (value is Array) return ((Array)value).Clone();
+		if (value is Array)
+		{
+			Array copy = (Array)((Array)value).Clone();
+			for (int i = 0; i < copy.Length; i++)
+			{
+				object item = copy.GetValue(i);
+				if (item != null && item.GetType().IsClass && !(item is UnityEngine.Object) && !(item is string)) copy.SetValue(memberwiseClone.Invoke(item, null), i);
+			}
+			return copy;
+		}
 		if (value is ICollection && value.GetType().IsGenericType) return Activator.CreateInstance(value.GetType(), value);
 		return value;
 	}
@@ -47,8 +59,6 @@ static class TestPlayer
 		EngineLoop.Reset();
 		foreach (KeyValuePair<FieldInfo, object> field in initialStatics) field.Key.SetValue(null, Copy(field.Value));
 		PlayerPrefs.Reload();
-		BGUser.Logout();
-		BGDevice.instance().SetVelocity(0);
 		Player.Boot(scene, args);
 	}
 

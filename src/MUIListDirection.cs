@@ -1,5 +1,0 @@
-public enum MUIListDirection
-{
-	Vertical,
-	Horizontal
-}

@@ -1,0 +1,231 @@
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using Xunit;
+
+/// <summary>Save data, store, challenges and lifetime stats (jobs 7, 8, 10, 11).</summary>
+public class ProgressTests
+{
+	const int BlueBike = 1392210608, RedBike = 280781086, HeadStart100 = 1234826359, Magnet1 = 1405315730;
+	const int BlueRow = 166610666, RedRow = 535878212, GoldRow = 801593947, Tourist = 107141974, Lazarus = 2129533717, Necromancer = 1704367896;
+
+	static void BootToMainScreen()
+	{
+		TestPlayer.Boot("game");
+		ToMainScreen();
+	}
+
+	static void ToMainScreen()
+	{
+		TestPlayer.RunUntil(() => Progression.instance != null && Progression.instance.mainScreen.enabled && Progression.instance.mainScreen.gameObject.active);
+		Player.Frame();
+	}
+
+	/// <summary>Runs a host command that must find its target, then returns what `screen` prints.</summary>
+	static string Run(string command)
+	{
+		StringWriter w = new StringWriter();
+		Commands.Run(command, w);
+		Assert.Equal("", w.ToString());
+		Commands.Run("screen", w);
+		return w.ToString();
+	}
+
+	static int Count(int item)
+	{
+		return (int)typeof(InventoryManager).GetMethod("GetItemCount", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(InventoryManager.instance, new object[] { item });
+	}
+
+	static int Diamonds { get { return InventoryManager.instance.GetBaseCurrency(); } }
+
+	static int Equipped { get { return EquipmentManager.instance.equipmentSlots.Values.Single(); } }
+
+	static MUIList OpenList(string button, MUIScreen screen)
+	{
+		Run("click " + button);
+		MUIList list = screen.GetComponentInChildren<MUIList>();
+		TestPlayer.RunUntil(() => list.customData != null);
+		Player.Frames(2);
+		return list;
+	}
+
+	static Transform Row(MUIList list, int entryId)
+	{
+		return list.GetDynamicElement(((ManagedEntryRef[])list.customData).ToList().FindIndex(r => r.id == entryId)).transform;
+	}
+
+	/// <summary>The host's `click` picks one of the rows' like-named buttons; this clicks a given row's, as its callback does.</summary>
+	static void ClickRow(MUIList list, int entryId, string button)
+	{
+		MUIElement b = Row(list, entryId).Find(button).GetComponent<MUIElement>();
+		b.customData.GetType().GetMethod("PurchaseClickCallback").Invoke(b.customData, new object[] { b });
+	}
+
+	[Fact]
+	public void FirstStartHasTheDefaultsAndTheDefaultInventory()
+	{
+		BootToMainScreen();
+		Assert.Equal(0, Diamonds);
+		Assert.Equal(BlueBike + ":1:", SaveDataInterface.Get("SimpleInventoryManager_inventory"));
+		Assert.Equal(BlueBike, Equipped);
+		Assert.Equal(0, (int)SaveDataInterface.Get("TotalGamesTotal"));
+		Assert.Empty(EngineLoop.exceptions);
+	}
+
+	[Fact]
+	public void StateSurvivesQuittingAndRestartingTheProgram()
+	{
+		BootToMainScreen();
+		InventoryManager.instance.AddBaseCurrency(3000);
+		ChallengeManager.instance.SetScore("Tourist", 400);
+		SaveDataInterface.Set("TotalDistanceTotal", 400);
+		PlayerPrefs.SetFloat("Music Volume", 0.25f);
+		MUIList store = OpenList("BtnStore", Progression.instance.store);
+		ClickRow(store, 1708195054, "BtnBuy");
+		// Unlocking saves before the skin is equipped; the equip must be saved too.
+		ClickRow(store, RedRow, "BtnEquip");
+		EngineLoop.Quit();
+
+		TestPlayer.Restart("game");
+		ToMainScreen();
+		Assert.Equal(3000 - 250 - 2500, Diamonds);
+		Assert.Equal(1, Count(HeadStart100));
+		Assert.Equal(1, Count(RedBike));
+		Assert.Equal(RedBike, Equipped);
+		Assert.Equal(400, ChallengeManager.instance.GetScore(Tourist));
+		Assert.Equal(400, (int)SaveDataInterface.Get("TotalDistanceTotal"));
+		Assert.Equal(0.25f, PlayerPrefs.GetFloat("Music Volume"));
+		Assert.Empty(EngineLoop.exceptions);
+	}
+
+	[Fact]
+	public void StoreSellsCountItemsTiersAndSkinsAndTheEquippedSkinRidesTheNextRace()
+	{
+		BootToMainScreen();
+		InventoryManager.instance.AddBaseCurrency(4000);
+		MUIList store = OpenList("BtnStore", Progression.instance.store);
+		// The host clicks one of the three count rows' BtnBuy.
+		Run("click BtnBuy");
+		Assert.Equal(1, Count(HeadStart100) + Count(597017330) + Count(626345063));
+		int left = Diamonds;
+		Assert.Contains(4000 - left, new[] { 250, 1000, 500 });
+		ClickRow(store, 603094866, "BtnUpgrade");
+		Assert.Equal(1, Count(Magnet1));
+		Assert.Equal("Upgrade the magnet to last 6 seconds.", Row(store, 603094866).Find("Description").GetComponent<BitmapTextRenderer>().text);
+		ClickRow(store, RedRow, "BtnEquip");
+		Assert.Equal(RedBike, Equipped);
+		ClickRow(store, BlueRow, "BtnEquip");
+		Assert.Equal(BlueBike, Equipped);
+		ClickRow(store, RedRow, "BtnEquip");
+		Assert.Equal(RedBike, Equipped);
+		Assert.Equal(left - 500 - 2500, Diamonds);
+		// Owning a second skin completes the store's BreakOut Apprentice challenge, which pays 100.
+		Player.Frame();
+		Assert.Equal(left - 2900, Diamonds);
+
+		string screen = Run("click BtnGoBack");
+		Assert.Contains("[UIMainScreen]", screen);
+		Run("click BtnPlay");
+		Assert.NotNull(GameObject.Find("BikeRed(Clone)"));
+		Assert.Null(GameObject.Find("BikeBlue(Clone)"));
+		Assert.Empty(EngineLoop.exceptions);
+	}
+
+	[Fact]
+	public void PurchaseIsPaidWhenAffordableAndRefusedWithTheDialogOtherwise()
+	{
+		BootToMainScreen();
+		InventoryManager.instance.AddBaseCurrency(300);
+		Assert.True(InventoryManager.instance.AttemptPurchase(250, 0, HeadStart100));
+		Assert.Equal(50, Diamonds);
+		Assert.Equal(1, Count(HeadStart100));
+		Assert.Equal(50, PlayerPrefs.GetInt("SimpleInventoryManager_baseCurrency"));
+
+		MUIList store = OpenList("BtnStore", Progression.instance.store);
+		ClickRow(store, GoldRow, "BtnEquip");
+		Player.Frames(2);
+		Assert.Contains("Message: You need diamonds!", Run("frames 1"));
+		Assert.Equal(50, Diamonds);
+		Assert.Equal(0, Count(490147696));
+		Assert.Equal(BlueBike, Equipped);
+		Assert.False(InventoryManager.instance.AttemptPurchase(250, 0, HeadStart100));
+		Assert.Equal(1, Count(HeadStart100));
+	}
+
+	[Fact]
+	public void ChallengeScoresAreClampedAndACompletionPaysOnceAndOutlastsARestart()
+	{
+		BootToMainScreen();
+		ChallengeManager.instance.SetScore("Necromancer", -2);
+		Assert.Equal(0, ChallengeManager.instance.GetScore(Necromancer));
+		ChallengeManager.instance.SetScore("Lazarus", 5);
+		Assert.Equal(1, ChallengeManager.instance.GetScore(Lazarus));
+		Assert.True(ChallengeManager.instance.IsComplete(Lazarus));
+		Assert.Equal(50, Diamonds);
+		ChallengeManager.instance.SetScore("Lazarus", 0);
+		Assert.Equal(1, ChallengeManager.instance.GetScore(Lazarus));
+		EngineLoop.Quit();
+
+		TestPlayer.Restart("game");
+		ToMainScreen();
+		ChallengeManager.instance.SetScore("Lazarus", 0);
+		ChallengeManager.instance.SetScore("Lazarus", 1);
+		Assert.Equal(1, ChallengeManager.instance.GetScore(Lazarus));
+		Assert.Equal(50, Diamonds);
+	}
+
+	[Fact]
+	public void SaveablesStoreUnderTheirClassNamePrefix()
+	{
+		BootToMainScreen();
+		InventoryManager.instance.AddBaseCurrency(7);
+		ChallengeManager.instance.SetScore("Tourist", 12);
+		SaveDataInterface.Save();
+		Assert.Equal(7, PlayerPrefs.GetInt("SimpleInventoryManager_baseCurrency"));
+		Assert.Equal(BlueBike + ":1:", PlayerPrefs.GetString("SimpleInventoryManager_inventory"));
+		Assert.Equal("{\"" + Tourist + "\":12}", PlayerPrefs.GetString("ChallengeManager_ChallengeData"));
+		Assert.Equal("{\"367950746\":" + BlueBike + "}", PlayerPrefs.GetString("EquipmentManager_equipmentSlots"));
+		Assert.Equal(1, PlayerPrefs.GetInt(SaveDataInterface.SAVECOUNT_IDENTIFIER));
+	}
+
+	[Fact]
+	public void RaceCompletesAChallengeThatPaysNotifiesAndIsMarkedInTheObjectives()
+	{
+		BootToMainScreen();
+		SaveDataInterface.Set("TotalGamesTotal", 1);
+		SaveDataInterface.Set("TotalDistanceTotal", 990);
+		Run("click BtnPlay");
+		Run("pedal 20");
+		TestPlayer.RunUntil(() => ChallengeManager.instance.IsComplete(Tourist));
+		Assert.Equal(50, Diamonds);
+		Assert.Contains("Heading: Tourist", Run("frames 1"));
+
+		Run("click PauseButton");
+		Run("click BtnMainMenu");
+		MUIList objectives = OpenList("BtnObjectives", Progression.instance.objectives);
+		Assert.True(Row(objectives, Tourist).Find("Complete").GetComponent<MUIElement>().enabled);
+		Assert.False(Row(objectives, Lazarus).Find("Complete").GetComponent<MUIElement>().enabled);
+		Assert.Empty(EngineLoop.exceptions);
+	}
+
+	[Fact]
+	public void StatsAboutCreditsAndMoreGamesOpenFromTheMainScreenAndGoBack()
+	{
+		BootToMainScreen();
+		SaveDataInterface.Set("TotalFinishesTotal", 3);
+		SaveDataInterface.Set("TotalNeedlesTotal", 8);
+		SaveDataInterface.Set("TotalGamesTotal", 4);
+		SaveDataInterface.Set("TotalDistanceTotal", 1000);
+		string stats = Run("click BtnStats");
+		Assert.Contains("TotalFinishesTotal: 3", stats);
+		Assert.Contains("AvgDistance: 250", stats);
+		Assert.Contains("[UIMainScreen]", Run("click BtnGoBack"));
+		Assert.Contains("[UIAbout]", Run("click BtnAbout"));
+		Assert.Contains("[UICredits]", Run("click BtnCredits"));
+		Assert.Contains("[UIMainScreen]", Run("click BtnGoBack"));
+		Assert.Contains("[UIMoreGames]", Run("click BtnMoreGames"));
+		Assert.Contains("[UIMainScreen]", Run("click BtnGoBack"));
+		Assert.Empty(EngineLoop.exceptions);
+	}
+}
