@@ -131,7 +131,7 @@ public static class Commands
 		Player.Frame();
 	}
 
-	/// <summary>Each enabled screen with its visible elements' names and texts, then what OnGUI drew.</summary>
+	/// <summary>Each enabled screen with its visible elements' names and texts, what OnGUI drew, and the sounds playing.</summary>
 	public static void Screen(TextWriter output)
 	{
 		foreach (MUIScreen screen in (MUIScreen[])Object.FindObjectsOfType(typeof(MUIScreen)))
@@ -146,5 +146,8 @@ public static class Commands
 			}
 		}
 		foreach (string drawn in GUI.drawn) output.WriteLine("gui " + drawn);
+		foreach (AudioSource source in (AudioSource[])Object.FindObjectsOfType(typeof(AudioSource)))
+			if (source.enabled && source.isPlaying && source.clip != null)
+				output.WriteLine("audio " + source.clip.name + " volume " + source.volume.ToString("0.00", System.Globalization.CultureInfo.InvariantCulture) + (source.loop ? " loop" : "") + " on " + source.name);
 	}
 }

@@ -237,7 +237,7 @@ public class UIResults : MUIScreen
 
         World.instance.AddGhost(World.instance.player.replay.trim(),screenName);
         
-		// Needs end_bonus still set, so it runs before end_bonus is cleared below.
+		// Needs end_bonus set.
 		HandleBonusDisplay();
 		this["DiamondsCurrentTotal"].SetText ( World.instance.player.coinCount.ToString() );
 		InventoryManager.instance.AddBaseCurrency(World.instance.player.coinCount);
@@ -262,8 +262,6 @@ public class UIResults : MUIScreen
         SaveDataInterface.Set("TotalNeedlesTotal", roundNeedles+totalNeedles);
         
 		SaveDataInterface.Save();
-		// Cleared after saving; the score reported below already holds it.
-		World.instance.player.end_bonus = 0;
 		
 		//Send qualification score of local run
 		cancelReportScore = BGUser.ReportScore( score, ""+score, null, delegate(BGUser.BGLeaderboard leaderboard){

@@ -23,7 +23,7 @@ namespace UnityEngine
 		public bool bypassEffects;
 		public bool ignoreListenerVolume;
 
-		// Play state: the clip position was startPos at Time.time == mark; it runs on at |pitch| unless paused.
+		// Play state: the clip position was startPos at Time.realtimeSinceStartup == mark (audio keeps playing when timeScale is 0); it runs on at |pitch| unless paused.
 		[NonSerialized] bool playing;
 		[NonSerialized] bool paused;
 		[NonSerialized] float startPos;
@@ -31,7 +31,7 @@ namespace UnityEngine
 
 		float Position
 		{
-			get { return paused ? startPos : startPos + (Time.time - mark) * Math.Abs(pitch); }
+			get { return paused ? startPos : startPos + (Time.realtimeSinceStartup - mark) * Math.Abs(pitch); }
 		}
 
 		bool Finished
@@ -64,7 +64,7 @@ namespace UnityEngine
 				startPos = 0f;
 			playing = true;
 			paused = false;
-			mark = Time.time;
+			mark = Time.realtimeSinceStartup;
 			Log(clip, volume);
 		}
 

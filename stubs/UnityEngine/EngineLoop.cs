@@ -80,33 +80,36 @@ namespace UnityEngine
 		{
 			GameObject go = c.gameObject;
 			if (go.isAsset || IsDeferred(go) || !go.activeSelf) return;
-			Wake(go);
+			Wake(c);
 		}
 
 		/// <summary>Awake (once) and OnEnable for the scripts of an active object.</summary>
 		static void Wake(GameObject go)
 		{
-			foreach (Component c in go.components.ToArray())
+			foreach (Component c in go.components.ToArray()) Wake(c);
+		}
+
+		static void Wake(Component c)
+		{
+			GameObject go = c.gameObject;
+			MonoBehaviour mb = c as MonoBehaviour;
+			if (mb == null)
 			{
-				MonoBehaviour mb = c as MonoBehaviour;
-				if (mb == null)
-				{
-					if (c is AudioSource && !c.destroyed) ((AudioSource)c).EngineAwake();
-					else if (c is ParticleSystem && !c.destroyed) ((ParticleSystem)c).EngineAwake();
-					continue;
-				}
-				if (mb.destroyed || !go.activeSelf) continue;
-				if (!mb.awoken)
-				{
-					mb.awoken = true;
-					behaviours.Add(mb);
-					Message(mb, "Awake");
-				}
-				if (mb.enabled && !mb.live && !mb.destroyed && go.activeSelf)
-				{
-					mb.live = true;
-					Message(mb, "OnEnable");
-				}
+				if (c is AudioSource && !c.destroyed) ((AudioSource)c).EngineAwake();
+				else if (c is ParticleSystem && !c.destroyed) ((ParticleSystem)c).EngineAwake();
+				return;
+			}
+			if (mb.destroyed || !go.activeSelf) return;
+			if (!mb.awoken)
+			{
+				mb.awoken = true;
+				behaviours.Add(mb);
+				Message(mb, "Awake");
+			}
+			if (mb.enabled && !mb.live && !mb.destroyed && go.activeSelf)
+			{
+				mb.live = true;
+				Message(mb, "OnEnable");
 			}
 		}
 

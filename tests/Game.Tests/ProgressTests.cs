@@ -8,7 +8,7 @@ using Xunit;
 public class ProgressTests
 {
 	const int BlueBike = 1392210608, RedBike = 280781086, HeadStart100 = 1234826359, Magnet1 = 1405315730;
-	const int BlueRow = 166610666, RedRow = 535878212, GoldRow = 801593947, Tourist = 107141974, Lazarus = 2129533717, Necromancer = 1704367896;
+	const int Tourist = 107141974, Lazarus = 2129533717, Necromancer = 1704367896;
 
 	static void BootToMainScreen()
 	{
@@ -55,13 +55,6 @@ public class ProgressTests
 		return list.GetDynamicElement(((ManagedEntryRef[])list.customData).ToList().FindIndex(r => r.id == entryId)).transform;
 	}
 
-	/// <summary>The host's `click` picks one of the rows' like-named buttons; this clicks a given row's, as its callback does.</summary>
-	static void ClickRow(MUIList list, int entryId, string button)
-	{
-		MUIElement b = Row(list, entryId).Find(button).GetComponent<MUIElement>();
-		b.customData.GetType().GetMethod("PurchaseClickCallback").Invoke(b.customData, new object[] { b });
-	}
-
 	[Fact]
 	public void FirstStartHasTheDefaultsAndTheDefaultInventory()
 	{
@@ -81,18 +74,20 @@ public class ProgressTests
 		ChallengeManager.instance.SetScore("Tourist", 400);
 		SaveDataInterface.Set("TotalDistanceTotal", 400);
 		PlayerPrefs.SetFloat("Music Volume", 0.25f);
-		MUIList store = OpenList("BtnStore", Progression.instance.store);
-		ClickRow(store, 1708195054, "BtnBuy");
-		// Unlocking saves before the skin is equipped; the equip must be saved too.
-		ClickRow(store, RedRow, "BtnEquip");
+		OpenList("BtnStore", Progression.instance.store);
+		Run("click BtnBuy 1");
+		Run("click BtnEquip 2");
+		Player.Frames(2);
+		// Switching back to an owned skin buys nothing, and must still be saved.
+		Run("click BtnEquip 1");
 		EngineLoop.Quit();
 
 		TestPlayer.Restart("game");
 		ToMainScreen();
-		Assert.Equal(3000 - 250 - 2500, Diamonds);
+		Assert.Equal(3000 - 250 - 2500 + 100, Diamonds);
 		Assert.Equal(1, Count(HeadStart100));
 		Assert.Equal(1, Count(RedBike));
-		Assert.Equal(RedBike, Equipped);
+		Assert.Equal(BlueBike, Equipped);
 		Assert.Equal(400, ChallengeManager.instance.GetScore(Tourist));
 		Assert.Equal(400, (int)SaveDataInterface.Get("TotalDistanceTotal"));
 		Assert.Equal(0.25f, PlayerPrefs.GetFloat("Music Volume"));
@@ -103,26 +98,22 @@ public class ProgressTests
 	public void StoreSellsCountItemsTiersAndSkinsAndTheEquippedSkinRidesTheNextRace()
 	{
 		BootToMainScreen();
-		InventoryManager.instance.AddBaseCurrency(4000);
+		InventoryManager.instance.AddBaseCurrency(3500);
 		MUIList store = OpenList("BtnStore", Progression.instance.store);
-		// The host clicks one of the three count rows' BtnBuy.
-		Run("click BtnBuy");
-		Assert.Equal(1, Count(HeadStart100) + Count(597017330) + Count(626345063));
-		int left = Diamonds;
-		Assert.Contains(4000 - left, new[] { 250, 1000, 500 });
-		ClickRow(store, 603094866, "BtnUpgrade");
+		Run("click BtnBuy 1");
+		Assert.Equal(1, Count(HeadStart100));
+		Assert.Equal(3250, Diamonds);
+		Run("click BtnUpgrade 1");
 		Assert.Equal(1, Count(Magnet1));
 		Assert.Equal("Upgrade the magnet to last 6 seconds.", Row(store, 603094866).Find("Description").GetComponent<BitmapTextRenderer>().text);
-		ClickRow(store, RedRow, "BtnEquip");
+		Run("click BtnEquip 2");
 		Assert.Equal(RedBike, Equipped);
-		ClickRow(store, BlueRow, "BtnEquip");
+		Run("click BtnEquip 1");
 		Assert.Equal(BlueBike, Equipped);
-		ClickRow(store, RedRow, "BtnEquip");
+		Run("click BtnEquip 2");
 		Assert.Equal(RedBike, Equipped);
-		Assert.Equal(left - 500 - 2500, Diamonds);
 		// Owning a second skin completes the store's BreakOut Apprentice challenge, which pays 100.
-		Player.Frame();
-		Assert.Equal(left - 2900, Diamonds);
+		Assert.Equal(3250 - 500 - 2500 + 100, Diamonds);
 
 		string screen = Run("click BtnGoBack");
 		Assert.Contains("[UIMainScreen]", screen);
@@ -142,10 +133,8 @@ public class ProgressTests
 		Assert.Equal(1, Count(HeadStart100));
 		Assert.Equal(50, PlayerPrefs.GetInt("SimpleInventoryManager_baseCurrency"));
 
-		MUIList store = OpenList("BtnStore", Progression.instance.store);
-		ClickRow(store, GoldRow, "BtnEquip");
-		Player.Frames(2);
-		Assert.Contains("Message: You need diamonds!", Run("frames 1"));
+		OpenList("BtnStore", Progression.instance.store);
+		Assert.Contains("Message: You need diamonds!", Run("click BtnEquip 3"));
 		Assert.Equal(50, Diamonds);
 		Assert.Equal(0, Count(490147696));
 		Assert.Equal(BlueBike, Equipped);
