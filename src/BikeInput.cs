@@ -32,6 +32,13 @@ public class BikeInput : MonoBehaviour
 		BGDevice.instance().EvtVelocity += OnVelocity;
 	}
 
+	// A replaced bike stops listening, so the device does not drive bikes that are gone.
+	void OnDestroy()
+	{
+		BGDevice.instance().EvtButton -= OnButton;
+		BGDevice.instance().EvtVelocity -= OnVelocity;
+	}
+
     /// <summary>
     /// Hardware velocity counts only in Game; any other camera state feeds zero so the bike cannot
     /// move during menu or transition.

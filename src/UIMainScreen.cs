@@ -112,7 +112,7 @@ public class UIMainScreen : MUIScreen
 		
 		SetEnabled(false);
 		
-		// TotalGamesTotal is bumped only on restart, so it stays 0 until a second race starts.
+		// World.Restart counts each game, so TotalGamesTotal is 0 only before the first race.
 		bool forceTutorial = (int) SaveDataInterface.Get("TotalGamesTotal") == 0;
 		World.instance.SetTutorial(forceTutorial);
 		World.instance.Restart();

@@ -427,7 +427,7 @@ public class RaceTests : IDisposable
 		string first = track();
 		World.instance.StartWorld();
 		Assert.Equal(first, track());
-		Assert.Equal(2, log.Count(l => l == log.First(s => s.StartsWith("Seed: ")) ));
+		Assert.Single(log.Where(l => l.StartsWith("Seed: ")).Distinct());
 
 		HashSet<int> lanes = new HashSet<int>();
 		for (int i = 0; i < 6; i++, Player.Frame()) lanes.Add((int)Call(World.instance, "GetNewStartingLane"));

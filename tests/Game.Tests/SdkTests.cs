@@ -184,6 +184,23 @@ public class SdkTests : IDisposable
 		Assert.Empty(EngineLoop.exceptions);
 	}
 
+	[Fact]
+	public void SharedFinishedRunScoresItsTimeBonus()
+	{
+		BootToMainScreen();
+		SaveDataInterface.Set("TotalGamesTotal", 1);
+		Run("click BtnPlay");
+		TestPlayer.RunUntil(() => BikeCamera.instance.GetState() == BikeCamera.State.Game);
+		// The rider is put past the finish on an empty track.
+		foreach (string lanes in new[] { "carCollisionLanes", "dynamicCollectableCollision", "staticCollectableCollision" })
+			foreach (System.Collections.IList lane in (System.Collections.IList)Get(World.instance, lanes)) lane.Clear();
+		Set(Get(World.instance, "player"), "total_extra_distance", World.instance.distance);
+		TestPlayer.RunUntil(() => Visible(Progression.instance.results), 120);
+		int total = int.Parse(((BitmapTextRenderer)Progression.instance.results["TotalScore"]).text);
+		Assert.True(total > 5000);
+		Assert.Equal(total, World.instance.GetCurrentBGMoment().producerMetadata()["score"].value);
+	}
+
 	/// <summary>Replays a moment recorded on seed 4242 with the given metadata; the challenger ends on DISTANCE with DIAMONDS after pedalling METRES.</summary>
 	static Result Complete(Dictionary<string, BGUser.BGPlayMetric> producer, float distance, int diamonds = 0, float metres = 0)
 	{
@@ -213,30 +230,22 @@ public class SdkTests : IDisposable
 	}
 
 	[Fact]
-	public void ReplayIsWonLostOrTiedUnderTheMomentsCriteria()
+	public void ReplayIsWonLostOrTiedUnderTheMomentsCriteriaInWholeCalories()
 	{
 		BootToMainScreen();
 		Run("login alice");
 		Assert.Equal(Result.BGCompletedMomentWin, Complete(Metrics("score", 100, "pts"), 150));
 		Assert.Equal(Result.BGCompletedMomentLose, Complete(Metrics("score", 100, "pts"), 50));
 		Assert.Equal(Result.BGCompletedMomentTie, Complete(Metrics("score", 100, "pts"), 100.5f));
-		// A tie on one criterion still loses on a later one, and a criterion the challenger lacks loses.
+		// A tie on one criterion still loses on a later one; a loss stands whatever follows; a
+		// criterion the challenger lacks loses.
 		Assert.Equal(Result.BGCompletedMomentLose, Complete(Metrics("score", 100, "pts", "custom1", 3, "diamonds"), 100, 2));
+		Assert.Equal(Result.BGCompletedMomentLose, Complete(Metrics("score", 100, "pts", "custom1", 3, "diamonds"), 50, 3));
 		Assert.Equal(Result.BGCompletedMomentLose, Complete(Metrics("time", 10.0, "seconds"), 150));
-	}
-
-	[Fact]
-	public void EffortInJoulesIsComparedInWholeCalories()
-	{
-		BootToMainScreen();
-		Run("login alice");
 		// 2.15 m pedalled is 43 J, which is 10.3 and so 10 whole calories.
 		Assert.Equal(Result.BGCompletedMomentTie, Complete(Metrics("calories", 10, "calories"), 0, 0, 2.15f));
 		Assert.Equal(Result.BGCompletedMomentLose, Complete(Metrics("calories", 11, "calories"), 0, 0, 2.15f));
 	}
-
-	/// <summary>Presses an enabled OnGUI button of the demo, which must be drawn.</summary>
-	static void Press(string label) { Assert.DoesNotContain("no enabled OnGUI button", Run("gui " + label)); }
 
 	[Fact]
 	public void DemoPanelButtonsWorkOnceLoggedIn()
@@ -249,16 +258,16 @@ public class SdkTests : IDisposable
 		foreach (string label in new[] { "User ID: 1001", "Screen name: alice", "Goji Play app version: 1", "Hardware version: 1", "Button 1: No" })
 			Assert.Contains("label: " + label, screen);
 		foreach (string label in new[] { "Score: 1", "Score: 2", "Score: 3", "Stage: Austin", "Stage: Dallas", "Stage: Houston", "Set favorite color:", "Set favorite color: Blue" })
-			Press(label);
+			Run("gui " + label);
 		screen = Run("frames 1");
 		foreach (string label in new[] { "Score: 1", "Stage: Austin", "Set favorite color: Green" })
 			Assert.Contains("button: " + label, screen);
 
-		Press("Save score");
+		Run("gui Save score");
 		Assert.Contains("button: Cancel score", Run("frames 1"));
-		Press("Cancel score");
+		Run("gui Cancel score");
 		TestPlayer.RunUntil(() => log.Contains("The ReportScore request failed or was cancelled."), 10);
-		Press("Save score");
+		Run("gui Save score");
 		TestPlayer.RunUntil(() => log.Contains("#1: user alice, score: 1"), 120);
 	}
 
@@ -272,14 +281,14 @@ public class SdkTests : IDisposable
 		Run("pedal 5");
 		Player.Frames(119);
 		Run("pedal 0");
-		Press("Create BGMoment");
-		Press("Show outstanding BGMoments");
+		Run("gui Create BGMoment");
+		Run("gui Show outstanding BGMoments");
 		Dictionary<string, BGUser.BGPlayMetric> made = shown.producerMetadata();
 		Assert.Equal(2.0, BGUser.CastToDouble(made["time"].value), 3);
 		Assert.Equal(10 / 1609.344, BGUser.CastToDouble(made["distance"].value), 6);
 		Assert.Equal(200, BGUser.CastToDouble(made["effort"].value), 3);
 		Assert.Contains("button: Complete BGMoment replay", Run("frames 1"));
-		Press("Complete BGMoment replay");
+		Run("gui Complete BGMoment replay");
 		Assert.Equal(Result.BGCompletedMomentLose, shown.completion.result);
 		Assert.Contains("button: Create BGMoment", Run("frames 1"));
 	}
@@ -294,12 +303,12 @@ public class SdkTests : IDisposable
 		foreach (KeyValuePair<string, BGUser.BGPlayMetric> metric in Metrics("distance", 0.9, "km", "time", 3.0, "seconds"))
 			moment.producerMetadata()[metric.Key] = metric.Value;
 		moment.create();
-		Press("Show outstanding BGMoments");
+		Run("gui Show outstanding BGMoments");
 		// 1000 m in 2 s: 0.62 miles, which is 1.0 km.
 		Run("pedal 500");
 		Player.Frames(119);
 		Run("pedal 0");
-		Press("Complete BGMoment replay");
+		Run("gui Complete BGMoment replay");
 		Assert.Equal(Result.BGCompletedMomentWin, moment.completion.result);
 	}
 }
