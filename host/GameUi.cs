@@ -14,7 +14,7 @@ public static class GameUi
 		qr.upDownIndicator = Ui.Image(qr.transform, "UpDownIndicator", 440, 0, 48, 96, Importer.Texture("UpDownIndicator", 48, 96)).transform;
 		Progression p = global::Build.Object<Progression>("Progression", null);
 		Transform t = p.transform;
-		p.mainScreen = Ui.Off(Main(t));
+		p.mainScreen = Ui.Off(MainScreen(t));
 		p.objectives = Ui.Off(Objectives(t));
 		p.stats = Ui.Off(Stats(t));
 		p.store = Ui.Off(Store(t));
@@ -29,7 +29,7 @@ public static class GameUi
 	}
 
 	/// <summary>UIMainScreen with the menu buttons, both login buttons, the controller hint and the version.</summary>
-	public static UIMainScreen Main(Transform parent)
+	public static UIMainScreen MainScreen(Transform parent)
 	{
 		UIMainScreen s = Ui.Screen<UIMainScreen>(parent, "UIMainScreen");
 		Transform t = s.transform;
@@ -236,7 +236,7 @@ public static class DemoUi
 		Ui.MainCamera();
 		UIExampleMain main = global::Build.Object<UIExampleMain>("UIExampleMain", null);
 		Transform t = main.transform;
-		main.mainScreen = Ui.Off(GameUi.Main(t));
+		main.mainScreen = Ui.Off(GameUi.MainScreen(t));
 		main.buttonsScreen = Ui.Off(Buttons(t));
 		main.listsScreen = Ui.Off(Lists(t));
 		main.textScreen = Ui.Off(Texts(t));
