@@ -58,6 +58,7 @@ public class MUIList : MUIElement
     private float totalElementHeight;
     private Vector3 initialListPosition;
     private MUIMultiBounds _boundsObject;
+    public MUIListDirection scrollDirection;
     private GameObject listParent;
 
     private List<MUIElement> allSubElements = new List<MUIElement>();

@@ -1,0 +1,5 @@
+public enum MUIListDirection
+{
+	Vertical,
+	Horizontal
+}
