@@ -53,6 +53,7 @@ public class FlipBook : MonoBehaviour {
             }
 			
 			index = 0;
+			timer = 0;
         }
 		
 		// Update is called once per frame

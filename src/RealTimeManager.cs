@@ -16,8 +16,10 @@ public class RealTimeManager : MonoBehaviour
                 instance = go.AddComponent<RealTimeManager>();
                 go.name = "TimeManager";
 
-                // Seeds a 0.02 second delta so reads before the first LateUpdate are not zero.
+                // Seeds a 0.02 second delta so reads before the first LateUpdate are not zero, and
+                // starts the clock now so the first LateUpdate measures one frame.
                 instance.realDeltaTime = 0.02f;
+                instance.lastTime = Time.realtimeSinceStartup;
             }
 
             return instance;
