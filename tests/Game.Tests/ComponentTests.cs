@@ -3,6 +3,7 @@ using System.Linq;
 using System.Reflection;
 using UnityEngine;
 using Xunit;
+using static TestPlayer;
 
 /// <summary>
 /// The small components that scenes hold: each does its work in the host's scene that holds it, or
@@ -16,29 +17,6 @@ public class ComponentTests
 	class LowEndIdentifier : SystemIdentifier
 	{
 		public override bool IsLowEndGraphicsDevice() { return true; }
-	}
-
-	static void Do(string command)
-	{
-		StringWriter w = new StringWriter();
-		Commands.Run(command, w);
-		Assert.Equal("", w.ToString());
-	}
-
-	static string Screen()
-	{
-		StringWriter w = new StringWriter();
-		Commands.Screen(w);
-		return w.ToString();
-	}
-
-	static bool Visible(MUIElement e) { return e.enabled && e.gameObject.active; }
-
-	static void BootToMainScreen()
-	{
-		TestPlayer.Boot("game");
-		TestPlayer.RunUntil(() => Progression.instance != null && Visible(Progression.instance.mainScreen));
-		Player.Frame();
 	}
 
 	/// <summary>A race after the first game, in the chase view.</summary>

@@ -3,34 +3,13 @@ using System.Linq;
 using System.Reflection;
 using UnityEngine;
 using Xunit;
+using static TestPlayer;
 
 /// <summary>Save data, store, challenges and lifetime stats (jobs 7, 8, 10, 11).</summary>
 public class ProgressTests
 {
 	const int BlueBike = 1392210608, RedBike = 280781086, HeadStart100 = 1234826359, Magnet1 = 1405315730;
 	const int Tourist = 107141974, Lazarus = 2129533717, Necromancer = 1704367896;
-
-	static void BootToMainScreen()
-	{
-		TestPlayer.Boot("game");
-		ToMainScreen();
-	}
-
-	static void ToMainScreen()
-	{
-		TestPlayer.RunUntil(() => Progression.instance != null && Progression.instance.mainScreen.enabled && Progression.instance.mainScreen.gameObject.active);
-		Player.Frame();
-	}
-
-	/// <summary>Runs a host command that must find its target, then returns what `screen` prints.</summary>
-	static string Run(string command)
-	{
-		StringWriter w = new StringWriter();
-		Commands.Run(command, w);
-		Assert.Equal("", w.ToString());
-		Commands.Run("screen", w);
-		return w.ToString();
-	}
 
 	static int Count(int item)
 	{
@@ -43,7 +22,7 @@ public class ProgressTests
 
 	static MUIList OpenList(string button, MUIScreen screen)
 	{
-		Run("click " + button);
+		Screen("click " + button);
 		MUIList list = screen.GetComponentInChildren<MUIList>();
 		TestPlayer.RunUntil(() => list.customData != null);
 		Player.Frames(2);
@@ -75,11 +54,11 @@ public class ProgressTests
 		SaveDataInterface.Set("TotalDistanceTotal", 400);
 		PlayerPrefs.SetFloat("Music Volume", 0.25f);
 		OpenList("BtnStore", Progression.instance.store);
-		Run("click BtnBuy 1");
-		Run("click BtnEquip 2");
+		Screen("click BtnBuy 1");
+		Screen("click BtnEquip 2");
 		Player.Frames(2);
 		// Switching back to an owned skin buys nothing, and must still be saved.
-		Run("click BtnEquip 1");
+		Screen("click BtnEquip 1");
 		EngineLoop.Quit();
 
 		TestPlayer.Restart("game");
@@ -100,24 +79,24 @@ public class ProgressTests
 		BootToMainScreen();
 		InventoryManager.instance.AddBaseCurrency(3500);
 		MUIList store = OpenList("BtnStore", Progression.instance.store);
-		Run("click BtnBuy 1");
+		Screen("click BtnBuy 1");
 		Assert.Equal(1, Count(HeadStart100));
 		Assert.Equal(3250, Diamonds);
-		Run("click BtnUpgrade 1");
+		Screen("click BtnUpgrade 1");
 		Assert.Equal(1, Count(Magnet1));
 		Assert.Equal("Upgrade the magnet to last 6 seconds.", Row(store, 603094866).Find("Description").GetComponent<BitmapTextRenderer>().text);
-		Run("click BtnEquip 2");
+		Screen("click BtnEquip 2");
 		Assert.Equal(RedBike, Equipped);
-		Run("click BtnEquip 1");
+		Screen("click BtnEquip 1");
 		Assert.Equal(BlueBike, Equipped);
-		Run("click BtnEquip 2");
+		Screen("click BtnEquip 2");
 		Assert.Equal(RedBike, Equipped);
 		// Owning a second skin completes the store's BreakOut Apprentice challenge, which pays 100.
 		Assert.Equal(3250 - 500 - 2500 + 100, Diamonds);
 
-		string screen = Run("click BtnGoBack");
+		string screen = Screen("click BtnGoBack");
 		Assert.Contains("[UIMainScreen]", screen);
-		Run("click BtnPlay");
+		Screen("click BtnPlay");
 		Assert.NotNull(GameObject.Find("BikeRed(Clone)"));
 		Assert.Null(GameObject.Find("BikeBlue(Clone)"));
 		Assert.Empty(EngineLoop.exceptions);
@@ -134,7 +113,7 @@ public class ProgressTests
 		Assert.Equal(50, PlayerPrefs.GetInt("SimpleInventoryManager_baseCurrency"));
 
 		OpenList("BtnStore", Progression.instance.store);
-		Assert.Contains("Message: You need diamonds!", Run("click BtnEquip 3"));
+		Assert.Contains("Message: You need diamonds!", Screen("click BtnEquip 3"));
 		Assert.Equal(50, Diamonds);
 		Assert.Equal(0, Count(490147696));
 		Assert.Equal(BlueBike, Equipped);
@@ -184,14 +163,14 @@ public class ProgressTests
 		BootToMainScreen();
 		SaveDataInterface.Set("TotalGamesTotal", 1);
 		SaveDataInterface.Set("TotalDistanceTotal", 990);
-		Run("click BtnPlay");
-		Run("pedal 20");
+		Screen("click BtnPlay");
+		Screen("pedal 20");
 		TestPlayer.RunUntil(() => ChallengeManager.instance.IsComplete(Tourist));
 		Assert.Equal(50, Diamonds);
-		Assert.Contains("Heading: Tourist", Run("frames 1"));
+		Assert.Contains("Heading: Tourist", Screen("frames 1"));
 
-		Run("click PauseButton");
-		Run("click BtnMainMenu");
+		Screen("click PauseButton");
+		Screen("click BtnMainMenu");
 		MUIList objectives = OpenList("BtnObjectives", Progression.instance.objectives);
 		Assert.True(Row(objectives, Tourist).Find("Complete").GetComponent<MUIElement>().enabled);
 		Assert.False(Row(objectives, Lazarus).Find("Complete").GetComponent<MUIElement>().enabled);
@@ -206,15 +185,15 @@ public class ProgressTests
 		SaveDataInterface.Set("TotalNeedlesTotal", 8);
 		SaveDataInterface.Set("TotalGamesTotal", 4);
 		SaveDataInterface.Set("TotalDistanceTotal", 1000);
-		string stats = Run("click BtnStats");
+		string stats = Screen("click BtnStats");
 		Assert.Contains("TotalFinishesTotal: 3", stats);
 		Assert.Contains("AvgDistance: 250", stats);
-		Assert.Contains("[UIMainScreen]", Run("click BtnGoBack"));
-		Assert.Contains("[UIAbout]", Run("click BtnAbout"));
-		Assert.Contains("[UICredits]", Run("click BtnCredits"));
-		Assert.Contains("[UIMainScreen]", Run("click BtnGoBack"));
-		Assert.Contains("[UIMoreGames]", Run("click BtnMoreGames"));
-		Assert.Contains("[UIMainScreen]", Run("click BtnGoBack"));
+		Assert.Contains("[UIMainScreen]", Screen("click BtnGoBack"));
+		Assert.Contains("[UIAbout]", Screen("click BtnAbout"));
+		Assert.Contains("[UICredits]", Screen("click BtnCredits"));
+		Assert.Contains("[UIMainScreen]", Screen("click BtnGoBack"));
+		Assert.Contains("[UIMoreGames]", Screen("click BtnMoreGames"));
+		Assert.Contains("[UIMainScreen]", Screen("click BtnGoBack"));
 		Assert.Empty(EngineLoop.exceptions);
 	}
 }

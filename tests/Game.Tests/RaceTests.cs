@@ -5,6 +5,7 @@ using System.Linq;
 using System.Reflection;
 using UnityEngine;
 using Xunit;
+using static TestPlayer;
 
 /// <summary>The race (jobs 2-6): play, ride, head starts and revive, pause, tutorial, results, and the rules they rest on.</summary>
 public class RaceTests : IDisposable
@@ -37,35 +38,10 @@ public class RaceTests : IDisposable
 
 	static int Items(int item) { return (int)Call(InventoryManager.instance, "GetItemCount", item); }
 
-	static bool Visible(MUIElement e) { return e.enabled && e.gameObject.active; }
-
 	/// <summary>Whether a text's mesh holds a quad for each visible character of its current text (a screen rebuilds its texts in MUIUpdate).</summary>
 	static bool Drawn(MUIElement text)
 	{
 		return text.GetComponentInChildren<MeshFilter>().sharedMesh.vertices.Length >= 4 * ((BitmapTextRenderer)text).text.Replace(" ", "").Length;
-	}
-
-	/// <summary>Runs a host command that must find its target.</summary>
-	static void Do(string command)
-	{
-		StringWriter w = new StringWriter();
-		Commands.Run(command, w);
-		Assert.Equal("", w.ToString());
-	}
-
-	static string Screen(string command = null)
-	{
-		if (command != null) Do(command);
-		StringWriter w = new StringWriter();
-		Commands.Run("screen", w);
-		return w.ToString();
-	}
-
-	static void BootToMainScreen()
-	{
-		TestPlayer.Boot("game");
-		TestPlayer.RunUntil(() => Progression.instance != null && Visible(Progression.instance.mainScreen));
-		Player.Frame();
 	}
 
 	/// <summary>A race after the first game, from the main screen to the chase view.</summary>

@@ -5,6 +5,7 @@ using System.Linq;
 using System.Reflection;
 using UnityEngine;
 using Xunit;
+using static TestPlayer;
 using Result = BGUser.BGCompletedMomentResult;
 
 /// <summary>The bike controller SDK: device input, login, leaderboard, moments and the SDK demo (jobs 1-6, 14, 17).</summary>
@@ -15,25 +16,6 @@ public class SdkTests : IDisposable
 	public SdkTests() { Debug.logged += log.Add; }
 
 	public void Dispose() { Debug.logged -= log.Add; }
-
-	/// <summary>Runs a host command that must find its target, then returns what `screen` prints.</summary>
-	static string Run(string command)
-	{
-		StringWriter w = new StringWriter();
-		Commands.Run(command, w);
-		Assert.Equal("", w.ToString());
-		Commands.Run("screen", w);
-		return w.ToString();
-	}
-
-	static void BootToMainScreen()
-	{
-		TestPlayer.Boot("game");
-		TestPlayer.RunUntil(() => Progression.instance != null && Visible(Progression.instance.mainScreen));
-		Player.Frame();
-	}
-
-	static bool Visible(MUIElement e) { return e.enabled && e.gameObject.active; }
 
 	static object Get(object o, string field) { return o.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).GetValue(o); }
 
@@ -50,7 +32,7 @@ public class SdkTests : IDisposable
 	static void RaceToResults(string start = "click BtnPlay")
 	{
 		SaveDataInterface.Set("TotalGamesTotal", 1);
-		Run(start);
+		Screen(start);
 		TestPlayer.RunUntil(() => Visible(Progression.instance.results), 3000);
 	}
 
@@ -63,14 +45,14 @@ public class SdkTests : IDisposable
 	public void PedalButtonsAndConnectionReachTheDemo()
 	{
 		TestPlayer.Boot("sdk-demo");
-		Run("pedal 3");
+		Screen("pedal 3");
 		Player.Frames(59);
-		Assert.Contains("label: Steps: 3   Velocity: 3.000", Run("button 2"));
+		Assert.Contains("label: Steps: 3   Velocity: 3.000", Screen("button 2"));
 		Assert.Contains("Button 2: pressed", log);
 		Assert.Contains("Button 2: released", log);
-		Run("connect on");
+		Screen("connect on");
 		Assert.True(BGDevice.instance().isConnected());
-		Run("connect off");
+		Screen("connect off");
 		Assert.False(BGDevice.instance().isConnected());
 		Assert.Equal(new[] { "Controller connected", "Controller disconnected" }, log.Where(l => l.StartsWith("Controller")));
 	}
@@ -82,13 +64,13 @@ public class SdkTests : IDisposable
 		MUIImage hint = (MUIImage)Progression.instance.mainScreen["PlayButtonHint"];
 		Assert.Equal("BGHW1Button", hint.textureAsset.name);
 		BGDevice.instance().version = 2;
-		Run("connect on");
+		Screen("connect on");
 		Assert.Equal("BGHW2Button", hint.textureAsset.name);
 
-		Run("click BtnTutorial");
+		Screen("click BtnTutorial");
 		UITutorial tutorial = Progression.instance.Tutorial;
 		TestPlayer.RunUntil(() => Visible(tutorial["BGTutSwipeRight"]), 120);
-		Run("connect off");
+		Screen("connect off");
 		TestPlayer.RunUntil(() => Visible(tutorial["TutSwipeRight"]), 10);
 		Assert.False(Visible(tutorial["BGTutSwipeRight"]));
 	}
@@ -98,21 +80,21 @@ public class SdkTests : IDisposable
 	{
 		BootToMainScreen();
 		UIMainScreen main = Progression.instance.mainScreen;
-		Run("login alice");
+		Screen("login alice");
 		Assert.Equal("logged-in", BGUser.loginState);
 		Assert.Equal("alice", BGUser.bgUserInfo.screenName);
 		Assert.True(Visible(main["BGButtonLoggedIn"]) && !Visible(main["BGButtonLogin"]));
-		Run("click BGButtonLoggedIn");
+		Screen("click BGButtonLoggedIn");
 		Assert.Contains("BGUser: overlay shown (logged-in)", log);
 
 		SaveDataInterface.Set("TotalGamesTotal", 1);
-		Run("click BtnPlay");
+		Screen("click BtnPlay");
 		TestPlayer.RunUntil(() => Visible(Progression.instance.inGame["PauseButton"]));
-		Run("click PauseButton");
+		Screen("click PauseButton");
 		Player.Frame();
 		UIPauseMenu pause = Progression.instance.Pause;
 		Assert.True(Visible(pause["BGButtonLoggedIn"]) && !Visible(pause["BGButtonLogin"]));
-		Run("logout");
+		Screen("logout");
 		Assert.Equal("logged-out", BGUser.loginState);
 		Assert.Equal("", BGUser.bgUserInfo.userId);
 		Assert.True(Visible(pause["BGButtonLogin"]) && !Visible(pause["BGButtonLoggedIn"]));
@@ -122,7 +104,7 @@ public class SdkTests : IDisposable
 	public void ResultsRankListShowsTheBoardBestFirstWithTheRun()
 	{
 		BootToMainScreen();
-		Run("login bob");
+		Screen("login bob");
 		BGUser.BGLeaderboard answer = null;
 		BGUser.ReportScore(900, "900", null, l => { });
 		BGUser.ReportScore(400, "400", null, l => answer = l);
@@ -130,7 +112,7 @@ public class SdkTests : IDisposable
 		Assert.Equal(new[] { "bob 900" }, answer.entries.Select(e => e.username + " " + e.scoreText));
 
 		// The run is alice's best, so her board row is the run.
-		Run("login alice");
+		Screen("login alice");
 		List<string> rows = RaceToRankList("click BtnPlay");
 		Assert.Equal(2, rows.Count);
 		Assert.Equal("bob 900", rows[0]);
@@ -145,7 +127,7 @@ public class SdkTests : IDisposable
 
 		// Logged out, no board comes back: only the run is listed, no rows are left from before.
 		UIResults results = Progression.instance.results;
-		Run("logout");
+		Screen("logout");
 		Assert.True(Visible(results["BGButtonLogin"]) && !Visible(results["BGButtonLoggedIn"]));
 		Assert.StartsWith("Your Current Run ", Assert.Single(RaceToRankList("click Retry")));
 	}
@@ -161,14 +143,14 @@ public class SdkTests : IDisposable
 	public void SharedRunReplaysOnItsSeedWithItsGhostAndCompletes()
 	{
 		BootToMainScreen();
-		Run("login alice");
+		Screen("login alice");
 		RaceToResults();
 		string track = Track();
 		BGUser.BGMoment shown = null;
 		BGUser.bgReplayMoment += m => shown = m;
-		Run("click Store");
-		Run("click MainMenu");
-		Run("click BtnMoments");
+		Screen("click Store");
+		Screen("click MainMenu");
+		Screen("click BtnMoments");
 
 		Dictionary<string, object> session = BGJson.fromJSONDict(shown.playSession());
 		Assert.Equal("alice", session["screen_name"]);
@@ -179,7 +161,7 @@ public class SdkTests : IDisposable
 		Assert.Equal(((List<object>)((Dictionary<string, object>)session["replay"])["distancePos"]).Count, ghost.replay.extraDistance.Count);
 
 		TestPlayer.RunUntil(() => Visible(Progression.instance.results), 3000);
-		Run("click MainMenu");
+		Screen("click MainMenu");
 		TestPlayer.RunUntil(() => shown.completion != null, 120);
 		Assert.Empty(EngineLoop.exceptions);
 	}
@@ -189,7 +171,7 @@ public class SdkTests : IDisposable
 	{
 		BootToMainScreen();
 		SaveDataInterface.Set("TotalGamesTotal", 1);
-		Run("click BtnPlay");
+		Screen("click BtnPlay");
 		TestPlayer.RunUntil(() => BikeCamera.instance.GetState() == BikeCamera.State.Game);
 		// The rider is put past the finish on an empty track.
 		foreach (string lanes in new[] { "carCollisionLanes", "dynamicCollectableCollision", "staticCollectableCollision" })
@@ -233,7 +215,7 @@ public class SdkTests : IDisposable
 	public void ReplayIsWonLostOrTiedUnderTheMomentsCriteriaInWholeCalories()
 	{
 		BootToMainScreen();
-		Run("login alice");
+		Screen("login alice");
 		Assert.Equal(Result.BGCompletedMomentWin, Complete(Metrics("score", 100, "pts"), 150));
 		Assert.Equal(Result.BGCompletedMomentLose, Complete(Metrics("score", 100, "pts"), 50));
 		Assert.Equal(Result.BGCompletedMomentTie, Complete(Metrics("score", 100, "pts"), 100.5f));
@@ -251,23 +233,23 @@ public class SdkTests : IDisposable
 	public void DemoPanelButtonsWorkOnceLoggedIn()
 	{
 		TestPlayer.Boot("sdk-demo");
-		string screen = Run("frames 1");
+		string screen = Screen("frames 1");
 		Assert.Contains("label: User ID: (none)", screen);
 		Assert.Contains("button (disabled): Score: 1", screen);
-		screen = Run("login alice");
+		screen = Screen("login alice");
 		foreach (string label in new[] { "User ID: 1001", "Screen name: alice", "Goji Play app version: 1", "Hardware version: 1", "Button 1: No" })
 			Assert.Contains("label: " + label, screen);
 		foreach (string label in new[] { "Score: 1", "Score: 2", "Score: 3", "Stage: Austin", "Stage: Dallas", "Stage: Houston", "Set favorite color:", "Set favorite color: Blue" })
-			Run("gui " + label);
-		screen = Run("frames 1");
+			Screen("gui " + label);
+		screen = Screen("frames 1");
 		foreach (string label in new[] { "Score: 1", "Stage: Austin", "Set favorite color: Green" })
 			Assert.Contains("button: " + label, screen);
 
-		Run("gui Save score");
-		Assert.Contains("button: Cancel score", Run("frames 1"));
-		Run("gui Cancel score");
+		Screen("gui Save score");
+		Assert.Contains("button: Cancel score", Screen("frames 1"));
+		Screen("gui Cancel score");
 		TestPlayer.RunUntil(() => log.Contains("The ReportScore request failed or was cancelled."), 10);
-		Run("gui Save score");
+		Screen("gui Save score");
 		TestPlayer.RunUntil(() => log.Contains("#1: user alice, score: 1"), 120);
 	}
 
@@ -275,40 +257,40 @@ public class SdkTests : IDisposable
 	public void DemoMomentRecordsTheSessionAndIsCompletedOnReplay()
 	{
 		TestPlayer.Boot("sdk-demo");
-		Run("login alice");
+		Screen("login alice");
 		BGUser.BGMoment shown = null;
 		BGUser.bgReplayMoment += m => shown = m;
-		Run("pedal 5");
+		Screen("pedal 5");
 		Player.Frames(119);
-		Run("pedal 0");
-		Run("gui Create BGMoment");
-		Run("gui Show outstanding BGMoments");
+		Screen("pedal 0");
+		Screen("gui Create BGMoment");
+		Screen("gui Show outstanding BGMoments");
 		Dictionary<string, BGUser.BGPlayMetric> made = shown.producerMetadata();
 		Assert.Equal(2.0, BGUser.CastToDouble(made["time"].value), 3);
 		Assert.Equal(10 / 1609.344, BGUser.CastToDouble(made["distance"].value), 6);
 		Assert.Equal(200, BGUser.CastToDouble(made["effort"].value), 3);
-		Assert.Contains("button: Complete BGMoment replay", Run("frames 1"));
-		Run("gui Complete BGMoment replay");
+		Assert.Contains("button: Complete BGMoment replay", Screen("frames 1"));
+		Screen("gui Complete BGMoment replay");
 		Assert.Equal(Result.BGCompletedMomentLose, shown.completion.result);
-		Assert.Contains("button: Create BGMoment", Run("frames 1"));
+		Assert.Contains("button: Create BGMoment", Screen("frames 1"));
 	}
 
 	[Fact]
 	public void DemoComparesMilesAsKilometresAndTimeLowerIsBetter()
 	{
 		TestPlayer.Boot("sdk-demo");
-		Run("login alice");
+		Screen("login alice");
 		BGUser.BGMoment moment = new BGUser.BGMoment();
 		moment.setPlaySession("Dallas");
 		foreach (KeyValuePair<string, BGUser.BGPlayMetric> metric in Metrics("distance", 0.9, "km", "time", 3.0, "seconds"))
 			moment.producerMetadata()[metric.Key] = metric.Value;
 		moment.create();
-		Run("gui Show outstanding BGMoments");
+		Screen("gui Show outstanding BGMoments");
 		// 1000 m in 2 s: 0.62 miles, which is 1.0 km.
-		Run("pedal 500");
+		Screen("pedal 500");
 		Player.Frames(119);
-		Run("pedal 0");
-		Run("gui Complete BGMoment replay");
+		Screen("pedal 0");
+		Screen("gui Complete BGMoment replay");
 		Assert.Equal(Result.BGCompletedMomentWin, moment.completion.result);
 	}
 }

@@ -10,9 +10,6 @@ public class SoundTests
 	static void Boot()
 	{
 		TestPlayer.Boot("game");
-		// TestPlayer copies the soundDetails array but shares its entries, so counts left by an
-		// earlier test are cleared here.
-		foreach (SoundDetails d in SoundManager.soundDetails) d.curSounds = 0;
 		TestPlayer.RunUntil(() => MasterObject.initialized);
 		AudioSource.played.Clear();
 	}

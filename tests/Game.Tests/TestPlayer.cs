@@ -68,4 +68,36 @@ static class TestPlayer
 		for (int i = 0; i < maxFrames && !condition(); i++) Player.Frame();
 		if (!condition()) throw new Xunit.Sdk.XunitException("condition not reached in " + maxFrames + " frames");
 	}
+
+	public static bool Visible(MUIElement e) { return e.enabled && e.gameObject.active; }
+
+	/// <summary>The game scene booted and run until its main screen is up and started.</summary>
+	public static void BootToMainScreen()
+	{
+		Boot("game");
+		ToMainScreen();
+	}
+
+	public static void ToMainScreen()
+	{
+		RunUntil(() => Progression.instance != null && Visible(Progression.instance.mainScreen));
+		Player.Frame();
+	}
+
+	/// <summary>Runs a host command that must find its target.</summary>
+	public static void Do(string command)
+	{
+		StringWriter w = new StringWriter();
+		Commands.Run(command, w);
+		Xunit.Assert.Equal("", w.ToString());
+	}
+
+	/// <summary>What the host's `screen` prints, after the command if one is given.</summary>
+	public static string Screen(string command = null)
+	{
+		if (command != null) Do(command);
+		StringWriter w = new StringWriter();
+		Commands.Screen(w);
+		return w.ToString();
+	}
 }

@@ -3,24 +3,16 @@ using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
+using static TestPlayer;
 
 public class UiTests
 {
 	static void Run(string command) { Commands.Run(command, TextWriter.Null); }
 
-	static string Screen()
-	{
-		StringWriter w = new StringWriter();
-		Commands.Screen(w);
-		return w.ToString();
-	}
-
-	static bool Shown(MUIElement e) { return e.enabled && e.gameObject.active; }
-
 	static Progression BootGame()
 	{
 		TestPlayer.Boot("game");
-		TestPlayer.RunUntil(() => Progression.instance != null && Shown(Progression.instance.mainScreen));
+		TestPlayer.RunUntil(() => Progression.instance != null && Visible(Progression.instance.mainScreen));
 		Player.Frames(2);
 		return Progression.instance;
 	}
@@ -190,21 +182,21 @@ public class UiTests
 		Progression p = BootGame();
 
 		Run("click BtnAbout");
-		Assert.True(Shown(p.About));
-		Assert.False(Shown(p.mainScreen));
+		Assert.True(Visible(p.About));
+		Assert.False(Visible(p.mainScreen));
 		Run("click BtnCredits");
-		Assert.True(Shown(p.Credits));
-		Assert.False(Shown(p.About));
+		Assert.True(Visible(p.Credits));
+		Assert.False(Visible(p.About));
 		Run("click BtnGoBack");
-		Assert.True(Shown(p.mainScreen));
-		Assert.False(Shown(p.Credits));
+		Assert.True(Visible(p.mainScreen));
+		Assert.False(Visible(p.Credits));
 		Run("click BtnAbout");
 		Run("click BtnGoBack");
 		Run("click BtnMoreGames");
-		Assert.True(Shown(p.moreGames));
+		Assert.True(Visible(p.moreGames));
 		Run("click BtnGoBack");
-		Assert.True(Shown(p.mainScreen));
-		Assert.False(Shown(p.moreGames));
+		Assert.True(Visible(p.mainScreen));
+		Assert.False(Visible(p.moreGames));
 	}
 
 	[Fact]
@@ -300,8 +292,8 @@ public class UiTests
 
 		Run("click BtnGoBack");
 
-		Assert.False(Shown(demo));
-		Assert.True(Shown(UIExampleMain.instance.mainScreen));
+		Assert.False(Visible(demo));
+		Assert.True(Visible(UIExampleMain.instance.mainScreen));
 		Assert.Empty(EngineLoop.exceptions);
 	}
 
@@ -332,7 +324,7 @@ public class UiTests
 			string[] presses = { "BtnCancel", "BtnOk", "BtnOk", "BtnOk", "BtnCancel", "BtnOk", "BtnOk", "BtnOk" };
 			foreach (string press in presses)
 			{
-				Assert.Single(Object.FindObjectsOfType(typeof(MUIScreen)), o => Shown((MUIScreen)o) && o.name.EndsWith("Dialog(Clone)"));
+				Assert.Single(Object.FindObjectsOfType(typeof(MUIScreen)), o => Visible((MUIScreen)o) && o.name.EndsWith("Dialog(Clone)"));
 				Run("click " + press);
 			}
 		}
