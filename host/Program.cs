@@ -48,6 +48,7 @@ public static class Commands
 			case "frames": Player.Frames(int.Parse(arg)); break;
 			case "wait": Player.Wait(float.Parse(arg, System.Globalization.CultureInfo.InvariantCulture)); break;
 			case "click": Click(arg, output); break;
+			case "drag": Drag(arg, output); break;
 			case "key": Key((KeyCode)Enum.Parse(typeof(KeyCode), arg, true)); break;
 			case "swipe": Swipe(arg == "left" ? -40f : 40f); break;
 			case "tap": Touches(TouchPhase.Began, TouchPhase.Ended); break;
@@ -71,6 +72,32 @@ public static class Commands
 	/// ("NAME N": the Nth such element from the top, e.g. a list row's button).</summary>
 	public static void Click(string name, TextWriter output)
 	{
+		MUIElement target = Find(name, output);
+		if (target != null) Mouse(Centre(target));
+	}
+
+	/// <summary>"NAME [N] DX DY": the mouse over the centre of the element, pressed, moved DX,DY GUI
+	/// units over ten frames while held, then released.</summary>
+	public static void Drag(string arg, TextWriter output)
+	{
+		string[] words = arg.Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+		if (words.Length < 3)
+		{
+			output.WriteLine("drag takes NAME [N] DX DY");
+			return;
+		}
+		Vector3 by = new Vector3(float.Parse(words[words.Length - 2], System.Globalization.CultureInfo.InvariantCulture), float.Parse(words[words.Length - 1], System.Globalization.CultureInfo.InvariantCulture), 0);
+		MUIElement target = Find(string.Join(" ", words, 0, words.Length - 2), output);
+		if (target == null) return;
+		Vector3 from = Centre(target);
+		Vector3[] moves = new Vector3[10];
+		for (int i = 0; i < moves.Length; i++) moves[i] = from + by * (i + 1) / moves.Length;
+		Mouse(from, moves);
+	}
+
+	/// <summary>The enabled element that takes input with that name: the nearest, or the Nth from the top.</summary>
+	static MUIElement Find(string name, TextWriter output)
+	{
 		int nth = 0, space = name.LastIndexOf(' ');
 		if (space > 0 && int.TryParse(name.Substring(space + 1), out nth)) name = name.Substring(0, space);
 		List<MUIElement> found = new List<MUIElement>();
@@ -83,22 +110,38 @@ public static class Commands
 			}
 		found.Sort((a, b) => b.transform.position.y.CompareTo(a.transform.position.y));
 		if (nth > 0) target = nth <= found.Count ? found[nth - 1] : null;
-		if (target == null)
+		if (target == null) output.WriteLine("no enabled element '" + name + "'");
+		return target;
+	}
+
+	static Vector3 Centre(MUIElement e)
+	{
+		Rect r = e.GetScreenBounds();
+		return e.transform.position + new Vector3(r.center.x, r.center.y, 0);
+	}
+
+	/// <summary>Mouse over a point (GUI units), down, moved while held to each further point, up.</summary>
+	public static void Mouse(Vector3 gui, params Vector3[] moves)
+	{
+		Input.SetMouse(Pixel(gui), false);
+		Player.Frame();
+		Input.SetMouse(Pixel(gui), true);
+		Player.Frame();
+		foreach (Vector3 to in moves)
 		{
-			output.WriteLine("no enabled element '" + name + "'");
-			return;
+			gui = to;
+			Input.SetMouse(Pixel(gui), true);
+			Player.Frame();
 		}
-		Rect r = target.GetScreenBounds();
-		Vector3 gui = target.transform.position + new Vector3(r.center.x, r.center.y, 0);
+		Input.SetMouse(Pixel(gui), false);
+		Player.Frame();
+	}
+
+	static Vector3 Pixel(Vector3 gui)
+	{
 		Vector3 centre = new Vector3(UnityEngine.Screen.width * 0.5f, UnityEngine.Screen.height * 0.5f, 0);
 		float scale = MUISystem.instance.ScreenToGUIPoint(centre + new Vector3(1, 0, 0)).x - MUISystem.instance.ScreenToGUIPoint(centre).x;
-		Vector3 point = centre + new Vector3(gui.x / scale, gui.y / scale, 0);
-		Input.SetMouse(point, false);
-		Player.Frame();
-		Input.SetMouse(point, true);
-		Player.Frame();
-		Input.SetMouse(point, false);
-		Player.Frame();
+		return centre + new Vector3(gui.x / scale, gui.y / scale, 0);
 	}
 
 	static void Key(KeyCode key)
@@ -131,7 +174,8 @@ public static class Commands
 		Player.Frame();
 	}
 
-	/// <summary>Each enabled screen with its visible elements' names and texts, what OnGUI drew, and the sounds playing.</summary>
+	/// <summary>Each enabled screen with its visible elements' names and texts (a slider's value, a button that is
+	/// on; list rows wholly outside their list's view left out), what OnGUI drew, and the sounds playing.</summary>
 	public static void Screen(TextWriter output)
 	{
 		foreach (MUIScreen screen in (MUIScreen[])Object.FindObjectsOfType(typeof(MUIScreen)))
@@ -140,14 +184,47 @@ public static class Commands
 			output.WriteLine("[" + screen.name + "]");
 			foreach (MUIElement e in Util.GetAllComponents<MUIElement>(screen.transform))
 			{
-				if (e == screen || !e.enabled || !e.gameObject.active) continue;
+				if (e == screen || !e.enabled || !e.gameObject.active || OutsideItsList(e)) continue;
 				BitmapTextRenderer text = e as BitmapTextRenderer;
-				output.WriteLine("  " + e.name + (text != null && !string.IsNullOrEmpty(text.text) ? ": " + text.text.Replace("\n", "\\n") : ""));
+				MUISlider slider = e as MUISlider;
+				output.WriteLine("  " + e.name + (text != null && !string.IsNullOrEmpty(text.text) ? ": " + text.text.Replace("\n", "\\n") : "")
+					+ (slider != null ? ": " + slider.GetScrollValue().ToString("0.00", System.Globalization.CultureInfo.InvariantCulture) : "")
+					+ (e is MUIButton && e.isOn ? " (on)" : ""));
 			}
 		}
 		foreach (string drawn in GUI.drawn) output.WriteLine("gui " + drawn);
 		foreach (AudioSource source in (AudioSource[])Object.FindObjectsOfType(typeof(AudioSource)))
 			if (source.enabled && source.isPlaying && source.clip != null)
 				output.WriteLine("audio " + source.clip.name + " volume " + source.volume.ToString("0.00", System.Globalization.CultureInfo.InvariantCulture) + (source.loop ? " loop" : "") + " on " + source.name);
+	}
+
+	/// <summary>Whether the element is in a list row whose sized parts all lie outside the list's view.</summary>
+	static bool OutsideItsList(MUIElement e)
+	{
+		MUIElement row = e;
+		for (Transform t = e.transform.parent; t != null; t = t.parent)
+		{
+			MUIElement up = t.GetComponent<MUIElement>();
+			if (up == null) continue;
+			MUIList list = up as MUIList;
+			if (list == null)
+			{
+				row = up;
+				continue;
+			}
+			Rect view = WorldBounds(list, list.GetCollisionBounds());
+			foreach (MUIElement part in Util.GetAllComponents<MUIElement>(row.transform))
+			{
+				Rect b = WorldBounds(part, part.GetNonClippedCollisionBounds());
+				if (b.width > 0 && b.height > 0 && b.xMin < view.xMax && b.xMax > view.xMin && b.yMin < view.yMax && b.yMax > view.yMin) return false;
+			}
+			return true;
+		}
+		return false;
+	}
+
+	static Rect WorldBounds(MUIElement e, Rect bounds)
+	{
+		return new Rect(e.transform.position.x + bounds.x, e.transform.position.y + bounds.y, bounds.width, bounds.height);
 	}
 }

@@ -25,36 +25,6 @@ public class UiTests
 		return (T)Object.FindObjectOfType(typeof(T));
 	}
 
-	/// <summary>Mouse over, down, moved while held to each further point, up (points in GUI units).</summary>
-	static void Mouse(Vector3 gui, params Vector3[] moves)
-	{
-		Input.SetMouse(Pixel(gui), false);
-		Player.Frame();
-		Input.SetMouse(Pixel(gui), true);
-		Player.Frame();
-		foreach (Vector3 to in moves)
-		{
-			gui = to;
-			Input.SetMouse(Pixel(gui), true);
-			Player.Frame();
-		}
-		Input.SetMouse(Pixel(gui), false);
-		Player.Frame();
-	}
-
-	static Vector3 Pixel(Vector3 gui)
-	{
-		float scale = MUISystem.instance.ScreenToGUIPoint(new Vector3(1, 0, 0)).x - MUISystem.instance.ScreenToGUIPoint(Vector3.zero).x;
-		return new Vector3(UnityEngine.Screen.width * 0.5f + gui.x / scale, UnityEngine.Screen.height * 0.5f + gui.y / scale, 0);
-	}
-
-	/// <summary>Drags an element's centre sideways by dx GUI units in five steps.</summary>
-	static void Drag(MUIElement e, float dx)
-	{
-		Vector3 p = e.transform.position;
-		Mouse(p, Enumerable.Range(1, 5).Select(i => p + new Vector3(dx * i / 5, 0, 0)).ToArray());
-	}
-
 	[Fact]
 	public void ClickReachesTheButtonInMuiOrderChangesItsModeAndPlaysUiSounds()
 	{
@@ -82,9 +52,9 @@ public class UiTests
 		s["BtnB"].SetEnabled(false);
 		s["BtnD"].transform.position = s["BtnC"].transform.position + new Vector3(0, 0, -5);
 
-		Mouse(play.transform.position);
-		Mouse(s["BtnB"].transform.position);
-		Mouse(s["BtnC"].transform.position + new Vector3(30, 20, 0));
+		Commands.Mouse(play.transform.position);
+		Commands.Mouse(s["BtnB"].transform.position);
+		Commands.Mouse(s["BtnC"].transform.position + new Vector3(30, 20, 0));
 
 		Assert.Equal(new[] { "BtnD" }, pressed);
 	}
@@ -114,18 +84,18 @@ public class UiTests
 		UIOptions o = p.options;
 		AudioSource music = ((SpinOrDieMusicPlayer)Object.FindObjectOfType(typeof(SpinOrDieMusicPlayer))).audio;
 
-		Drag(o["CMSliderMusicKnob"], -150);
+		Run("drag CMSliderMusicKnob -150 0");
 		Player.Frame();
 		Assert.Equal(0.3f, music.volume, 3);
-		Drag(o["SliderMusicKnob"], -60);
+		Run("drag SliderMusicKnob -60 0");
 		Assert.Equal(0.6f, SoundManager.instance.audio.volume, 3);
 		Player.Frame();
 		Assert.Equal(0.6f, music.volume, 3);
-		Drag(o["SliderSFXKnob"], -150);
-		Drag(o["SliderSpeedFactorKnob"], 150);
-		Drag(o["MouseSensitivityKnob"], 150);
-		Drag(o["MouseInversionKnob"], -300);
-		Drag(o["MouseScrollInversionKnob"], -300);
+		Run("drag SliderSFXKnob -150 0");
+		Run("drag SliderSpeedFactorKnob 150 0");
+		Run("drag MouseSensitivityKnob 150 0");
+		Run("drag MouseInversionKnob -300 0");
+		Run("drag MouseScrollInversionKnob -300 0");
 		Run("click BtnGoBack");
 		Run("click BtnOptions");
 
@@ -151,11 +121,11 @@ public class UiTests
 
 		knob.SetScrollValue(0.25f);
 		Assert.Equal(start + 260 * 0.25f, knob.transform.localPosition.x, 3);
-		Drag(knob, 600);
+		Run("drag SliderSpeedFactorKnob 600 0");
 		Assert.Equal(1f, knob.GetScrollValue());
 		Assert.Equal(start + 260, knob.transform.localPosition.x, 3);
 		Assert.Equal(1f, PlayerPrefs.GetFloat("Speed Factor"));
-		Drag(knob, -30);
+		Run("drag SliderSpeedFactorKnob -30 0");
 		Assert.Equal(0.9f, knob.GetScrollValue(), 3);
 	}
 
@@ -251,7 +221,7 @@ public class UiTests
 		Assert.Equal(50f, first["Background"].GetScreenBounds().height);
 		Assert.Equal(0f, last["Background"].GetScreenBounds().height);
 		Vector3 p = list.transform.position + new Vector3(100, -100, 0);
-		Mouse(p, p + new Vector3(0, 20, 0), p + new Vector3(0, 40, 0), p + new Vector3(0, 60, 0));
+		Commands.Mouse(p, p + new Vector3(0, 20, 0), p + new Vector3(0, 40, 0), p + new Vector3(0, 60, 0));
 		float released = list.GetScrollValue();
 		Player.Frames(60);
 
