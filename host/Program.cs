@@ -63,6 +63,8 @@ public static class Commands
 			case "login": BGUser.Login(arg); Player.Frame(); break;
 			case "logout": BGUser.Logout(); Player.Frame(); break;
 			case "gui": GUI.press = arg; Player.Frame(); if (GUI.press != null) output.WriteLine("no enabled OnGUI button '" + arg + "'"); GUI.press = null; break;
+			case "request": BundleManager.instance.RequestLoadAssets(arg); Player.Frame(); break;
+			case "level": BundleManager.instance.LoadLevel(arg); Player.Frame(); output.WriteLine("level loaded: " + EngineLoop.loadedLevel); break;
 			case "screen": Screen(output); break;
 			default: output.WriteLine("unknown command: " + parts[0]); break;
 		}

@@ -58,11 +58,13 @@ namespace UnityEngine
 			}
 		}
 
-		/// <summary>A placeholder clip named after the file; there is no decoder, so its length is bytes / 16000 seconds, at least 1.</summary>
+		/// <summary>A placeholder clip named after the file; there is no decoder, so its length is bytes / 16000 seconds, at least 1.
+		/// After a failed download the clip is empty and never ready to play.</summary>
 		public AudioClip GetAudioClip(bool threeD, bool stream)
 		{
-			float length = bytes != null ? bytes.Length / 16000f : 0f;
-			return AudioClip.Create(Path.GetFileNameWithoutExtension(FilePath), Math.Max(1f, length));
+			if (error != null)
+				return AudioClip.Create(Path.GetFileNameWithoutExtension(FilePath), 0f, false);
+			return AudioClip.Create(Path.GetFileNameWithoutExtension(FilePath), Math.Max(1f, bytes.Length / 16000f));
 		}
 
 		/// <summary>Like new WWW(url); a successful download is recorded in Caching under url and version.</summary>

@@ -199,6 +199,7 @@ public class SoundTests
 		Boot();
 		string cache = Path.Combine(Application.persistentDataPath, BundleManager.instance.localCachePath);
 		Directory.CreateDirectory(cache);
+		foreach (string cue in new[] { "CueA", "CueC" }) File.WriteAllBytes(Path.Combine(cache, cue + ".mp3"), new byte[16000]);
 		File.WriteAllBytes(Path.Combine(cache, "CueB.mp3"), new byte[48000]);
 		((AudioClipArray[])Object.FindObjectsOfType(typeof(AudioClipArray))).First(a => a.name == "MusicPlaylistAll").soundCueStrings = new[] { "CueA", "CueB", "CueC" };
 		AudioSource music = SoundManager.instance.audio;
