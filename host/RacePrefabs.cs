@@ -175,8 +175,5 @@ public static class RacePrefabs
 		Build.Object("Collectables", null);
 		Build.Object("Steamrollers", null);
 		Build.Object("UISound", null, typeof(AudioSource), typeof(BikeUISounds)).GetComponent<BikeUISounds>().finishLine = Clip("FinishLine");
-		// The level's in-game playlist (streamed cues); the menu and race tracks are MasterObject's.
-		MusicPlaylist playlist = Build.Object<MusicPlaylist>("Music", Build.Object("Audio", null).transform);
-		Build.Object<AudioClipArray>("MusicPlaylistAll", playlist.transform).soundCueStrings = new[] { "RaceMusic1" };
 	}
 }

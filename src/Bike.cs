@@ -213,6 +213,7 @@ public class Bike : MonoBehaviour {
         powerup = Powerup.None;
         currentPowerup = null;
         last_pedal_time = 0f;
+        World.instance.coinCount = 0;
         World.instance.threadingTheNeedle = 0;
         revives_used = 0;
 

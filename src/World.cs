@@ -567,6 +567,9 @@ public class World : MonoBehaviour
 		}
 
 		rankObjects.Clear ();
+		if (player != null && player.audio != null) {
+			player.audio.Stop();
+		}
 		world_active = false;
 	}
 

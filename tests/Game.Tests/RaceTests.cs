@@ -289,6 +289,26 @@ public class RaceTests : IDisposable
 	}
 
 	[Fact]
+	public void DiamondChallengesCountTheDiamondsOfEachRaceOnce()
+	{
+		const int DiamondMiner = 1857159448;
+		BootToMainScreen();
+		Race();
+		ClearTrack();
+		Pickup(Bike.Powerup.MegaDiamond, 5);
+		Car(Lane, 12);
+		TestPlayer.RunUntil(() => Visible(Progression.instance.results), 300);
+		Assert.Equal(25, (int)SaveDataInterface.Get("TotalDiamondsTotal"));
+
+		Do("click Retry");
+		ClearTrack();
+		Car(Lane, 10);
+		TestPlayer.RunUntil(() => Visible(Progression.instance.results), 300);
+
+		Assert.Equal(25, ChallengeManager.instance.GetScore(DiamondMiner));
+	}
+
+	[Fact]
 	public void ACarInTheRidersLaneCrashesItAndOneInTheNextLaneDoesNot()
 	{
 		BootToMainScreen();

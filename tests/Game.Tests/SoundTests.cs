@@ -55,10 +55,8 @@ public class SoundTests
 		return ((MUISlider[])Object.FindObjectsOfType(typeof(MUISlider))).First(s => s.name == name);
 	}
 
-	/// <summary>Stops the level's playlist, which would restart the music bed at its own volume.</summary>
 	static AudioSource QuietMusicBed()
 	{
-		GameObject.Find("Audio/Music").active = false;
 		SoundManager.instance.audio.Stop();
 		return SoundManager.instance.audio;
 	}
@@ -201,7 +199,13 @@ public class SoundTests
 		Directory.CreateDirectory(cache);
 		foreach (string cue in new[] { "CueA", "CueC" }) File.WriteAllBytes(Path.Combine(cache, cue + ".mp3"), new byte[16000]);
 		File.WriteAllBytes(Path.Combine(cache, "CueB.mp3"), new byte[48000]);
-		((AudioClipArray[])Object.FindObjectsOfType(typeof(AudioClipArray))).First(a => a.name == "MusicPlaylistAll").soundCueStrings = new[] { "CueA", "CueB", "CueC" };
+		// An in-game playlist as a level would hold it: "Audio/Music" with its cues in the child "MusicPlaylistAll".
+		GameObject playlist = Make("Music", Vector3.zero, typeof(MusicPlaylist));
+		playlist.transform.parent = new GameObject("Audio").transform;
+		AudioClipArray all = new GameObject("MusicPlaylistAll").AddComponent<AudioClipArray>();
+		all.transform.parent = playlist.transform;
+		all.soundCueStrings = new[] { "CueA", "CueB", "CueC" };
+		playlist.active = true;
 		AudioSource music = SoundManager.instance.audio;
 
 		TestPlayer.RunUntil(() => music.isPlaying && music.clip.name == "CueB", 1200);
