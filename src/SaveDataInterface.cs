@@ -134,11 +134,11 @@ public class SaveDataInterface : MonoBehaviour
 
     protected virtual void _Load()
     {
-        // The cast needs the save count key to be registered as an int, which _Initialize does
-        // before calling Load.
-        savecount = (int)Get(SAVECOUNT_IDENTIFIER);
-
         _LoadInternal();
+
+        // The cast needs the save count key to be registered as an int, which _Initialize does
+        // before calling Load; it is read after the stored values are loaded.
+        savecount = (int)Get(SAVECOUNT_IDENTIFIER);
 
         foreach (Saveable saveObject in SaveableArray)
         {

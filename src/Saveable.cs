@@ -100,9 +100,9 @@ public abstract class Saveable : MonoBehaviour
 
     public T GetObject<T>(string name, Dictionary<string, object> dictIn) where T : new()
     {
-        // For reference types this creates a new instance. For value types it uses default(T), and
-        // SetValue on a boxed copy would leave the returned struct unchanged.
-        T newT = ((default(T) == null) ? new T() : default(T));
+        // For reference types this creates a new instance. For value types it uses default(T),
+        // boxed once so that SetValue fills the copy that is returned.
+        object newT = ((default(T) == null) ? new T() : default(T));
         Type PublicInstanceFields = typeof(T);
         foreach (FieldInfo field in PublicInstanceFields.GetFields())
         {
@@ -120,6 +120,6 @@ public abstract class Saveable : MonoBehaviour
                 }
             }
         }
-        return newT;
+        return (T)newT;
     }
 }

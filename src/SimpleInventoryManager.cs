@@ -83,18 +83,21 @@ public class SimpleInventoryManager : InventoryManager
     {
         bool purchaseWasSuccessful = false;
 
-        // A zero cost never enters this branch, so a free currency is neither charged nor counted
-        // as success here.
-        if( baseCurrencyCost != 0 && baseCurrencyCost <= baseCurrency )
+        // Nothing is charged unless both costs can be paid. A zero cost never enters its branch,
+        // so a free currency is neither charged nor counted as success here, and the items are
+        // granted once.
+        bool canPay = baseCurrencyCost <= baseCurrency && premiumCurrencyCost <= premiumCurrency;
+        if( baseCurrencyCost != 0 && canPay )
         {
             baseCurrency -= baseCurrencyCost;
             AddItemListing( items );
             purchaseWasSuccessful = true;
         }
-        if( premiumCurrencyCost != 0 && premiumCurrencyCost <= premiumCurrency )
+        if( premiumCurrencyCost != 0 && canPay )
         {
             premiumCurrency -= premiumCurrencyCost;
-            AddItemListing( items );
+            if( baseCurrencyCost == 0 )
+                AddItemListing( items );
             purchaseWasSuccessful = true;
         }
         // Only when both costs are zero are the items granted for free.

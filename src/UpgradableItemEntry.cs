@@ -123,9 +123,9 @@ public class UpgradableItemEntry : InGamePurchasableData
 
 	public int GetNextUpgradeCost()
 	{
-		// Looks one tier past the current one, so it returns the cost after the next purchase. It
-		// returns 0 at the last tier and when fully upgraded.
-		int upgradeIndex = GetLevelIndex() + 1;
+		// The level index is the first unbought tier, so its price is the next upgrade's cost. It
+		// returns 0 when fully upgraded.
+		int upgradeIndex = GetLevelIndex();
 		if (upgradeIndex < individualItems.Length)
 		{
 			return individualItems[upgradeIndex].baseCurrencyCost;

@@ -122,6 +122,45 @@ public class ProgressTests
 	}
 
 	[Fact]
+	public void PurchaseWithBothCostsChargesEachOnceAndIsRefusedWhenEitherIsShort()
+	{
+		BootToMainScreen();
+		PurchasableCountEntry headStart = JsonManager.ManagedEntriesDictionary[typeof(PurchasableCountEntry)].Values.Cast<PurchasableCountEntry>().Single(e => e.item.id == HeadStart100);
+		headStart.premiumCurrencyCost = 5;
+		InventoryManager.instance.AddBaseCurrency(600);
+		InventoryManager.instance.AddPremiumCurrency(7);
+		OpenList("BtnStore", Progression.instance.store);
+		Screen("click BtnBuy 1");
+		Assert.Equal(1, Count(HeadStart100));
+		Assert.Equal(350, Diamonds);
+		Assert.Equal(2, InventoryManager.instance.GetPremiumCurrency());
+
+		Assert.Contains("Message: You need diamonds!", Screen("click BtnBuy 1"));
+		Assert.Equal(1, Count(HeadStart100));
+		Assert.Equal(350, Diamonds);
+		Assert.Equal(2, InventoryManager.instance.GetPremiumCurrency());
+	}
+
+	[Fact]
+	public void NextUpgradeCostIsThePriceOfTheNextTierAndTheSaveCountGoesOnAfterARestart()
+	{
+		BootToMainScreen();
+		UpgradableItemEntry magnet = (UpgradableItemEntry)JsonManager.ManagedEntriesDictionary[typeof(UpgradableItemEntry)][603094866];
+		Assert.Equal(500, magnet.GetNextUpgradeCost());
+		InventoryManager.instance.AddBaseCurrency(1000);
+		OpenList("BtnStore", Progression.instance.store);
+		Screen("click BtnUpgrade 1");
+		Assert.Equal(1000, magnet.GetNextUpgradeCost());
+		int saves = PlayerPrefs.GetInt(SaveDataInterface.SAVECOUNT_IDENTIFIER);
+		EngineLoop.Quit();
+
+		TestPlayer.Restart("game");
+		ToMainScreen();
+		SaveDataInterface.Save();
+		Assert.Equal(saves + 1, PlayerPrefs.GetInt(SaveDataInterface.SAVECOUNT_IDENTIFIER));
+	}
+
+	[Fact]
 	public void ChallengeScoresAreClampedAndACompletionPaysOnceAndOutlastsARestart()
 	{
 		BootToMainScreen();
