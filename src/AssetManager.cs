@@ -146,6 +146,7 @@ public class AssetManager : MonoBehaviour
                         if (child.name.ToLower() == childname)
                             return child as T;
                     }
+                    obj = null;
                 }
                 else
                 {

@@ -55,7 +55,7 @@ public static class BoneTableGenerator
                     // as "L"/"R", or in one extra trailing character.
                     Transform bestBone = FindBestNameMatchBone(currentBone, children, 2);
 
-                    if (bestBone != null)
+                    if (bestBone != null && !bonePairLookup.ContainsKey(bestBone))
                     {
                         bonePairLookup.Add(currentBone, bestBone);
                         bonePairLookup.Add(bestBone, currentBone);
@@ -77,7 +77,7 @@ public static class BoneTableGenerator
 
                     Transform bestBone = FindBestNameMatchBone(currentBone, children, 2);
 
-                    if (bestBone != null)
+                    if (bestBone != null && !bonePairLookup.ContainsKey(bestBone))
                     {
                         bonePairLookup.Add(currentBone, bestBone);
                         bonePairLookup.Add(bestBone, currentBone);

@@ -90,10 +90,9 @@ public class BundleManager : MonoBehaviour {
         // With the local file cache, the engine cache is never authorized. Setting
         // authorizationFailed makes every later check take the file-cache or plain-download path.
         if (useLocalCache) {
-            if (clearCache) {
-                // Throws if localCachePath does not exist. The path is used as given, relative to
-                // the working directory, not through GetLocalCachePath.
-                string[] files = Directory.GetFiles (localCachePath);
+            if (clearCache && Directory.Exists(GetLocalCachePath())) {
+                // The same folder that the cache files are written to and read from.
+                string[] files = Directory.GetFiles (GetLocalCachePath());
                 
                 foreach (string f in files) {
                     GeneratedPlugin.DebugLog("deleting " + f);
@@ -675,7 +674,7 @@ public class BundleManager : MonoBehaviour {
 			Application.platform == RuntimePlatform.OSXPlayer) {
 			if (debugOverrideLoad) {
 				theURL = debugOverrideLoadURL + "assetbundles/" + filename;
-			} else if (!bundleDownloadPath.StartsWith("http:")) {
+			} else if (!bundleDownloadPath.StartsWith("http:") && !bundleDownloadPath.StartsWith("https:")) {
 				theURL = "file://" + Application.dataPath + "/../" + bundleDownloadPath + filename;
 			} else {
 				theURL = bundleDownloadPath + filename;

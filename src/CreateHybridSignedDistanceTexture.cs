@@ -19,6 +19,9 @@ public class CreateHybridSignedDistanceTexture : MonoBehaviour {
 			GeneratedPlugin.DebugLogError("height needs to be the same");
 			this.enabled = false;
 		}
+		if(!this.enabled){
+			return;
+		}
 		
 		//Copy the mip0 of the signedDistanceTexture to the normalMippedTexture@mip0.  This just makes the logic in GetHybridDF easier (mip 0 is always going to use the SDF where as a higher level might use the original texture.)
 		normalMippedTexture.SetPixels(signedDistanceTexture.GetPixels(0), 0);
@@ -29,9 +32,8 @@ public class CreateHybridSignedDistanceTexture : MonoBehaviour {
 		Color c0 = new Color(1, 1, 1, 1);
 		Color c1 = new Color(0, 0, 0, 0);
 		Color[] c = null;
-		// Mip 0 is fully opaque to select the SDF, and mips 1 to 7 are zero. Only 8 levels are
-		// written.
-		for(int i = 0; i < 8; i++){
+		// Mip 0 is fully opaque to select the SDF, and every other mip level is zero.
+		for(int i = 0; i < controlTex.mipmapCount; i++){
 			c = controlTex.GetPixels(i);
 			for(int j = 0; j < c.Length; j++){
 				if(i == 0){

@@ -10,6 +10,20 @@ namespace UnityEngine
 
 		public Texture2D(int width, int height, TextureFormat format, bool mipmap) : base(width, height)
 		{
+			this.mipmap = mipmap;
+		}
+
+		readonly bool mipmap = true;
+
+		/// <summary>Levels down to 1x1 when the texture has mipmaps, else 1.</summary>
+		public int mipmapCount
+		{
+			get
+			{
+				int count = 1;
+				for (int size = System.Math.Max(width, height); mipmap && size > 1; size >>= 1) count++;
+				return count;
+			}
 		}
 
 		public Color[] GetPixels(int miplevel)

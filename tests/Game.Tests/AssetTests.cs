@@ -46,6 +46,7 @@ public class AssetTests
 		Transform child = am.GetAsset<Transform>("bgbuttonx+UISPRITE");
 		Assert.Equal("uiSprite", child.name);
 		Assert.Same(am.GetAsset<Transform>("BGButtonX"), child.parent);
+		Assert.Null(am.GetAsset<Transform>("bgbuttonx+NoSuchChild"));
 		Assert.Empty(EngineLoop.exceptions);
 	}
 
@@ -189,6 +190,21 @@ public class AssetTests
 
 		Assert.False(bm.loadFailed);
 		Assert.Equal(1f, bm.GetLoadProgress());
+	}
+
+	[Fact]
+	public void SecureWebDownloadPathIsUsedAsAWebAddress()
+	{
+		BundleManager bm = Start();
+		bm.bundleDownloadPath = "https://cdn.example/bundles/";
+		List<string> log = new List<string>();
+		Action<string> add = log.Add;
+		Debug.logged += add;
+		bm.RequestLoadAssets("LevelProps");
+		TestPlayer.RunUntil(() => bm.loadFailed);
+		Debug.logged -= add;
+
+		Assert.Contains("www loading: https://cdn.example/bundles/LevelProps.unity3d", log);
 	}
 
 	[Fact]
