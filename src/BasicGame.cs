@@ -95,6 +95,17 @@ public class BasicGame : MonoBehaviour {
 		}
 	}
 	
+	// Removes the handlers Start added, so a destroyed demo no longer receives device and user
+	// events.
+	void OnDestroy() {
+		BGDevice.instance().EvtButton -= OnButton;
+		BGDevice.instance().EvtStep -= OnStep;
+		BGDevice.instance().EvtConnection -= OnConnection;
+		BGDevice.instance().EvtVelocity -= OnVelocity;
+		BGUser.UserStatusUpdated -= UserInfoUpdated;
+		BGUser.bgReplayMoment -= bgReplayMoment;
+	}
+	
 	// Event handler to receive user status updated events
 	public void UserInfoUpdated() {
 		BGUserInfo userInfo = BGUser.bgUserInfo;

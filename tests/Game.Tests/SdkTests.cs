@@ -58,6 +58,19 @@ public class SdkTests : IDisposable
 	}
 
 	[Fact]
+	public void DemoReloadedLeavesOnlyTheNewDemoListening()
+	{
+		TestPlayer.Boot("sdk-demo");
+		Player.Frame();
+		Application.LoadLevel("sdk-demo");
+		Player.Frames(2);
+		Screen("button 2");
+		Screen("login alice");
+		Assert.Single(log, "Button 2: pressed");
+		Assert.Single(log, "User ID: 1001, username: alice");
+	}
+
+	[Fact]
 	public void HintIconAndTutorialFollowTheController()
 	{
 		BootToMainScreen();
