@@ -243,9 +243,9 @@ public class AmbLoopManager : MonoBehaviour {
 			//Check to see if this ambient loop is of the shell scene.
 			//We don't use distance checks here; only the fadeIn is handled.
 			if(isShellScene) {
-				// The shell branch only acts while fadeIn is set and ducking is off. Once fadeIn
-				// clears, it does nothing more.
-				if(fadeIn && !allowDynamicDucking) {
+				// The shell branch acts while fadeIn is set or the loop is not playing. Once the fade
+				// is done, a playing loop is left alone.
+				if(fadeIn || audio.isPlaying == false) {
 					//Start off by stopping animation because it will obstruct the audio source fades
 					if(ambientAnim != null && ambientAnim.enabled) {
 						// Disabled during the fade so the animation does not write over the volume
@@ -258,8 +258,8 @@ public class AmbLoopManager : MonoBehaviour {
 						audio.clip = ambientLoopCue;
 					}
 					
-					//Check to see if the SFX volume is set above 0
-					if(PlayerPrefs.GetFloat("SFX Volume") > 0) {
+					//Check to see if this loop fades in and the SFX volume is set above 0
+					if(fadeIn && PlayerPrefs.GetFloat("SFX Volume") > 0) {
 						//Update fadeIn timer
 						fadeInTimer += Time.deltaTime;
 					
@@ -308,8 +308,8 @@ public class AmbLoopManager : MonoBehaviour {
 						if(audio.clip != null) {
 							//resume animation on the ducking master
 							if(ambientAnim != null) {
-								// When the SFX Volume is 0 or below, the ramp is skipped and the
-								// loop starts at its current volume.
+								// Without a fade, or when the SFX Volume is 0 or below, the ramp is
+								// skipped and the loop starts at its current volume.
 								ambientAnim.enabled = true;
 							}
 							

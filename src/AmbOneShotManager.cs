@@ -97,8 +97,10 @@ public class AmbOneShotManager : MonoBehaviour {
 		//Initialize the low pass filter against the game object
 		lpf = gameObject.GetComponent<AudioLowPassFilter>();
 		
-		// No AudioLowPassFilter is required by attribute, yet both branches dereference lpf, so
-		// the object must already carry one.
+		// No AudioLowPassFilter is required by attribute, so one is added when the object has none.
+		if(lpf == null) {
+			lpf = gameObject.AddComponent<AudioLowPassFilter>();
+		}
 		if(useLpf) {
 			lpf.enabled = true;
 		}

@@ -240,15 +240,20 @@ public class MusicPlaylist : MonoBehaviour {
                     WWW musicStream = BundleManager.instance.MakeCacheLoader(curCue + ".mp3", 0);
                     if (musicStream == null) {
                         GeneratedPlugin.DebugLogError("Failed to create music stream for " + curCue);
+                        isPlayNewCueCoroutine = false;
+                        yield break;
                     }
 
                     AudioClip streamedClip = musicStream.GetAudioClip(false, true);
-                    // Waits one frame at a time until the streamed clip can play.
-                    while (!streamedClip.isReadyToPlay) { 
+                    // Waits one frame at a time until the streamed clip can play or the stream fails.
+                    while (!streamedClip.isReadyToPlay && string.IsNullOrEmpty(musicStream.error)) { 
                         yield return 0;
                     }
 
-                    musicManager.LoadNewCue(streamedClip, curCue);
+                    // A failed stream is skipped: the next cue is issued once cuePlaying clears.
+                    if (streamedClip.isReadyToPlay) {
+                        musicManager.LoadNewCue(streamedClip, curCue);
+                    }
 
                     // song only ever holds the current cue name, under the key "song".
                     song.Clear();

@@ -1010,12 +1010,13 @@ public class SoundManager : MonoBehaviour
 	static bool RemoveLowerPrioritySoundByCategory(SoundCategories cat, int priority)
 	{
 		int removeIndex = -1;
-		int lowestPri = 9999;
+		int lowestPri = -1;
 		for (int i = 0; i < activeSoundPriorities.Count; i++)
 		{
-			// Only a sound with strictly lower priority than the incoming one is evicted, and the
-			// lowest of these is chosen. Equal priority never evicts.
-			if (activeSoundCategories[i] == cat && activeSoundPriorities[i] < priority && activeSoundPriorities[i] < lowestPri)
+			// As in the engine, a higher number is a lower priority. Only a sound with strictly
+			// lower priority than the incoming one is evicted, and the lowest of these is chosen.
+			// Equal priority never evicts.
+			if (activeSoundCategories[i] == cat && activeSoundPriorities[i] > priority && activeSoundPriorities[i] > lowestPri)
 			{
 				removeIndex = i;
 				lowestPri = activeSoundPriorities[i];

@@ -114,7 +114,10 @@ public class iOSMusicManager : MonoBehaviour {
 
 	internal void PlayPrevCue()
 	{
-		// PlayMusicCue reads clip.isReadyToPlay, so a null prevCue throws.
+		// Before any cue was replaced there is no previous one to go back to.
+		if(prevCue == null)
+			return;
+
 		PlayMusicCue(prevCue,waitTime);
 
 		prevCue = curCue; // This guy set to the cue that was overwritten
@@ -516,6 +519,9 @@ public class iOSMusicManager : MonoBehaviour {
 	
 	public IEnumerator ChangeMusicNoStream( AudioClip newCue, float fadeOutTime, float fadeInTime, float newVol, bool loop)
 	{	
+		// Update runs the fades from the fields, which these parameters hide.
+		this.fadeOutTime = fadeOutTime;
+		this.fadeInTime = fadeInTime;
 
 		
 		

@@ -93,11 +93,12 @@ public class SoundTests
 		SoundCategories cat = SoundCategories.Collectibles;
 		GameObject oldest = Play(clip, cat, 50);
 		Player.Frames(10);
-		GameObject low = Play(clip, cat, 40);
+		// As in the engine, a higher number is a lower priority.
+		GameObject low = Play(clip, cat, 90);
 		GameObject[] kept = { Play(clip, cat, 60), Play(clip, cat, 70), Play(clip, cat, 65) };
 
 		Assert.False(low.audio.isPlaying);
-		GameObject lowest = Play(clip, cat, 10);
+		GameObject lowest = Play(clip, cat, 80);
 
 		Assert.False(oldest.audio.isPlaying);
 		Assert.All(kept.Append(lowest), s => Assert.True(s.audio.isPlaying));
@@ -191,21 +192,29 @@ public class SoundTests
 		Assert.Empty(EngineLoop.exceptions);
 	}
 
-	[Fact]
-	public void PlaylistStreamsEveryCueFromTheCacheBeforeAnyRepeats()
+	/// <summary>
+	/// An in-game playlist as a level would hold it: "Audio/Music" with its cues in the child
+	/// "MusicPlaylistAll"; each cue in the music cache with the given size (none for 0).
+	/// </summary>
+	static void Playlist(string[] cues, int[] bytes)
 	{
-		Boot();
 		string cache = Path.Combine(Application.persistentDataPath, BundleManager.instance.localCachePath);
 		Directory.CreateDirectory(cache);
-		foreach (string cue in new[] { "CueA", "CueC" }) File.WriteAllBytes(Path.Combine(cache, cue + ".mp3"), new byte[16000]);
-		File.WriteAllBytes(Path.Combine(cache, "CueB.mp3"), new byte[48000]);
-		// An in-game playlist as a level would hold it: "Audio/Music" with its cues in the child "MusicPlaylistAll".
+		for (int i = 0; i < cues.Length; i++)
+			if (bytes[i] > 0) File.WriteAllBytes(Path.Combine(cache, cues[i] + ".mp3"), new byte[bytes[i]]);
 		GameObject playlist = Make("Music", Vector3.zero, typeof(MusicPlaylist));
 		playlist.transform.parent = new GameObject("Audio").transform;
 		AudioClipArray all = new GameObject("MusicPlaylistAll").AddComponent<AudioClipArray>();
 		all.transform.parent = playlist.transform;
-		all.soundCueStrings = new[] { "CueA", "CueB", "CueC" };
+		all.soundCueStrings = cues;
 		playlist.active = true;
+	}
+
+	[Fact]
+	public void PlaylistStreamsEveryCueFromTheCacheBeforeAnyRepeats()
+	{
+		Boot();
+		Playlist(new[] { "CueA", "CueB", "CueC" }, new[] { 16000, 48000, 16000 });
 		AudioSource music = SoundManager.instance.audio;
 
 		TestPlayer.RunUntil(() => music.isPlaying && music.clip.name == "CueB", 1200);
@@ -216,6 +225,39 @@ public class SoundTests
 		Assert.Equal(3, cues.Take(3).Distinct().Count());
 		Assert.Equal(PlayerPrefs.GetFloat("Music Volume"), music.volume);
 		Assert.Empty(EngineLoop.exceptions);
+	}
+
+	[Fact]
+	public void PlaylistSkipsACueMissingFromTheCacheAndGoesOn()
+	{
+		Boot();
+		Playlist(new[] { "CueA", "Gone" }, new[] { 16000, 0 });
+
+		TestPlayer.RunUntil(() => Volumes("CueA").Count == 2, 1200);
+		Assert.Empty(Volumes("Gone"));
+		Assert.Empty(EngineLoop.exceptions);
+	}
+
+	[Fact]
+	public void MusicChangeFadesTheOldCueOutAndTheNewInOverTheGivenTimes()
+	{
+		Boot();
+		AudioSource music = QuietMusicBed();
+		iOSMusicManager manager = SoundManager.instance.GetComponent<iOSMusicManager>();
+		float full = manager.initialVolume;
+		music.clip = Clip("Bed", 60f);
+		music.volume = full;
+		music.Play();
+
+		manager.TriggerChangeNoStream(Clip("Next", 60f), 1f, 1f, 0.6f, true);
+		Player.Wait(0.5f);
+		Assert.True(music.isPlaying && music.clip.name == "Bed");
+		Assert.InRange(music.volume, 0.3f * full, 0.7f * full);
+		TestPlayer.RunUntil(() => music.isPlaying && music.clip.name == "Next");
+		Player.Wait(0.5f);
+		Assert.InRange(music.volume, 0.3f * full, 0.7f * full);
+		Player.Wait(0.6f);
+		Assert.True(music.volume >= full && music.loop);
 	}
 
 	[Fact]
@@ -331,6 +373,35 @@ public class SoundTests
 		TestPlayer.RunUntil(() => AudioSource.played.Count > 0);
 		Assert.Equal(new[] { 0.5f }, Volumes("Bird"));
 		Assert.Contains(Birds(), b => b.audio.volume == 0.5f && b.GetComponent<AudioLowPassFilter>().cutoffFrequency == 1000f);
+	}
+
+	[Fact]
+	public void ShellLoopsAndEmittersWithoutAFilterPlay()
+	{
+		Boot();
+		QuietMusicBed();
+		new GameObject("Rider").tag = "Player";
+		GameObject birds = Make("Birds", Vector3.zero, typeof(AmbOneShotManager));
+		birds.GetComponent<AmbOneShotManager>().ambientOneShots = new[] { Clip("Bird", 0.05f) };
+		GameObject[] shells = { Make("Shell", Vector3.zero, typeof(AudioSource), typeof(AmbLoopManager)), Make("ShellNoFade", Vector3.zero, typeof(AudioSource), typeof(AmbLoopManager)) };
+		foreach (GameObject go in shells)
+		{
+			AmbLoopManager amb = go.GetComponent<AmbLoopManager>();
+			amb.isShellScene = true;
+			amb.fadeIn = go.name == "Shell";
+			amb.ambientLoop = "";
+			Build.Set(amb, "ambientLoopCue", Clip(go.name, 2f));
+			go.audio.playOnAwake = false;
+		}
+		birds.active = shells[0].active = shells[1].active = true;
+
+		TestPlayer.RunUntil(() => shells[1].audio.isPlaying && shells[0].audio.isPlaying);
+		Player.Wait(0.2f);
+		Assert.InRange(shells[0].audio.volume, 0.2f, 0.8f);
+		Player.Wait(0.5f);
+		Assert.All(shells, s => Assert.True(s.audio.isPlaying && s.audio.volume == 1f));
+		TestPlayer.RunUntil(() => Birds().Any());
+		Assert.Empty(EngineLoop.exceptions);
 	}
 
 	static IEnumerable<PooledAudioOneShot> Birds()
