@@ -96,10 +96,10 @@ public class DelayedSoundEffect : MonoBehaviour {
                         SoundManager.PlayAudioSource(audio);
                     }
                 }
-                // soundTriggered stays false during the fade. The next frame takes the else
-                // branch, which marks the sound as triggered without restarting it.
+                // soundTriggered stays false during the fade and is set once the volume is reached.
+                // fadeIn stays set, so the next enable fades in again.
                 if (audio.volume >= initialVolume) {
-                    fadeIn = false;
+                    soundTriggered = true;
                 }
             } else {
                 if (!audio.isPlaying) {

@@ -116,11 +116,10 @@ public class MusicLoopSequencer : MonoBehaviour {
         timer = 0.0F;
 
         if (newLoop) {          
-            // The upper bound is excluded. Min 1 and max 3 give 1 or 2 plays, and equal bounds
-            // give the min.
-            numLoopsA = Random.Range(minLoopsA, maxLoopsA);
-            numLoopsB = Random.Range(minLoopsB, maxLoopsB);
-            numLoopsC = Random.Range(minLoopsC, maxLoopsC);
+            // Both bounds are included: min 1 and max 3 give 1, 2 or 3 plays.
+            numLoopsA = Random.Range(minLoopsA, maxLoopsA + 1);
+            numLoopsB = Random.Range(minLoopsB, maxLoopsB + 1);
+            numLoopsC = Random.Range(minLoopsC, maxLoopsC + 1);
             newLoop = false;
 
             if (playInSequence) {

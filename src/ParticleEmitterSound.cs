@@ -39,7 +39,9 @@ public class ParticleEmitterSound : MonoBehaviour {
             newVol = newVol - volumeDecay;
             audio.volume = newVol;
 
-            if (audio.volume <= 0.1F) {
+            // Only while the particles run; once they stop, the check below stops the quiet
+            // source and picks the next clip.
+            if (audio.volume <= 0.1F && emitter.emit) {
                 audio.Stop();
                 beginFadeOut = false;
             }

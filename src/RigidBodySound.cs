@@ -86,7 +86,7 @@ public class RigidBodySound : MonoBehaviour
                             this.audio.volume = Mathf.Clamp(1f - 1.5f / speed, 0.7f, 1.2f);
                             // Faster hits sound lower: speed 2 gives 1.3 - 0.3 = 1.0; speed 6
                             // gives 0.4, clamped to 0.6.
-                            float p = Mathf.Abs(1.3f - (speed / 2) * 0.3f);
+                            float p = 1.3f - (speed / 2) * 0.3f;
                             this.audio.pitch = Mathf.Clamp(p, 0.6f, 1.3f);
                         }
                         else
@@ -107,7 +107,7 @@ public class RigidBodySound : MonoBehaviour
                             // The one-shot volume is capped at 1 rather than 1.2, so overlapping
                             // hits never exceed full volume.
                             vol = Mathf.Clamp(1f - 1.5f / speed, 0.7f, 1f);
-                            pitch = Mathf.Abs(1.3f - (speed / 2) * 0.3f);
+                            pitch = 1.3f - (speed / 2) * 0.3f;
                             pitch = Mathf.Clamp(pitch, 0.6f, 1.3f);
                         }
                         else

@@ -199,8 +199,8 @@ public class SoundManager : MonoBehaviour
 		for (int i = 0; i < soundInfos.Count; i++)
 		{
 			SoundInfo soundInfo = soundInfos[i];
-			if (soundInfo.objectToPlayOn != null && soundInfo.objectToPlayOn.audio != null &&
-				 soundInfo.objectToPlayOn.audio.isPlaying == false)
+			if (soundInfo.objectToPlayOn == null || (soundInfo.objectToPlayOn.audio != null &&
+				 soundInfo.objectToPlayOn.audio.isPlaying == false))
 			{
 				removeThese.Add(soundInfo);
 			}
@@ -1025,7 +1025,10 @@ public class SoundManager : MonoBehaviour
 		
 		if (removeIndex != -1)
 		{
-			activeSoundObjects[removeIndex].audio.Stop();
+			if (activeSoundObjects[removeIndex] != null)
+			{
+				activeSoundObjects[removeIndex].audio.Stop();
+			}
 			removeActiveSounds.Add(removeIndex);
 			RemoveSounds();
 			

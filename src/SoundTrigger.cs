@@ -95,9 +95,8 @@ public class SoundTrigger : MonoBehaviour {
 			else
 			{
 				Vector3 newPosition = player.transform.position;
-				// Distance moved per frame, not per second, so the volume curve below depends on
-				// frame rate.
-				speed = (newPosition - oldPosition).magnitude;
+				// Distance moved per second, which the volume curves below expect.
+				speed = (newPosition - oldPosition).magnitude / Time.deltaTime;
 				oldPosition = newPosition;
 			}
 			playerLastFrame = player;		

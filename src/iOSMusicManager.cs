@@ -210,8 +210,8 @@ public class iOSMusicManager : MonoBehaviour {
 			if(fadeInTime >= 0)
 			{
 				// Linear ramp: with fadeInTime 2 and fadeTimer 1, volumeCap is 0.5. A fadeInTime
-				// of 0 passes the >= test and divides by zero.
-				float volumeCap = 1.0f - ((fadeInTime - fadeTimer) / fadeInTime);
+				// of 0 sets initialVolume at once.
+				float volumeCap = fadeInTime > 0 ? 1.0f - ((fadeInTime - fadeTimer) / fadeInTime) : 1.0f;
 				audio.volume = initialVolume * volumeCap;
 			}
 
@@ -292,6 +292,7 @@ public class iOSMusicManager : MonoBehaviour {
 			if(skipTimer >= minSkipTime)
 			{
 				isSkippingTrack = false;
+				skipTimer = 0f;
 			}
 		}
 		

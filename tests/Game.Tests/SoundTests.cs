@@ -434,7 +434,7 @@ public class SoundTests
 		Assert.Equal(new[] { 0.7f }, Volumes("Gate"));
 		Assert.Contains((PooledAudioOneShot[])Object.FindObjectsOfType(typeof(PooledAudioOneShot)), s => s.audio.isPlaying && s.audio.clip.name == "Horn" && s.transform.position == Camera.main.transform.position);
 		Assert.True(crate.audio.isPlaying);
-		Assert.Equal(0.95f, crate.audio.pitch, 3);
+		Assert.Equal(0.6f, crate.audio.pitch, 3);
 		// A second impact while the first sounds plays over it as a one-shot.
 		Player.Wait(0.3f);
 		EngineLoop.SendMessage(crate.GetComponent<RigidBodySound>(), "OnCollisionEnter", hit);
