@@ -114,7 +114,10 @@ public class iOSMusicManager : MonoBehaviour {
 
 	internal void PlayPrevCue()
 	{
-		// PlayMusicCue reads clip.isReadyToPlay, so a null prevCue throws.
+		// Before any cue was replaced there is no previous one to go back to.
+		if(prevCue == null)
+			return;
+
 		PlayMusicCue(prevCue,waitTime);
 
 		prevCue = curCue; // This guy set to the cue that was overwritten
@@ -207,8 +210,8 @@ public class iOSMusicManager : MonoBehaviour {
 			if(fadeInTime >= 0)
 			{
 				// Linear ramp: with fadeInTime 2 and fadeTimer 1, volumeCap is 0.5. A fadeInTime
-				// of 0 passes the >= test and divides by zero.
-				float volumeCap = 1.0f - ((fadeInTime - fadeTimer) / fadeInTime);
+				// of 0 sets initialVolume at once.
+				float volumeCap = fadeInTime > 0 ? 1.0f - ((fadeInTime - fadeTimer) / fadeInTime) : 1.0f;
 				audio.volume = initialVolume * volumeCap;
 			}
 
@@ -289,6 +292,7 @@ public class iOSMusicManager : MonoBehaviour {
 			if(skipTimer >= minSkipTime)
 			{
 				isSkippingTrack = false;
+				skipTimer = 0f;
 			}
 		}
 		
@@ -516,6 +520,9 @@ public class iOSMusicManager : MonoBehaviour {
 	
 	public IEnumerator ChangeMusicNoStream( AudioClip newCue, float fadeOutTime, float fadeInTime, float newVol, bool loop)
 	{	
+		// Update runs the fades from the fields, which these parameters hide.
+		this.fadeOutTime = fadeOutTime;
+		this.fadeInTime = fadeInTime;
 
 		
 		
