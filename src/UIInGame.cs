@@ -248,15 +248,19 @@ public class UIInGame : MUIScreen
     World.instance.player.networkBusy = true;
     this.ReviveTimer = 3.999f;
     this["Btn_Revive"].SetEnabled(true);
+    this["Countdown"].SetEnabled(true);
     Debug.Log((object) "Starting WaitForReviveChance...");
     while ((double) this.ReviveTimer > 1.0 && !World.instance.player.wasRevived && !World.instance.player.finished)
     {
       this["Countdown"].SetText(((int) this.ReviveTimer).ToString());
+      // MUIUpdate holds the HUD still while crashed, so the countdown redraws itself.
+      this["Countdown"].MUIUpdate();
       this.ReviveTimer -= Time.deltaTime;
       yield return (object) 0;
     }
     // -1 marks no countdown running.
     this.ReviveTimer = -1f;
+    this["Countdown"].SetEnabled(false);
     World.instance.player.networkBusy = false;
     // A revive that comes together with finishing still goes to the results.
     if (!World.instance.player.wasRevived || World.instance.player.finished)

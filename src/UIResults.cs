@@ -210,7 +210,7 @@ public class UIResults : MUIScreen
 	public void SetupResults( bool victory ) {
         this["Store"].SetEnabled( ShouldShowCreateMoment() );
 		
-		int distance = (int)World.instance.player.rpdistance;
+		int distance = (int)World.instance.player.end_distance;
 		
 		if( list == null ) {
 			list = (MUIList)GetComponentInChildren( typeof(MUIList) );

@@ -50,6 +50,7 @@ public class World : MonoBehaviour
 	internal bool tutorial_mode = false;
 
 	private BGUser.BGMoment replayingMoment;
+	private int seed;
 	private BGUser.BGPlayMetric distanceAtStartOfReplay;
 	private BGUser.BGPlayMetric effortAtStartOfReplay;
 	private BGUser.BGPlayMetric scoreAtStartOfReplay;
@@ -130,6 +131,7 @@ public class World : MonoBehaviour
 		}
 
 		Debug.Log ("Seed: " + UnityEngine.Random.seed);
+		seed = UnityEngine.Random.seed;
 
 		// Cars must be set up before collectables. Both draw from the same random stream, so
 		// swapping them produces a different track for the same seed.
@@ -886,9 +888,8 @@ public class World : MonoBehaviour
 
 	private Dictionary<string, object> gameplayToDict() {
 		Dictionary<string, object> dict = new Dictionary<string, object>();
-		// The seed stored here is the one StartWorld set, but only while nothing else has reseeded
-		// UnityEngine.Random since.
-		dict.Add ("seed", UnityEngine.Random.seed);
+		// The seed stored here is the one StartWorld set, before the track drew from it.
+		dict.Add ("seed", seed);
 		dict.Add ("replay", instance.player.replay.trim().toDict());
 		dict.Add ("screen_name", BGUser.bgUserInfo.screenName);
 		return dict;

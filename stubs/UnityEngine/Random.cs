@@ -5,7 +5,6 @@ namespace UnityEngine
 {
 	public static class Random
 	{
-		static int lastSeed;
 		static uint s0, s1, s2, s3;
 
 		static Random()
@@ -13,13 +12,12 @@ namespace UnityEngine
 			seed = Environment.TickCount;
 		}
 
-		// Reads back the seed last set.
+		// Reads back the generator's state, as the engine does: the seed last set until a number is drawn.
 		public static int seed
 		{
-			get => lastSeed;
+			get => (int)s0;
 			set
 			{
-				lastSeed = value;
 				s0 = (uint)value;
 				s1 = s0 * 1812433253u + 1u;
 				s2 = s1 * 1812433253u + 1u;

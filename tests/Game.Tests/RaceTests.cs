@@ -171,12 +171,15 @@ public class RaceTests : IDisposable
 		Car(Lane, 20);
 		TestPlayer.RunUntil(() => Visible(Progression.instance.inGame["Btn_Revive"]));
 		Assert.True(Crashed);
+		Player.Wait(1.5f);
+		Assert.Contains("Countdown: 2", Screen());
+		Assert.True(Drawn(Progression.instance.inGame["Countdown"]));
 		Do("click Btn_Revive");
 		Assert.False(Crashed);
 		Assert.Equal(0, Items(ReviveGem));
 		Player.Wait(4f);
 		Assert.False(Crashed);
-		Assert.False(Visible(Progression.instance.results));
+		Assert.False(Visible(Progression.instance.results) || Visible(Progression.instance.inGame["Countdown"]));
 
 		// The shield a revive borrows for 1 s is pooled: the next head start still gets its full time.
 		Do("click PauseButton");
@@ -261,13 +264,17 @@ public class RaceTests : IDisposable
 		ClearTrack();
 		Set(Rider, "coinCount", 7);
 		int wallet = InventoryManager.instance.GetBaseCurrency();
-		Car(Lane, 10);
-		TestPlayer.RunUntil(() => Visible(Progression.instance.results), 300);
-		Player.Frame();
+		Do("pedal 40");
+		Car(Lane, 30);
+		TestPlayer.RunUntil(() => Crashed, 180);
+		Do("pedal 0");
+		TestPlayer.RunUntil(() => Screen().Contains("Your Current Run"), 300);
 
+		// The rank list's row for the run is its score as shown, from where the rider crashed.
 		string results = Screen();
 		int distance = (int)(float)Get(Rider, "end_distance");
 		Assert.Contains("Distance: " + distance, results);
+		Assert.Contains("Name: Your Current Run\n  Time: " + distance + "\n", results);
 		Assert.Contains("DiamondsCurrentTotal: 7", results);
 		Assert.Equal(wallet + 7, InventoryManager.instance.GetBaseCurrency());
 		Assert.Equal(distance, (int)SaveDataInterface.Get("TotalDistanceTotal"));

@@ -116,7 +116,7 @@ public class SdkTests : IDisposable
 		List<string> rows = RaceToRankList("click BtnPlay");
 		Assert.Equal(2, rows.Count);
 		Assert.Equal("bob 900", rows[0]);
-		Assert.StartsWith("alice ", rows[1]);
+		Assert.Equal("alice " + ((BitmapTextRenderer)Progression.instance.results["TotalScore"]).text, rows[1]);
 
 		// A run below her best gets a row of its own, placed by its score.
 		BGUser.ReportScore(800, "800", null, l => { });
@@ -154,7 +154,7 @@ public class SdkTests : IDisposable
 
 		Dictionary<string, object> session = BGJson.fromJSONDict(shown.playSession());
 		Assert.Equal("alice", session["screen_name"]);
-		Assert.Equal(session["seed"], UnityEngine.Random.seed);
+		Assert.Equal("Seed: " + session["seed"], log.Last(l => l.StartsWith("Seed: ")));
 		Assert.Equal(track, Track());
 		Bike ghost = Assert.Single((List<Bike>)Get(World.instance, "ghosts"));
 		Assert.True(ghost.replayMode);
@@ -170,6 +170,7 @@ public class SdkTests : IDisposable
 	public void SharedFinishedRunScoresItsTimeBonus()
 	{
 		BootToMainScreen();
+		Screen("login alice");
 		SaveDataInterface.Set("TotalGamesTotal", 1);
 		Screen("click BtnPlay");
 		TestPlayer.RunUntil(() => BikeCamera.instance.GetState() == BikeCamera.State.Game);
@@ -181,6 +182,9 @@ public class SdkTests : IDisposable
 		int total = int.Parse(((BitmapTextRenderer)Progression.instance.results["TotalScore"]).text);
 		Assert.True(total > 5000);
 		Assert.Equal(total, World.instance.GetCurrentBGMoment().producerMetadata()["score"].value);
+		// The board's reply lists the run once, with its bonus.
+		TestPlayer.RunUntil(() => Rows().Count > 0, 120);
+		Assert.Equal(new[] { "alice " + total }, Rows());
 	}
 
 	/// <summary>Replays a moment recorded on seed 4242 with the given metadata; the challenger ends on DISTANCE with DIAMONDS after pedalling METRES.</summary>
@@ -192,7 +196,7 @@ public class SdkTests : IDisposable
 			moment.producerMetadata()[metric.Key] = metric.Value;
 		moment.create();
 		BGUser.ShowMoments();
-		Assert.Equal(4242, UnityEngine.Random.seed);
+		Assert.Equal(4242, (int)Get(World.instance, "seed"));
 		BGDevice.instance().SetVelocity(metres);
 		Player.Frames(60);
 		BGDevice.instance().SetVelocity(0);
