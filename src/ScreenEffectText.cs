@@ -80,19 +80,19 @@ public class ScreenEffectText : MonoBehaviour
 
 	public void PlayOnAnim ()
 	{
-		if (onAnim != null && animation[onAnim] != null)
+		if (onAnim != null && animation != null && animation[onAnim] != null)
 			animation.Play(onAnim);
 	}
 
 	public void PlayOffBadAnim ()
 	{
-		if (offBadAnim != null && animation[offBadAnim] != null)
+		if (offBadAnim != null && animation != null && animation[offBadAnim] != null)
 			animation.Play(offBadAnim);
 	}
 
 	public void PlayOffGoodAnim ()
 	{
-		if (offGoodAnim != null && animation[offGoodAnim] != null)
+		if (offGoodAnim != null && animation != null && animation[offGoodAnim] != null)
 			animation.Play(offGoodAnim);
 	}
 
@@ -220,21 +220,22 @@ public class ScreenEffectText : MonoBehaviour
         if (scaleAnims.Length <= 0) return;
         if (scaleAnims.Length != scaleObjects.Length) return;
 		
+		bool recorded = scalePositions.ContainsKey(objName);
 		for (int i = 0; i < scaleObjects.Length; i++)
 		{
 			if (scaleObjects[i] == null) continue;
 			if (scaleObjects[i].name != objName) continue;
 			if (scaleObjects[i].animation == null) continue;
 			if (scaleObjects[i].animation[scaleAnims[i]] == null) continue;
-			// The clip is played and frozen only the first time a name is recorded. Later calls
-			// just move the time.
-			if (scalePositions.ContainsKey(objName))
+			// The clips of all objects with the name are played and frozen only the first time the
+			// name is recorded. Later calls just move the time.
+			if (recorded)
 			{
 				scalePositions[objName] = idx;
 			}
 			else
 			{
-				scalePositions.Add(objName,idx);
+				scalePositions[objName] = idx;
 				scaleObjects[i].animation.Play(scaleAnims[i]);
 				scaleObjects[i].animation[scaleAnims[i]].speed = 0f;
 			}

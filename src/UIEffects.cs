@@ -176,9 +176,9 @@ public class UIEffects : UIBase
         }
 
         Transform fx = Pool.Instantiate(prefab, worldPt, newRot);
-        fx.localScale = Vector3.one * scale;
         if (fx != null)
         {
+            fx.localScale = Vector3.one * scale;
             AssignToHudLayer(fx);
             newEffect.effect = fx;
             newEffect.screenEffect = (ScreenEffect)fx.GetComponent(typeof(ScreenEffect));

@@ -234,6 +234,24 @@ public class ComponentTests
 	}
 
 	[Fact]
+	public void ScreenEffectTextPlaysItsClipsOrSkipsThemWithoutAnAnimation()
+	{
+		foreach (bool animated in new[] { true, false })
+		{
+			EngineLoop.Reset();
+			GameObject banner = animated ? Make("Banner", typeof(ScreenEffect), typeof(Animation), typeof(ScreenEffectText)) : Make("Banner", typeof(ScreenEffect), typeof(ScreenEffectText));
+			if (animated) banner.animation.AddClip(new AnimationClip { name = "On", length = 1f }, "On");
+			banner.active = true;
+			ScreenEffectText text = banner.GetComponent<ScreenEffect>().GetText();
+			text.onAnim = text.offBadAnim = text.offGoodAnim = "On";
+			text.PlayOffBadAnim();
+			text.PlayOffGoodAnim();
+			text.PlayOnAnim();
+			Assert.Equal(!animated, text.IsOnAnimComplete());
+		}
+	}
+
+	[Fact]
 	public void DelayedEmitterStartStartsItsEmitterAfterItsDelay()
 	{
 		EngineLoop.Reset();
