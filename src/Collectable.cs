@@ -288,6 +288,9 @@ public class Collectable : CollidableObject
 		
 		time = -1f;
 		experationTime = -1f;
+		blink = -1f;
+		blinkDuration = -1f;
+		soundPlaying = false;
         transform.localScale = Vector3.one;
 	}
 

@@ -105,10 +105,7 @@ public class DialogManagerBase : MonoBehaviour
 
     public void UpdateDialogData(int id, string key, object val)
     {
-        if (activeDialog == null)
-            return;
-
-        if (activeDialog.id == id)
+        if (activeDialog != null && activeDialog.id == id)
         {
             activeDialog.replacementData[key] = val;
             // Only the active dialog is redrawn; a queued one picks up its new data when it opens.

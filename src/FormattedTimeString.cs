@@ -30,12 +30,11 @@ public class FormattedTimeString
     }
 
     /// <summary>
-    /// Multiplies by 1000 before formatting, so the value is treated as thousands of the unit
-    /// passed in.
+    /// Divides by 1000 before formatting, so 5000 ms gives "0:05".
     /// </summary>
     public static string GetString(float ms)
     {
-      return FormattedTimeString.GetStringInDictionary((int) ((double) ms * 1000.0));
+      return FormattedTimeString.GetStringInDictionary((int) ((double) ms / 1000.0));
     }
 
     public static string GetStringForSeconds(float seconds)

@@ -85,6 +85,7 @@ public class QuaveRexSlider : MonoBehaviour {
 		// The hint is restored only when it was hidden here and GojiPlayVersion() is 1.
 		if ( updi_was_active && BGUser.GojiPlayVersion() == 1 )
 			Util.SetActiveRecursivelyWithoutLeakingMemory( QuaveRexScreenManager.instance.upDownIndicator.gameObject, true );
+		updi_was_active = false;
 		
 		backText.text = string.Empty;
 	}

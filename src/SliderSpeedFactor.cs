@@ -9,13 +9,13 @@ public class SliderSpeedFactor : SliderBase
         get
         {
             // Rereads PlayerPrefs on every get and maps the slider range 0..1 to 0.75..1.25, so
-            // the default of 0.5 gives 1.0. Any value assigned through the setter is overwritten
-            // on the next read.
+            // the default of 0.5 gives 1.0. The setter stores its value there as well.
             speedFactor = 0.75f + PlayerPrefs.GetFloat("Speed Factor", 0.5f) * 0.5f;
             return speedFactor;
         }
         set{
             speedFactor = value;
+            PlayerPrefs.SetFloat("Speed Factor", (value - 0.75f) / 0.5f);
         }
     }
 

@@ -151,8 +151,7 @@ public class UITutorial : MUIScreen {
 				elements [0].SetEnabled (true);
 				elements [2].SetEnabled (false);
 				SwitchState (TutorialState.Done);
-			}
-			if (curEventKind == BikeEvent.Kind.Pedal) {
+			} else if (curEventKind == BikeEvent.Kind.Pedal) {
 				elements [0].SetEnabled (true);
 				elements [2].SetEnabled (false);
 				if (Progression.StaticLorlaLioDevice && Progression.StaticLorlaLioDevice.isConnected() || QuaveRexScreenManager.editorTesting) {
