@@ -442,10 +442,10 @@ public class BitmapText
 			
 			if (localIndexStart != -1)
 			{
-				// This turns a line-local index into a pool index, which is then used as the
-				// character's quad index in vertexBuffer.
-				int indexStart = linePool[i].GetGlobalIndex(localIndexStart);
-				int indexEnd = linePool[i].GetGlobalIndex(localIndexEnd);
+				// This turns a line-local index into the character's id, which is its quad index
+				// in vertexBuffer.
+				int indexStart = linePool[i].GetCharId(localIndexStart);
+				int indexEnd = linePool[i].GetCharId(localIndexEnd);
 				
 				Rect rectangle = new Rect();
 				
@@ -468,10 +468,9 @@ public class BitmapText
 					}
 				}
 
-				// The rectangles use the layout's line positions and cap height, not the mesh, so
-				// their y is in unscaled layout space. Only x is taken from the vertex buffer.
-				rectangle.yMin = linePool[i].lineYStart;
-				rectangle.height = (float)font.capToBaselineHeight;
+				// The rectangles are taken from the vertex buffer, so x and y are both in mesh space.
+				rectangle.yMin = minY;
+				rectangle.height = maxY - minY;
 				
 				rectangle.xMin = vertexBuffer[startVertIdx].x;
 				rectangle.width = vertexBuffer[endVertIdx + 2].x - rectangle.xMin;
@@ -740,6 +739,11 @@ public class BitmapText
 				// Wrap this word to the next as necessary
 				
 				int numWordsOnLine = currLine.GetNumWords();
+				// A word that starts after a space is not counted on the line yet.
+				if (currLine.GetNumCharacters() > 0 && currLine.IsCharSpace(currLine.GetNumCharacters() - 1))
+				{
+					numWordsOnLine++;
+				}
 				
 				// A word wider than the whole line cannot be moved down. Characters up to the next
 				// space are dropped and a new line starts there. If there is no later space, the
@@ -815,9 +819,8 @@ public class BitmapText
 						if (numDelete > 1)
 						{
 							// When the first line alone exceeds the height and more lines follow,
-							// the count drops by one more than the lines past it, which can leave
-							// the count at zero or below.
-							currentLineIndex -= numDelete + 1;
+							// the first line is kept and the lines past it are removed.
+							currentLineIndex -= numDelete - 1;
 						}
 					}
 					break;
@@ -866,12 +869,15 @@ public class BitmapText
 			}
 		}
 
+		LineDesc.ClearMemoryPool();
 		return sb.ToString();
 	}
 
 	public int GetNumLines(string text)
 	{
-		return GetLines(text, width * fontScale.x, height * fontScale.y, false);
+		int numLines = GetLines(text, width * fontScale.x, height * fontScale.y, false);
+		LineDesc.ClearMemoryPool();
+		return numLines;
 	}
 
 	public static int GetHeightOfFirstLine(string text, BitmapFont font)
@@ -980,11 +986,12 @@ public class BitmapText
 						styleList[releventIndex].to = styleMarker - (styleList.Count - 1) * 9;
 						TextStyle newStyle = new TextStyle(defaultStyle);
 						newStyle.color = new float[3];
-						// The six characters after "<#" are parsed as hex pairs without being
-						// checked first, so a non-hex digit throws FormatException.
-						newStyle.color[0] = int.Parse(text.Substring(styleMarker + 2, 2), NumberStyles.HexNumber);
-						newStyle.color[1] = int.Parse(text.Substring(styleMarker + 4, 2), NumberStyles.HexNumber);
-						newStyle.color[2] = int.Parse(text.Substring(styleMarker + 6, 2), NumberStyles.HexNumber);
+						// The six characters after "<#" are parsed as hex pairs; a pair that is not
+						// hex gives 0 for its channel.
+						int hex;
+						newStyle.color[0] = int.TryParse(text.Substring(styleMarker + 2, 2), NumberStyles.HexNumber, null, out hex) ? hex : 0;
+						newStyle.color[1] = int.TryParse(text.Substring(styleMarker + 4, 2), NumberStyles.HexNumber, null, out hex) ? hex : 0;
+						newStyle.color[2] = int.TryParse(text.Substring(styleMarker + 6, 2), NumberStyles.HexNumber, null, out hex) ? hex : 0;
 						
 						styleList.Add(newStyle);
 						
@@ -1285,6 +1292,7 @@ public class BitmapText
 			CharDesc desc = characters[charPoolIndex];
 			lineWidth -= desc.XAdvance * desc.HorzScale;
 			numChars--;
+			itemsInPool--;
 
 			// Track words on the line
 			bool lastCharIsSpace = false;
@@ -1328,9 +1336,8 @@ public class BitmapText
 
 		public bool IsCharOnLine(int index)
 		{
-			// This compares against the line's local count, not against character ids, even though
-			// callers pass a text index.
-			if (index >= 0 && index < numChars)
+			// Callers pass a text index, which is looked up among the line's character ids.
+			if (GetCharacterIndex(index) != -1)
 				return true;
 			else
 				return false;

@@ -49,13 +49,13 @@ public class TextStyle
 	}
 	
 	/// <summary>
-	/// Each channel is written as bare hex with no zero padding, so channel values 255, 0, 16 give
-	/// "FF010" rather than "FF0010". Fewer than three channels gives "000000".
+	/// Each channel is written as two hex digits, so channel values 255, 0, 16 give "FF0010". Fewer
+	/// than three channels gives "000000".
 	/// </summary>
 	public string GetColorHex()
 	{
 		if (color != null && color.Length > 2)
-			return ((int)color [0]).ToString("X") + ((int)color [1]).ToString("X") + ((int)color [2]).ToString("X");
+			return ((int)color [0]).ToString("X2") + ((int)color [1]).ToString("X2") + ((int)color [2]).ToString("X2");
 		else
 			return "000000";
 	}
@@ -166,8 +166,9 @@ public class BitmapTextRenderer : MUIElement
 		if (mf == null)
 			mf = objText.AddComponent<MeshFilter>();
 	    
-		// Every enable gives the child a new mesh, so the mesh from an earlier enable is no longer
-		// attached to it.
+		// Every enable gives the child a new mesh; the mesh from an earlier enable is destroyed.
+		if (textMesh != null)
+			DestroyImmediate(textMesh);
 		textMesh = new Mesh();
 		textMesh.name = "fontMesh";
 		mf.sharedMesh = textMesh;
@@ -249,6 +250,8 @@ public class BitmapTextRenderer : MUIElement
 					MUIMaterialManager.ReleaseMaterial(materialDescs[i]);
 			}
 		}
+		if (textMesh != null)
+			DestroyImmediate(textMesh);
 		base.OnDestroy();
 	}
 	
@@ -379,8 +382,8 @@ public class BitmapTextRenderer : MUIElement
 		bitmapText.UpdateMeshBuffers((string) text, 0.0f, 0.0f, vertices, uvs, colors, triangles);
 		actualWidth = bitmapText.actualWidth;
 		
-		// Each glyph's four UVs are moved so that its first corner sits at (u, 2 - v), keeping the
-		// offsets between the corners.
+		// Each glyph's four UVs are scaled by 1 about its first corner and offset by 0, so they stay
+		// where BitmapText put them.
 		for (int i = 0; i < text.Length; ++i)
 		{
 			Vector2 uvAdjust = bitmapText.UVs[i * 4];
@@ -390,7 +393,7 @@ public class BitmapTextRenderer : MUIElement
 				bitmapText.UVs[i * 4 + j].x *= 1.0f;
 				bitmapText.UVs[i * 4 + j].y *= 1.0f;
 				bitmapText.UVs[i * 4 + j].x += 0.0f + uvAdjust.x * 1.0f;
-				bitmapText.UVs[i * 4 + j].y += 1.0f + (1.0f - (1.0f - uvAdjust.y) * 1.0f);
+				bitmapText.UVs[i * 4 + j].y += 1.0f - (1.0f - uvAdjust.y) * 1.0f;
 			}
 		}
 		

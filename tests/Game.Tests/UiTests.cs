@@ -211,6 +211,66 @@ public class UiTests
 		Assert.InRange(shrunk.height, 40f, 70f);
 	}
 
+	static BitmapText Digits(float width, float height, string text)
+	{
+		BitmapText t = new BitmapText { font = BitmapFonts.instance.GetFont(Ui.FontName), width = width, height = height };
+		t.UpdateMeshBuffers(text, 0, 0);
+		return t;
+	}
+
+	static float QuadWidth(BitmapText t, int c) { return t.vertices[c * 4 + 3].x - t.vertices[c * 4].x; }
+
+	[Fact]
+	public void BitmapTextWrapsAWordWhoseFirstLetterDoesNotFitAndKeepsAFirstLineTallerThanItsHeight()
+	{
+		TestPlayer.Boot("dialogs");
+		Player.Frames(2);
+		BitmapText wrapped = Digits(50, 0, "00 00");
+		Assert.True(QuadWidth(wrapped, 4) > 0);
+		Assert.True(wrapped.vertices[4 * 4].y < wrapped.vertices[0].y);
+
+		BitmapText low = Digits(50, 10, "00 00");
+		Assert.True(QuadWidth(low, 0) > 0);
+		Assert.Equal(0, QuadWidth(low, 4));
+	}
+
+	[Fact]
+	public void BitmapTextPoolHoldsLongWrappedTextAfterLineCountsAndSelectionFollowsCharacters()
+	{
+		TestPlayer.Boot("dialogs");
+		Player.Frames(2);
+		BitmapText t = Digits(200, 0, "");
+		string words = "Ride dodge and collect diamonds pedal to go faster";
+		int lines = t.GetNumLines(words);
+		for (int i = 0; i < 30; i++) Assert.Equal(lines, t.GetNumLines(words));
+
+		string zeros = new string('0', 60);
+		string sixteen = string.Join(" ", Enumerable.Repeat(zeros, 16));
+		t.width = 1800;
+		t.UpdateMeshBuffers(sixteen, 0, 0);
+		Assert.True(QuadWidth(t, sixteen.Length - 1) > 0);
+
+		foreach (string text in new[] { "0 00", "000000 00" })
+		{
+			t.width = 50;
+			t.UpdateMeshBuffers(text, 0, 0);
+			Rect[] selected = t.GetSelectionRectangles(text, text.Length - 2, text.Length, t.vertices, 0);
+			Assert.Equal(t.vertices[(text.Length - 2) * 4].x, selected[0].xMin);
+			Assert.Equal(t.vertices[(text.Length - 1) * 4 + 2].x, selected[0].xMax);
+		}
+	}
+
+	[Fact]
+	public void TextMeshUVsAreTheGlyphRegionsOfTheFont()
+	{
+		BitmapTextRenderer title = (BitmapTextRenderer)BootDemo<UITextScreen>()["Title"];
+		Vector2[] uv = title.transform.FindChild("uiText").GetComponent<MeshFilter>().sharedMesh.uv;
+		Rect t = BitmapFonts.instance.GetFont(Ui.FontName).GetCharInfo('T').UVRegion;
+
+		Assert.Equal(new Vector2(t.xMin, 1 - t.yMin), uv[0]);
+		Assert.Equal(new Vector2(t.xMax, 1 - t.yMax), uv[2]);
+	}
+
 	[Fact]
 	public void ListRowsFollowOneAnotherAreClippedToTheViewAndScrollByDragAndMomentum()
 	{
