@@ -53,8 +53,8 @@ public class MUIButton : MUIElement
     private BitmapTextRenderer defaultTextRenderer;
 
     /// <summary>
-    /// Indices below MUIButtonMode.NumButtonModes are mode children; indices at COUNT and above are children
-    /// shown in every state.
+    /// Indices below MUIButtonMode.NumButtonModes are mode children; indices at NumButtonModes and
+    /// above are children shown in every state.
     /// </summary>
     private Transform[] allSubElements = new Transform[ 0 ]; // all the sub elements with button style setups, display as a one stop
 
@@ -645,7 +645,7 @@ public class MUIButton : MUIElement
         if ( string.IsNullOrEmpty( defaultText ) )
         {
             // Clearing the default text destroys the text child. The slot in allSubElements then
-            // holds a destroyed reference until InitChildElements runs again.
+            // holds a destroyed reference until the text is set again or InitChildElements runs.
             Transform text = transform.FindChild( "uiBtnTextAllStates" );
 
             if ( text != null )
@@ -669,10 +669,10 @@ public class MUIButton : MUIElement
                 GameObject newText = new GameObject( "uiBtnTextAllStates" );
                 newText.transform.parent = transform;
                 newText.transform.localPosition = Vector3.zero;
-                // This writes into the last slot, which InitChildElements uses for
-                // "uiBtnAllStates" and not for the text child.
-                allSubElements[ allSubElements.Length - 1 ] = newText.transform;
-                text = allSubElements[ allSubElements.Length - 1 ];
+                // This writes into the text slot, the one before "uiBtnAllStates" in
+                // InitChildElements.
+                allSubElements[ allSubElements.Length - 2 ] = newText.transform;
+                text = allSubElements[ allSubElements.Length - 2 ];
             }
 
             defaultTextRenderer = text.GetComponent< BitmapTextRenderer >();

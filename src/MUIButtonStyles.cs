@@ -104,8 +104,8 @@ public class MUIButtonStyle : IEquatable< MUIButtonStyle >
             textureAssets = new MUITextureAsset[ textureAssetsIn.Length ];
         }
         Array.Copy( textureAssetsIn, textureAssets, textureAssetsIn.Length );
-        // Copies into the array sized to COUNT, so passing more colours than there are modes
-        // throws.
+        // Copies into the array sized to NumButtonModes, so passing more colours than there are
+        // modes throws.
         Array.Copy( textColors, this.textColors, textColors.Length );
     }
 

@@ -196,6 +196,7 @@ public class MUIImage : MUIElement
 		{
 			sprite = objSprite.AddComponent<MUISprite>();
 		}	
+		sprite.OnSpriteRebuild -= new MUISprite.OnSpriteRebuildHandler(OnSpriteRebuild);
 		sprite.OnSpriteRebuild += new MUISprite.OnSpriteRebuildHandler(OnSpriteRebuild);
 		InitTextureFromTexAsset();	
 		SetColor(color);	

@@ -96,7 +96,9 @@ public class MUIList : MUIElement
 
     public float GetPageSize()
     {
-        return (type == ListType.Horizontal) ? clippingWidth : clippingHeight;
+        // A clipping size of 0 means no clipping, so the page is the whole content.
+        if (type == ListType.Horizontal) { return (clippingWidth > 0) ? clippingWidth : totalElementWidth; }
+        return (clippingHeight > 0) ? clippingHeight : totalElementHeight;
     }
 
     public float GetTotalSize()
@@ -266,8 +268,6 @@ public class MUIList : MUIElement
 
     public void AddListElement(GameObject newListElement)
     {
-        boundsObject.AddBoundsObject(newListElement, type == ListType.Vertical);
-
         MUIElement element = newListElement.GetComponent<MUIElement>();
 
         if (element == null)
@@ -283,6 +283,8 @@ public class MUIList : MUIElement
             GeneratedPlugin.DebugLogWarning("UI ERROR: Cannot add list element " + element.name + ". List not initialized.");
             return;
         }
+
+        boundsObject.AddBoundsObject(newListElement, type == ListType.Vertical);
 
         // Positions are recomputed before the bounds are marked dirty, so the next bounds pass
         // sees the new layout.

@@ -149,8 +149,10 @@ public class MUIListScroller : MonoBehaviour {
 					float newScroll = list.GetScrollValue() - ( scrollAmount / maxOffset ) ;
 					// Velocity in pixels per second, blended with a decaying share of the previous
 					// velocity. With SmoothingFrames = 5, each frame keeps 4/5 of the old value
-					// and adds the new frame's speed.
-					scrollVel = scrollAmount / Time.deltaTime + scrollVel * ( SmoothingFrames - 1 ) / SmoothingFrames ;
+					// and adds the new frame's speed. A frame with no time (the game paused)
+					// leaves it as it is.
+					if( Time.deltaTime > 0 )
+						scrollVel = scrollAmount / Time.deltaTime + scrollVel * ( SmoothingFrames - 1 ) / SmoothingFrames ;
 					if( scrollByPage ) {
 						// Drag steps shorter than one pixel set the velocity to zero, so releasing
 						// without movement does not start a page turn.
@@ -249,6 +251,7 @@ public class MUIListScroller : MonoBehaviour {
 			//or that we are about to touch somewhere
 			if( touchLastFrame && MUISystem.instance.mouseInfo[touchLastFrameIdx].mouseDown ) {
 				mouseDownOnElement = true;
+				touchedElementMouseIndex = touchLastFrameIdx ;
 			}
 
 			if( mouseDownOnElement ) {

@@ -331,6 +331,12 @@ public class MUISprite : MonoBehaviour
             // release the material for the old texture
             MUIMaterialManager.ReleaseMaterial(new MUISpriteMaterialDesc(tex, isOpaque));
         }
+
+        // The mesh made in RebuildMesh belongs to this sprite.
+        if (this.mesh != null)
+        {
+            DestroyImmediate(this.mesh);
+        }
     }
 
     #endregion Life Cycle

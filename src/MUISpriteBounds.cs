@@ -15,7 +15,9 @@ public class MUISpriteBounds : MonoBehaviour {
 		// The override object wins; children are searched only when it yields no MUIImage.
 		if (overideImageObject != null) {
 			muiimage = (MUIImage)(overideImageObject.gameObject.GetComponent (typeof(MUIImage)));
-			Debug.Log ("image w,h: " + muiimage.width + "," + muiimage.height);
+			if (muiimage != null) {
+				Debug.Log ("image w,h: " + muiimage.width + "," + muiimage.height);
+			}
 		}
 		if (muiimage == null) {
 			muiimage = (MUIImage)GetComponentInChildren (typeof(MUIImage));

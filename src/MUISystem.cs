@@ -260,9 +260,9 @@ public class MUISystem : MonoBehaviour {
 		
 		bool wasMouseDown = mi.mouseDown;
 		if(wasMouseDown || InputEx.GetMouseButtonDown(0)){
-			// This shares the list object rather than copying it, so the Clear at the start of the
-			// next call also empties allMouseDownElements.
-			mi.allMouseDownElements = allMouseOverElements[touch];
+			// This copies the hit list, so clearing one list leaves the other as it is.
+			mi.allMouseDownElements.Clear();
+			mi.allMouseDownElements.AddRange(allMouseOverElements[touch]);
 		}
 		else {
 			mi.allMouseDownElements.Clear();
@@ -324,11 +324,12 @@ public class MUISystem : MonoBehaviour {
 			}
 
 			// Elements flagged ignoreInputOnMouseDrag lose the press as soon as a drag starts.
-			if(mouseDragActive && lastOverElement != null && lastOverElement.ignoreInputOnMouseDrag) {
+			if(mouseDragActive && downTarget != null && lastOverElement != null && lastOverElement.ignoreInputOnMouseDrag) {
 				lastOverElement.DoEvent(MUIEvent.MouseUp);
 				lastOverElement.DoEvent(MUIEvent.MouseLeave);
 				lastOverElement = null;
 				downTarget = null;
+				mi.mouseDownElem = null;
 			}
 				
 			// While held, only the pressed element gets MouseOver and MouseDown again on re-entry.

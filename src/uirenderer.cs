@@ -110,10 +110,14 @@ Category {
 			GeneratedPlugin.DebugLogError("Cannot find font shader at " + FONT_SHADER_RES_LOCATION + "!");
 		
 		// The sprite materials are built from the shader source strings above, while the text
-		// material needs the distance-field shader loaded from resources.
-		spriteMaterial = new Material(TRANSPARENT_SHADER_CODE);
-		opaqueSpriteMaterial = new Material(OPAQUE_SHADER_CODE);
-		textMaterial = new Material(fontShader);
+		// material needs the distance-field shader loaded from resources. Only the ones missing
+		// are built, so a surviving one is kept.
+		if(spriteMaterial == null)
+			spriteMaterial = new Material(TRANSPARENT_SHADER_CODE);
+		if(opaqueSpriteMaterial == null)
+			opaqueSpriteMaterial = new Material(OPAQUE_SHADER_CODE);
+		if(textMaterial == null)
+			textMaterial = new Material(fontShader);
 		
 		initialized = true;
 	}
@@ -123,8 +127,8 @@ Category {
 	//Materials that are not referenced by anything must be released with ReleaseMaterial.
 	public static Material GetMaterial(MUISpriteMaterialDesc matDesc)
 	{
-		// If any base material was lost, for example destroyed on a scene or editor reload, all
-		// three are rebuilt before use.
+		// If any base material was lost, for example destroyed on a scene or editor reload, the
+		// lost ones are rebuilt before use.
 		if(spriteMaterial == null || textMaterial == null || opaqueSpriteMaterial == null)
 			initialized = false;
 		
@@ -362,6 +366,7 @@ public class MUIMultiBounds : MonoBehaviour
 			init = true;
 			bounds = new Bounds(transform.position, Vector3.zero);
 			lastPosition = transform.position;
+			lastScale = transform.lossyScale;
 		}
 	}
 

@@ -272,6 +272,115 @@ public class UiTests
 	}
 
 	[Fact]
+	public void ButtonTextClearedAndSetAgainKeepsTheAllStatesChild()
+	{
+		BootDemo<UIButtonsScreen>();
+		MUIButton b = (MUIButton)Object.Instantiate(Build.Prefab(() =>
+		{
+			MUIButton prefab = Ui.Button(null, "BtnIcon", "Go", 0, -250);
+			prefab.SetCustomBounds(false, 0, 0, 0, 0);
+			Ui.Image(Build.Object("uiBtnAllStates", prefab.transform).transform, "Icon", 0, 0, 200, 80);
+			return prefab;
+		}));
+		Player.Frames(2);
+
+		b.SetDefaultButtonText("");
+		Player.Frame();
+		b.SetDefaultButtonText("Again");
+		Player.Frames(2);
+
+		Assert.Equal("Again", Ui.Label(b).text);
+		Assert.Equal(200f, b.GetScreenBounds().width);
+	}
+
+	[Fact]
+	public void SpriteBoundsWithAnOverrideHoldingNoImageSizesItsColliderFromTheChildImage()
+	{
+		TestPlayer.Boot("dialogs");
+		Player.Frames(2);
+		MUISpriteBounds sb = (MUISpriteBounds)Object.Instantiate(Build.Prefab(() =>
+		{
+			MUISpriteBounds prefab = Build.Object<MUISpriteBounds>("Sized", null);
+			Ui.Image(prefab.transform, "Image", 0, 0, 100, 40);
+			prefab.overideImageObject = Build.Object("Plain", prefab.transform).transform;
+			return prefab;
+		}));
+		Player.Frames(2);
+
+		Assert.Same(sb.GetComponentInChildren<MUIImage>(), sb.muiimage);
+		Assert.Equal(new Vector3(100, 40, 0), sb.boxCollider.size);
+		Assert.Empty(EngineLoop.exceptions);
+	}
+
+	[Fact]
+	public void ListWithoutClippingIsOnePageAndPagingDragEnds()
+	{
+		MUIList list = (MUIList)BootDemo<UIListsScreen>()["VerticalList"];
+		Vector3 p = list.transform.position + new Vector3(100, -100, 0);
+
+		System.Threading.Thread run = new System.Threading.Thread(() =>
+		{
+			list.clippingHeight = 0;
+			list.GetComponent<MUIListScroller>().scrollByPage = true;
+			Player.Frames(2);
+			Commands.Mouse(p, p + new Vector3(0, 20, 0), p + new Vector3(0, 40, 0));
+			Player.Frames(10);
+			list.GetCurrentPage();
+		}) { IsBackground = true };
+		run.Start();
+		bool ended = run.Join(10000);
+
+		Assert.True(ended);
+		Assert.Equal(0, list.GetCurrentPage());
+	}
+
+	[Fact]
+	public void ListDraggedWhileTheGameIsPausedKeepsItsScrollValue()
+	{
+		MUIList list = (MUIList)BootDemo<UIListsScreen>()["VerticalList"];
+		Time.timeScale = 0;
+		Vector3 p = list.transform.position + new Vector3(100, -100, 0);
+
+		Commands.Mouse(p, p + new Vector3(0, 20, 0), p + new Vector3(0, 40, 0), p + new Vector3(0, 60, 0));
+		Player.Frames(30);
+
+		Assert.Equal(60f / 300, list.GetScrollValue(), 3);
+	}
+
+	[Fact]
+	public void RowOfAListWithoutScrollerPressedAndDraggedLosesThePressOnceAndTheHitListStaysAfterRelease()
+	{
+		MUIList list = (MUIList)BootDemo<UIListsScreen>()["VerticalList"];
+		Object.DestroyImmediate(list.GetComponent<MUIListScroller>());
+		MUIElement row = ((MUIScreen)list.GetElement(1))["Background"];
+		row.acceptsInput = true;
+		List<MUIEvent> seen = new List<MUIEvent>();
+		row.AddCallback((x, ev) => { if (ev == MUIEvent.MouseUp || ev == MUIEvent.MouseLeave) seen.Add(ev); return false; });
+		Vector3 p = list.transform.position + new Vector3(100, -75, 0);
+
+		Commands.Mouse(p, p + new Vector3(0, 5, 0), p + new Vector3(0, 10, 0), p + new Vector3(0, 15, 0));
+		Assert.Equal(new[] { MUIEvent.MouseUp, MUIEvent.MouseLeave }, seen);
+
+		Player.Frame();
+		Assert.Contains(list, MUISystem.instance.allMouseOverElements[0]);
+	}
+
+	[Fact]
+	public void ScaledListKeepsItsStackedBoundsInWorldUnits()
+	{
+		BootGame();
+		MUIList list = Ui.List(null, "Tiles", -400, 0, 300, 120);
+		list.type = ListType.Horizontal;
+		list.transform.localScale = new Vector3(0.5f, 0.5f, 1);
+		Player.Frames(2);
+		for (int i = 0; i < 3; i++) list.AddListElement(Ui.Panel("Tile" + i, 120, 120).gameObject);
+		Player.Frames(2);
+
+		Bounds stacked = list.GetComponentInChildren<MUIMultiBounds>().bounds;
+		Assert.Equal(new Vector2(360, 120), new Vector2(stacked.size.x, stacked.size.y));
+	}
+
+	[Fact]
 	public void ListRowsFollowOneAnotherAreClippedToTheViewAndScrollByDragAndMomentum()
 	{
 		MUIList list = (MUIList)BootDemo<UIListsScreen>()["VerticalList"];
