@@ -12,9 +12,9 @@ public class CMSliderMusic : SliderBase
   {
     // With no music object the slider still saves the preference, but no source is updated right
     // away.
-    if (!((Object) this.music_object != (Object) null))
+    if (this.music_object == null)
       return;
-    this.src = ((Component) this.music_object).GetComponent<AudioSource>();
+    this.src = this.music_object.GetComponent<AudioSource>();
   }
 
   public override float GetSliderValue()
@@ -25,7 +25,7 @@ public class CMSliderMusic : SliderBase
 
   public override void OnSliderUpdated(float val)
   {
-    if ((Object) this.src != (Object) null)
+    if (this.src != null)
       this.src.volume = val;
     PlayerPrefs.SetFloat("Music Volume", val);
   }
