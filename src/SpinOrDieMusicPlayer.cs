@@ -30,9 +30,9 @@ public class SpinOrDieMusicPlayer : MonoBehaviour
       this.tempTrack = this.track;
     }
     // Read every frame so the slider's change to the saved volume takes effect at once.
-    float f = PlayerPrefs.GetFloat("Music Volume", 1f);
-    if ((double) this.audio.volume != (double) f)
-      this.audio.volume = f;
+    float savedVolume = PlayerPrefs.GetFloat("Music Volume", 1f);
+    if (this.audio.volume != savedVolume)
+      this.audio.volume = savedVolume;
     // Only indices 0 and 1 play; MusicTracks needs at least two clips.
     if (this.track == 0 && !this.audio.isPlaying)
     {
