@@ -985,7 +985,7 @@ public class SoundManager : MonoBehaviour
 	/// </summary>
 	public static bool CanPlayCategory(SoundCategories cat, int priority)
 	{
-		if ((int)cat > -1 && (int)cat < 4)
+		if ((int)cat > -1 && (int)cat < (int)SoundCategories.NumCategories)
 		{
 			if (soundDetails[(int)cat].curSounds >= soundDetails[(int)cat].maxSounds)
 			{
