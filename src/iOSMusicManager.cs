@@ -11,7 +11,7 @@ using System.Collections.Generic;
 public class iOSMusicManager : MonoBehaviour {
  	
 	/// <summary>
-	/// Unused by the shown code.
+	/// Not used.
 	/// </summary>
 	const float IPOD_UPDATE_TIME = 3;
 
