@@ -8,16 +8,16 @@ public class CreateFilterWidthTexture {
 	 * 
 	 * */
 	public static Texture2D CreateTexture(){
-		int leveltsl = 10;
+		int mipLevels = 10;
 		// Subtraction binds before the shift, so this is 1 << 9 = 512. That gives a 512x512
 		// texture with 10 mip levels down to 1x1.
-		int largestMipSize = 1 << leveltsl -1;
+		int largestMipSize = 1 << mipLevels -1;
 		Texture2D filterTex = new Texture2D(largestMipSize, largestMipSize, TextureFormat.Alpha8, true);
 		
 		int i;
-		for(i = 0; i < leveltsl; i++){
+		for(i = 0; i < mipLevels; i++){
 			Color[] c = filterTex.GetPixels(i);
-			int reverseLevel = leveltsl - 1 - i;
+			int reverseLevel = mipLevels - 1 - i;
 			// Mip 0 gets 144/255 and each level below drops by 16/255, reaching 0 at mip 9.
 			float value = 16.0f * reverseLevel / 255.0f;
 			GeneratedPlugin.DebugLog("setting level " + i + " " + value);
@@ -30,7 +30,7 @@ public class CreateFilterWidthTexture {
 		// Apply(false) keeps the hand-written mip levels instead of regenerating them from mip 0.
 		filterTex.Apply(false);
 		
-		for(i = 0; i < leveltsl; i++){
+		for(i = 0; i < mipLevels; i++){
 			Color[] c = filterTex.GetPixels(i);
 			GeneratedPlugin.DebugLog("level " + i + " " + c[0]);
 		}
