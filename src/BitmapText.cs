@@ -210,28 +210,28 @@ public class BitmapText
 		{
 			for (int i=0;i<numLines;i++)
 			{
-				float lineWidth = actualWidth - linePool[i].GetLineWidth();
+				float alignOffset = actualWidth - linePool[i].GetLineWidth();
 				if (align == TextAlignment.Center)
 				{
 					// Rounded so that centred lines land on whole units.
-					lineWidth = Mathf.Round(lineWidth / 2);
+					alignOffset = Mathf.Round(alignOffset / 2);
 				}
 				int numCharacters = linePool[i].GetNumCharacters();
 				for (int j = 0; j < numCharacters; j++)
 				{
 					// Get the character id
 					int charId = linePool[i].GetCharId(j);
-					vertices[charId * 4].x += lineWidth;
-					vertices[charId * 4 + 1].x += lineWidth;
-					vertices[charId * 4 + 2].x += lineWidth;
-					vertices[charId * 4 + 3].x += lineWidth;
+					vertices[charId * 4].x += alignOffset;
+					vertices[charId * 4 + 1].x += alignOffset;
+					vertices[charId * 4 + 2].x += alignOffset;
+					vertices[charId * 4 + 3].x += alignOffset;
 				}
 			}
 		}
 
 		if (scrollHorizontal && width != 0)
 		{
-			int charCount2 = 0;
+			int scrolledCharCount = 0;
 			for (int i = 0; i < numLines; i++)
 			{
 				float thisWidth = linePool[i].GetLineWidth();
@@ -244,18 +244,18 @@ public class BitmapText
 						{
 							// When scrolling left, the shift is limited so the scroll start
 							// character never moves left of the prefix and the left clip limit.
-							float dist0 = vertices[textScrollStartIndex * 4].x - delta;
-							if (dist0 < prefixLineWidth + objClipLimitLeft)
+							float startCharLeft = vertices[textScrollStartIndex * 4].x - delta;
+							if (startCharLeft < prefixLineWidth + objClipLimitLeft)
 							{
-								delta += dist0 - (prefixLineWidth + objClipLimitLeft);
+								delta += startCharLeft - (prefixLineWidth + objClipLimitLeft);
 							}
 						}
 						else
 						{
-							float dist1 = vertices[textScrollStartIndex * 4 + 3].x;
-							if (dist1 > objClipLimitRight)
+							float startCharRight = vertices[textScrollStartIndex * 4 + 3].x;
+							if (startCharRight > objClipLimitRight)
 							{
-								delta = dist1 - objClipLimitRight;
+								delta = startCharRight - objClipLimitRight;
 							}
 						}
 					}
@@ -265,9 +265,9 @@ public class BitmapText
 					{
 						// Prefix characters are counted across all scrolled lines and are never
 						// shifted.
-						if (charCount2 < numPrefixChars)
+						if (scrolledCharCount < numPrefixChars)
 						{
-							charCount2++;
+							scrolledCharCount++;
 							continue;
 						}
 						
@@ -277,7 +277,7 @@ public class BitmapText
 						vertices[charId * 4 + 1].x -= delta;
 						vertices[charId * 4 + 2].x -= delta;
 						vertices[charId * 4 + 3].x -= delta;
-						charCount2++;
+						scrolledCharCount++;
 					}
 				}
 			}
@@ -882,7 +882,7 @@ public class BitmapText
 
 	public static int GetHeightOfFirstLine(string text, BitmapFont font)
 	{
-		int leastNegativeYOffset = 0;
+		int maxCharHeight = 0;
 		for (int i = 0; i < text.Length; i++)
 		{
 			if (text[i] == '\n') break;
@@ -892,13 +892,13 @@ public class BitmapText
 			// The line's height is the tallest glyph height plus its baseline shift, scanning only
 			// up to the first newline.
 			int charHeight = (int) charRect.height + charBaselineShift;
-			if (charHeight > leastNegativeYOffset)
+			if (charHeight > maxCharHeight)
 			{
-				leastNegativeYOffset = charHeight;
+				maxCharHeight = charHeight;
 			}
 		}
 		
-		return leastNegativeYOffset;
+		return maxCharHeight;
 	}
 	
 	TextStyle _DefaultStyle;
