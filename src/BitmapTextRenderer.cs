@@ -105,7 +105,7 @@ public class BitmapTextRenderer : MUIElement
 	string oldFontStyle = null;
 	bool oldOverrideFontStyle = false;
 	TextVAlignment oldVAlign = TextVAlignment.Bottom;
-	Vector2 oldFontScale;
+	Vector2 oldWorldScale;
 	Color oldOutlineColor;
 	float oldDistFieldAlphaMin = 0.0f;
 	float oldDistFieldAlphaMax = 0.0f;
@@ -208,7 +208,7 @@ public class BitmapTextRenderer : MUIElement
 		// and does not rebuild.
 		oldText = text;
 		oldFontStyle = fontStyle;
-		oldFontScale = worldScale;
+		oldWorldScale = worldScale;
 		oldOutlineColor = outlineColor;
 		oldDistFieldAlphaMin = distFieldAlphaMin;
 		oldDistFieldAlphaMax = distFieldAlphaMax;
@@ -379,7 +379,7 @@ public class BitmapTextRenderer : MUIElement
 	    
 		ResizeBuffers(text);
 		
-		bitmapText.UpdateMeshBuffers((string) text, 0.0f, 0.0f, vertices, uvs, colors, triangles);
+		bitmapText.UpdateMeshBuffers(text, 0.0f, 0.0f, vertices, uvs, colors, triangles);
 		actualWidth = bitmapText.actualWidth;
 		
 		// Each glyph's four UVs are scaled by 1 about its first corner and offset by 0, so they stay
@@ -543,9 +543,9 @@ public class BitmapTextRenderer : MUIElement
 			fontChanged = true;
 		}
 		
-		if (worldScale != oldFontScale)
+		if (worldScale != oldWorldScale)
 		{
-			oldFontScale = worldScale;
+			oldWorldScale = worldScale;
 			fontChanged = true;
 		}
 		
@@ -680,12 +680,11 @@ public class BitmapTextRenderer : MUIElement
 	{
 		if (textMesh != null)
 		{
-			Rect r = new Rect(
+			return new Rect(
 	            textMesh.bounds.min.x,
 	            textMesh.bounds.min.y,
 	            textMesh.bounds.size.x,
 	            textMesh.bounds.size.y);
-			return r;
 		} else
 			return new Rect();
 	}
@@ -702,8 +701,7 @@ public class BitmapTextRenderer : MUIElement
 	{
 		if (string.Equals(replacementKey, keyIn))
 		{
-			string posStr = replacement.ToString();
-			SetText(posStr);
+			SetText(replacement.ToString());
 		}
 	}
 }
