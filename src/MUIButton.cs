@@ -603,10 +603,10 @@ public class MUIButton : MUIElement
 
         // The Rect is built from the bottom-left corner; for example, left -10, right 30, bottom
         // -5, top 5 gives (-10, -5, 40, 10).
-        Rect combinedVisibleextents = new Rect( left_comboVisible, bottom_comboVisible, right_comboVisible - left_comboVisible, top_comboVisible - bottom_comboVisible );
+        Rect combinedVisibleExtents = new Rect( left_comboVisible, bottom_comboVisible, right_comboVisible - left_comboVisible, top_comboVisible - bottom_comboVisible );
         Rect combinedAbsoluteExtents = new Rect( left_comboAbsolute, bottom_comboAbsolute, right_comboAbsolute - left_comboAbsolute, top_comboAbsolute - bottom_comboAbsolute );
 
-        SetCollisionBounds( combinedVisibleextents, combinedAbsoluteExtents );
+        SetCollisionBounds( combinedVisibleExtents, combinedAbsoluteExtents );
     }
 
     /// <summary>
@@ -707,12 +707,12 @@ public class MUIButton : MUIElement
         {
             // The replacement must be a ButtonReplacementData, or the cast throws. Existing
             // callbacks are cleared, so only the new one fires.
-            MUIButton.ButtonReplacementData newButton = (MUIButton.ButtonReplacementData)replacement;
+            MUIButton.ButtonReplacementData replacementData = (MUIButton.ButtonReplacementData)replacement;
             callbacks.Clear();
-            AddClickCallback( newButton.callback );
+            AddClickCallback( replacementData.callback );
 
             // overwirte any existing data
-            SetCustomData( newButton.callbackData );
+            SetCustomData( replacementData.callbackData );
         }
     }
 }
