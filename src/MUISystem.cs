@@ -200,8 +200,7 @@ public class MUISystem : MonoBehaviour {
 	
 	public Rect GetGUIBounds() {
 		// Centred on the origin: 960x640 gives (-480, -320, 960, 640).
-		Rect screenRect = new Rect(-guiWidth*0.5f, -guiHeight*0.5f, guiWidth, guiHeight);
-		return screenRect;
+		return new Rect(-guiWidth*0.5f, -guiHeight*0.5f, guiWidth, guiHeight);
 	}
 	
 	public Texture2D blackoutTexture;
@@ -237,16 +236,16 @@ public class MUISystem : MonoBehaviour {
 		allMouseOverElements[touch].Clear();
 
 		//Find all mouse over elements, select the one that is closest to the eye for further event handling
-		float maxZ = float.MaxValue;
+		float nearestZ = float.MaxValue;
 		// The nearest element is the one with the smallest z. Elements with ignoreDefaultInput
 		// still go into the hit list but never become overElement.
 		foreach(KeyValuePair<int, MUIElement> kvElem in enabledElements){
 			MUIElement elem = kvElem.Value;
 			if(elem != null && elem.enabled && elem.Intersects(new Vector2(mousePos.x, mousePos.y))) {
 				float z = elem.transform.position.z;
-				if(!elem.ignoreDefaultInput && z < maxZ) {
+				if(!elem.ignoreDefaultInput && z < nearestZ) {
 					overElement = elem;
-					maxZ = z;
+					nearestZ = z;
 				}
 				allMouseOverElements[touch].Add(elem);
 			}
@@ -317,10 +316,10 @@ public class MUISystem : MonoBehaviour {
 		
 		if(mi.mouseDown) {
 			if(!mouseDragActive) {
-				Vector3 wasMouseMoved = lastMouseDownLoc - mousePos;
+				Vector3 dragOffset = lastMouseDownLoc - mousePos;
 				// The drag starts once the pointer moves more than 2 GUI units from the press
 				// point. It stays active until the button is released.
-				mouseDragActive = wasMouseMoved.magnitude > 2;
+				mouseDragActive = dragOffset.magnitude > 2;
 			}
 
 			// Elements flagged ignoreInputOnMouseDrag lose the press as soon as a drag starts.
