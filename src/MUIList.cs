@@ -858,19 +858,19 @@ public class MUIList : MUIElement
         for (int i = 0; i < childElements.Count; ++i)
         {
             if (childElements[i] == null) { continue; }
-            Rect u = childElements[i].GetScreenBounds();
+            Rect screenBounds = childElements[i].GetScreenBounds();
             Vector3 p = childElements[i].transform.position;
 
-            minX = Mathf.Min(minX, p.x + u.xMin - rootPos.x);
-            minY = Mathf.Min(minY, p.y + u.yMin - rootPos.y);
-            maxX = Mathf.Max(maxX, p.x + u.xMax - rootPos.x);
-            maxY = Mathf.Max(maxY, p.y + u.yMax - rootPos.y);
+            minX = Mathf.Min(minX, p.x + screenBounds.xMin - rootPos.x);
+            minY = Mathf.Min(minY, p.y + screenBounds.yMin - rootPos.y);
+            maxX = Mathf.Max(maxX, p.x + screenBounds.xMax - rootPos.x);
+            maxY = Mathf.Max(maxY, p.y + screenBounds.yMax - rootPos.y);
 
-            Rect u2 = childElements[i].GetNonClippedScreenBounds();
-            nonClippedMinX = Mathf.Min(nonClippedMinX, p.x + u2.xMin - rootPos.x);
-            nonClippedMinY = Mathf.Min(nonClippedMinY, p.y + u2.yMin - rootPos.y);
-            nonClippedMaxX = Mathf.Max(nonClippedMaxX, p.x + u2.xMax - rootPos.x);
-            nonClippedMaxY = Mathf.Max(nonClippedMaxY, p.y + u2.yMax - rootPos.y);
+            Rect nonClippedScreenBounds = childElements[i].GetNonClippedScreenBounds();
+            nonClippedMinX = Mathf.Min(nonClippedMinX, p.x + nonClippedScreenBounds.xMin - rootPos.x);
+            nonClippedMinY = Mathf.Min(nonClippedMinY, p.y + nonClippedScreenBounds.yMin - rootPos.y);
+            nonClippedMaxX = Mathf.Max(nonClippedMaxX, p.x + nonClippedScreenBounds.xMax - rootPos.x);
+            nonClippedMaxY = Mathf.Max(nonClippedMaxY, p.y + nonClippedScreenBounds.yMax - rootPos.y);
         }
 
         // With no children the min and max stay at the float extremes, so they are zeroed here.
