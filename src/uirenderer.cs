@@ -663,14 +663,14 @@ public class MUIScreen : MUIElement
 				if(childElements[i] == null)
 					continue;
 				Rect elemSize = childElements[i].GetNonClippedScreenBounds();
-				Vector3 temp = childElements[i].transform.position;
+				Vector3 elemPos = childElements[i].transform.position;
 				
 				// Extents are measured relative to the anchor child, so the result does not depend
 				// on where the screen sits.
-				screenMinX = Mathf.Min(screenMinX, temp.x + elemSize.xMin - anchorPos.x);
-				screenMinY = Mathf.Min(screenMinY, temp.y + elemSize.yMin - anchorPos.y);
-				screenMaxX = Mathf.Max(screenMaxX, temp.x + elemSize.xMax - anchorPos.x);
-				screenMaxY = Mathf.Max(screenMaxY, temp.y + elemSize.yMax - anchorPos.y);
+				screenMinX = Mathf.Min(screenMinX, elemPos.x + elemSize.xMin - anchorPos.x);
+				screenMinY = Mathf.Min(screenMinY, elemPos.y + elemSize.yMin - anchorPos.y);
+				screenMaxX = Mathf.Max(screenMaxX, elemPos.x + elemSize.xMax - anchorPos.x);
+				screenMaxY = Mathf.Max(screenMaxY, elemPos.y + elemSize.yMax - anchorPos.y);
 			}
 		}
 		
@@ -744,10 +744,10 @@ public class MUIScreen : MUIElement
 	{
 		// The rectangle is centered on the screen origin, which matches the recentering done in
 		// FitBoundsToContent.
-		Rect newCollisionBounds = new Rect(-boundsWidth * 0.5f, -boundsHeight * 0.5f, (float)boundsWidth, (float)boundsHeight);
-		Rect oldCollisionBounds = new Rect(-boundsWidth * 0.5f, -boundsHeight * 0.5f, (float)boundsWidth, (float)boundsHeight);
+		Rect newCollisionBounds = new Rect(-boundsWidth * 0.5f, -boundsHeight * 0.5f, boundsWidth, boundsHeight);
+		Rect nonClippedCollisionBounds = new Rect(-boundsWidth * 0.5f, -boundsHeight * 0.5f, boundsWidth, boundsHeight);
 		
-		SetCollisionBounds(newCollisionBounds, oldCollisionBounds);
+		SetCollisionBounds(newCollisionBounds, nonClippedCollisionBounds);
 	}
 	
 	protected void Init ()
