@@ -200,8 +200,7 @@ public class MUISprite : MonoBehaviour
         float minY = center.y - extents.y;
 
         // Mesh-local rect after clipping; it does not include the transform position.
-        var rect = new Rect(minX, minY, extents.x * 2.0f, extents.y * 2.0f);
-        return rect;
+        return new Rect(minX, minY, extents.x * 2.0f, extents.y * 2.0f);
     }
 
     /// <summary>
@@ -219,8 +218,7 @@ public class MUISprite : MonoBehaviour
 
         // Centred on the local origin, matching the unclipped quad from RebuildMesh: width 100 and
         // height 40 give (-50, -20, 100, 40).
-        var nonClippedRect = new Rect((-this.width * 0.5f), (-this.height * 0.5f), this.width, this.height);
-        return nonClippedRect;
+        return new Rect((-this.width * 0.5f), (-this.height * 0.5f), this.width, this.height);
     }
 
     public bool Intersects(Vector2 position)
@@ -500,14 +498,14 @@ public class MUISprite : MonoBehaviour
 
                 // Nine cells of two triangles each make 54 indices; hiding the centre drops 6 of
                 // them.
-                int numTriangles = 54;
+                int numIndices = 54;
 
                 if (this.hideCenter)
                 {
-                    numTriangles = 48;
+                    numIndices = 48;
                 }
 
-                triangles = new int[numTriangles];
+                triangles = new int[numIndices];
 
                 int index = 0;
 
