@@ -262,7 +262,7 @@ public class MUIUtils  {
 	
 	
 	public static MUICallback HideElement(MUIElement elementToHide){
-		MUICallback toggleUnhideElement = delegate (MUIElement elem, MUIEvent ev){
+		return delegate (MUIElement elem, MUIEvent ev){
 			if(ev == MUIEvent.MouseDown){
 			elementToHide.SetEnabled(false);
 			return true;
@@ -270,8 +270,6 @@ public class MUIUtils  {
 				return false;
 			}
 		};
-		
-		return toggleUnhideElement;
 	}
 	
 	

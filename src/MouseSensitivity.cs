@@ -13,8 +13,7 @@ public class MouseSensitivity : SliderBase
 		// range and gives about -0.08.
 		float sensValue = UnityEngine.PlayerPrefs.GetFloat("Mouse Sensitivity", 0.3f );
 		
-		float sensResult = (sensValue - minSensitivity)/ (maxSensitivity - minSensitivity);
-		return sensResult;
+		return (sensValue - minSensitivity)/ (maxSensitivity - minSensitivity);
 	}		
 	
 	public override void OnSliderUpdated( float val )
@@ -22,7 +21,7 @@ public class MouseSensitivity : SliderBase
 		val = Mathf.Clamp01( val );
 		
 		// Slider 0..1 becomes 1..10, e.g. 0.5 gives 5.5.
-		float normalized = Mathf.Lerp(minSensitivity, maxSensitivity, val );
-		UnityEngine.PlayerPrefs.SetFloat("Mouse Sensitivity", normalized);
+		float sensitivity = Mathf.Lerp(minSensitivity, maxSensitivity, val );
+		UnityEngine.PlayerPrefs.SetFloat("Mouse Sensitivity", sensitivity);
 	}
 }
