@@ -17,7 +17,7 @@ public class UIInGame : MUIScreen
   private Progression progression;
   private bool pause_button_active;
   public float SkipAheadDisplayTime = 5f;
-  private int tempRanking = 1;
+  private int lastRanking = 1;
   internal float ReviveTimer = -1f;
 
   protected void Start()
@@ -87,7 +87,7 @@ public class UIInGame : MUIScreen
   {
     if (World.instance.IsGamePaused())
       return false;
-    this.OnPauseClicked((MUIElement) null);
+    this.OnPauseClicked(null);
     return true;
   }
 
@@ -99,7 +99,7 @@ public class UIInGame : MUIScreen
     else
       World.instance.Pause();
     Progression.instance.Pause.SetEnabled(true);
-    Debug.Log((object) "Pause button clicked!!!!!!!!");
+    Debug.Log("Pause button clicked!!!!!!!!");
   }
 
   /// <summary>
@@ -117,7 +117,7 @@ public class UIInGame : MUIScreen
     this["Btn_500m"].SetEnabled(false);
     this["ConsumableTotal_100m"].SetEnabled(false);
     this["ConsumableTotal_500m"].SetEnabled(false);
-    Debug.Log((object) "On100mClicked");
+    Debug.Log("On100mClicked");
     ChallengeManager.instance.SetScore("Head Start Apprentice", 1);
   }
 
@@ -130,7 +130,7 @@ public class UIInGame : MUIScreen
     this["Btn_500m"].SetEnabled(false);
     this["ConsumableTotal_100m"].SetEnabled(false);
     this["ConsumableTotal_500m"].SetEnabled(false);
-    Debug.Log((object) "On500mClicked");
+    Debug.Log("On500mClicked");
     ChallengeManager.instance.SetScore("Head Start Master", 1);
   }
 
@@ -157,7 +157,7 @@ public class UIInGame : MUIScreen
     }
     else
     {
-      Debug.Log((object) "Should be showing results...");
+      Debug.Log("Should be showing results...");
       this.SetEnabled(false);
       this.progression.results.SetEnabled(true);
       this.progression.results.SetupResults(victory);
@@ -176,7 +176,7 @@ public class UIInGame : MUIScreen
   /// </summary>
   public override void MUIUpdate()
   {
-    if (!Application.isPlaying || (UnityEngine.Object) World.instance == (UnityEngine.Object) null || !((UnityEngine.Object) World.instance.player != (UnityEngine.Object) null) || World.instance.player.crashed)
+    if (!Application.isPlaying || World.instance == null || World.instance.player == null || World.instance.player.crashed)
       return;
     base.MUIUpdate();
     float currentTime = World.instance.GetCurrentTime();
@@ -188,11 +188,11 @@ public class UIInGame : MUIScreen
     this["Text_Time"].SetText(stringForSeconds);
     // The first-place sound plays only when the player moves into first, past 100 m, not every
     // frame while first.
-    if ((double) World.instance.player.rpdistance > 100.0 && World.instance.ghostsPastPlayer + 1 == 1 && World.instance.ghostsPastPlayer + 1 != this.tempRanking)
+    if (World.instance.player.rpdistance > 100f && World.instance.ghostsPastPlayer + 1 == 1 && World.instance.ghostsPastPlayer + 1 != this.lastRanking)
       SoundManager.PlayOneShot(World.instance.firstPlaceSound);
-    this.tempRanking = World.instance.ghostsPastPlayer + 1;
+    this.lastRanking = World.instance.ghostsPastPlayer + 1;
     // Boost buttons can only be used in the first SkipAheadDisplayTime seconds of the race.
-    if ((double) World.instance.GetCurrentTime() > (double) this.SkipAheadDisplayTime)
+    if (World.instance.GetCurrentTime() > this.SkipAheadDisplayTime)
     {
       this["Btn_100m"].SetEnabled(false);
       this["ConsumableTotal_100m"].SetEnabled(false);
@@ -208,22 +208,22 @@ public class UIInGame : MUIScreen
     // m. At 5000 m or more the text set last stays.
     if (World.instance.player.meterDisplayActive)
     {
-      if ((double) World.instance.player.rpdistance < 2000.0)
+      if (World.instance.player.rpdistance < 2000f)
       {
         this.txtDistanceTravelled.text = "1000 Meters!";
         this.txtDistanceTravelledShadow.text = "1000 Meters!";
       }
-      else if ((double) World.instance.player.rpdistance < 3000.0)
+      else if (World.instance.player.rpdistance < 3000f)
       {
         this.txtDistanceTravelled.text = "2000 Meters!";
         this.txtDistanceTravelledShadow.text = "2000 Meters!";
       }
-      else if ((double) World.instance.player.rpdistance < 4000.0)
+      else if (World.instance.player.rpdistance < 4000f)
       {
         this.txtDistanceTravelled.text = "3000 Meters!";
         this.txtDistanceTravelledShadow.text = "3000 Meters!";
       }
-      else if ((double) World.instance.player.rpdistance < 5000.0)
+      else if (World.instance.player.rpdistance < 5000f)
       {
         this.txtDistanceTravelled.text = "4000 Meters!";
         this.txtDistanceTravelledShadow.text = "4000 Meters!";
@@ -246,17 +246,17 @@ public class UIInGame : MUIScreen
   {
     // Kept true for the whole countdown; cleared again when the loop ends.
     World.instance.player.networkBusy = true;
-    this.ReviveTimer = 3.999f;
+    this.ReviveTimer = ReviveTime;
     this["Btn_Revive"].SetEnabled(true);
     this["Countdown"].SetEnabled(true);
-    Debug.Log((object) "Starting WaitForReviveChance...");
-    while ((double) this.ReviveTimer > 1.0 && !World.instance.player.wasRevived && !World.instance.player.finished)
+    Debug.Log("Starting WaitForReviveChance...");
+    while (this.ReviveTimer > 1f && !World.instance.player.wasRevived && !World.instance.player.finished)
     {
       this["Countdown"].SetText(((int) this.ReviveTimer).ToString());
       // MUIUpdate holds the HUD still while crashed, so the countdown redraws itself.
       this["Countdown"].MUIUpdate();
       this.ReviveTimer -= Time.deltaTime;
-      yield return (object) 0;
+      yield return 0;
     }
     // -1 marks no countdown running.
     this.ReviveTimer = -1f;
@@ -265,7 +265,7 @@ public class UIInGame : MUIScreen
     // A revive that comes together with finishing still goes to the results.
     if (!World.instance.player.wasRevived || World.instance.player.finished)
     {
-      Debug.Log((object) "Should be showing results...");
+      Debug.Log("Should be showing results...");
       this.ActivateResults(false, false);
     }
   }
