@@ -37,16 +37,16 @@ public class UIInGameHud : MUIScreen
   {
     this.CalculateDistanceTravelled();
     this.textCoinCount.text = World.instance.player.coinCount.ToString();
-    this.textCurrentRank.text = (World.instance.ghostsPastPlayer + 1).ToString() + " / " + (object) (World.instance.ghosts.Count + 1);
+    this.textCurrentRank.text = (World.instance.ghostsPastPlayer + 1).ToString() + " / " + (World.instance.ghosts.Count + 1);
     this.textLevelTimer.text = World.instance.GetCurrentTime().ToString("0.0");
   }
 
   private string ConvertTimeToString()
   {
     // Minutes within the hour and seconds within the minute. Example: 3725 s gives "02:05".
-    int num1 = Mathf.FloorToInt((float) ((double) World.instance.nextRaceTimer % 3600.0 / 60.0));
-    int num2 = Mathf.FloorToInt(World.instance.nextRaceTimer) % 60;
-    return num1.ToString("00") + ":" + num2.ToString("00");
+    int minutes = Mathf.FloorToInt(World.instance.nextRaceTimer % 3600f / 60f);
+    int seconds = Mathf.FloorToInt(World.instance.nextRaceTimer) % 60;
+    return minutes.ToString("00") + ":" + seconds.ToString("00");
   }
 
   /// <summary>
@@ -56,7 +56,7 @@ public class UIInGameHud : MUIScreen
   private void CalculateDistanceTravelled()
   {
     this.distanceTravelled += World.instance.distance;
-    if ((double) this.distanceTravelled <= 500.0)
+    if (this.distanceTravelled <= 500f)
       return;
     ++this.distanceMultiplier;
     this.distanceTravelled = 0.0f;
@@ -65,15 +65,14 @@ public class UIInGameHud : MUIScreen
   public override void MUIUpdate()
   {
     base.MUIUpdate();
-    if ((UnityEngine.Object) World.instance == (UnityEngine.Object) null || !((UnityEngine.Object) World.instance.player != (UnityEngine.Object) null))
+    if (World.instance == null || World.instance.player == null)
       return;
     this["Text_Coins"].SetText(World.instance.player.coinCount.ToString());
     this["Text_Rank"].SetText((World.instance.ghostsPastPlayer + 1).ToString() + " / " + (World.instance.ghosts.Count + 1).ToString());
     // Adding seconds to midnight lets DateTime format m:ss. Times of an hour or more lose the
     // hours part, as the format has no hour field.
-    DateTime universalTime = new DateTime(1970, 1, 1, 0, 0, 0);
-    DateTime dateTime = universalTime.AddSeconds((double) World.instance.player.curTime);
-    string str = dateTime.ToString("m:ss");
-    this["Text_Time"].SetText(str);
+    DateTime midnight = new DateTime(1970, 1, 1, 0, 0, 0);
+    DateTime raceTime = midnight.AddSeconds(World.instance.player.curTime);
+    this["Text_Time"].SetText(raceTime.ToString("m:ss"));
   }
 }
