@@ -39,20 +39,20 @@ public class ButtonIconSwitcher : MonoBehaviour
   /// Only versions 1 and 2 are handled; other values, a missing image or a missing texture leave
   /// the current image unchanged.
   /// </summary>
-  private void ApplyTexture(int vNumber)
+  private void ApplyTexture(int version)
   {
-    MUIImage component = this.GetComponent<MUIImage>();
-    if (vNumber == 1)
+    MUIImage image = this.GetComponent<MUIImage>();
+    if (version == 1)
     {
-      if (!((UnityEngine.Object) component != (UnityEngine.Object) null) || !((UnityEngine.Object) this.textureForBGHW_1 != (UnityEngine.Object) null))
+      if (image == null || this.textureForBGHW_1 == null)
         return;
-      component.SetImageTexture(this.textureForBGHW_1);
+      image.SetImageTexture(this.textureForBGHW_1);
     }
     else
     {
-      if (vNumber != 2 || !((UnityEngine.Object) component != (UnityEngine.Object) null) || !((UnityEngine.Object) this.textureForBGHW_2 != (UnityEngine.Object) null))
+      if (version != 2 || image == null || this.textureForBGHW_2 == null)
         return;
-      component.SetImageTexture(this.textureForBGHW_2);
+      image.SetImageTexture(this.textureForBGHW_2);
     }
   }
 }
