@@ -67,10 +67,10 @@ public class UIExampleMain : MonoBehaviour
 		
 		// Each text child is optional, and a missing or non-BitmapTextRenderer child is left
 		// untouched.
-		BitmapTextRenderer title1 = dialog["DialogTitleText"] as BitmapTextRenderer;	
-		if(title1 != null)
+		BitmapTextRenderer titleText = dialog["DialogTitleText"] as BitmapTextRenderer;	
+		if(titleText != null)
 		{
-			title1.text = title;
+			titleText.text = title;
 		}
 		
 		BitmapTextRenderer message = dialog["DialogMessageText"] as BitmapTextRenderer;
