@@ -3,7 +3,7 @@ using System.Collections.Generic;
 
 public class ChallengeNotifier : MonoBehaviour
 {
-	private const string ChallengeNotifierName = "ChallengeEntry";
+	private const string NotificationPrefabName = "ChallengeEntry";
 
 	public static ChallengeNotifier instance
 	{
@@ -25,7 +25,7 @@ public class ChallengeNotifier : MonoBehaviour
         pairs["heading"] = entry.displayName;
         // The notification shows the incomplete description, not the completed one.
         pairs["details"] = entry.descriptionIncomplete;
-		NotificationManager.instance.DoNotification(ChallengeNotifierName, pairs);
+		NotificationManager.instance.DoNotification(NotificationPrefabName, pairs);
 		InventoryManager.instance.AddBaseCurrency(entry.currencyAwarded);
 	}
 }
