@@ -245,8 +245,8 @@ public class UIResults : MUIScreen
 		int totalRoundVictories = (int)SaveDataInterface.Get("TotalRoundVictories");
 		if( victory ) {
 			SaveDataInterface.Set("TotalRoundVictories", totalRoundVictories+1);
-			int TotalFinishesTotal = (int)SaveDataInterface.Get("TotalFinishesTotal");
-			SaveDataInterface.Set("TotalFinishesTotal", TotalFinishesTotal+1);
+			int totalFinishesTotal = (int)SaveDataInterface.Get("TotalFinishesTotal");
+			SaveDataInterface.Set("TotalFinishesTotal", totalFinishesTotal+1);
 		}
 	
 		int totalBBsEarned = World.instance.player.coinCount;
@@ -295,26 +295,26 @@ public class UIResults : MUIScreen
 		
 		
 		double finalScore = score;
-		int i = -1;
+		int playerIndex = -1;
 		for(int j = 0; j < leaderboard.entries.Count; j++){
 			BGUser.BGLeaderboardEntry element = leaderboard.entries[j];
 			if(  element.userId == BGUser.bgUserInfo.userId ) {
-				i = j;
+				playerIndex = j;
 				break;
 			}
 		}
 		
 		BGUser.BGLeaderboardEntry playerEntry = null;
-		if( i != -1	){
-			playerEntry = leaderboard.entries[i];
+		if( playerIndex != -1	){
+			playerEntry = leaderboard.entries[playerIndex];
 		}
 		
 		// When the player is missing, or their board score differs from this run, the run is added
 		// as its own row.
-		if( i == -1 || leaderboard.entries[i].score != finalScore ){
+		if( playerIndex == -1 || leaderboard.entries[playerIndex].score != finalScore ){
 			BGUser.BGLeaderboardEntry entry = new BGUser.BGLeaderboardEntry();
 			entry.userId = BGUser.bgUserInfo.userId;
-			if( i == -1 || finalScore < leaderboard.entries[i].score )
+			if( playerIndex == -1 || finalScore < leaderboard.entries[playerIndex].score )
 				entry.username = "Your Current Run";
 			else
 				entry.username = "YOUR NEW BEST!";
