@@ -42,7 +42,7 @@ public class Bike : MonoBehaviour {
     private float BackBuffer = 10, ForwardBuffer = 80, collectableBacktrack = 14;
     private List<World.CollectableCollisionObject> collectablesToRemove = new List<World.CollectableCollisionObject>();
 
-    private int tempSound = 0;
+    private int hornSoundIndex = 0;
 
     internal bool meterDisplayActive;
     private float distanceLastFrame = 0;
@@ -109,14 +109,14 @@ public class Bike : MonoBehaviour {
 
     public void ActivateHeadstartBasicBoost() {
         GetInputEvent(BikeEvent.Kind.BoostBasic);
-        Collectable var = Pool.Instantiate(headStartInvincibility, Vector3.zero, Quaternion.identity).GetComponent<Collectable>();
-        var.Hit(false);
+        Collectable shield = Pool.Instantiate(headStartInvincibility, Vector3.zero, Quaternion.identity).GetComponent<Collectable>();
+        shield.Hit(false);
     }
 
     public void ActivateHeadstartPremiumBoost() {
         GetInputEvent(BikeEvent.Kind.BoostPremium);
-        Collectable var = Pool.Instantiate(headStartInvincibility, Vector3.zero, Quaternion.identity).GetComponent<Collectable>();
-        var.Hit(false);
+        Collectable shield = Pool.Instantiate(headStartInvincibility, Vector3.zero, Quaternion.identity).GetComponent<Collectable>();
+        shield.Hit(false);
     }
 
     public void SetupCollision() {
@@ -231,11 +231,11 @@ public class Bike : MonoBehaviour {
     /// </summary>
     private void UpdateCarCollision(int track, bool shouldCheckCollision) {
         if (track >= 0 && track < World.instance.carCollisionLanes.Count) {
-            Vector3 trackDiamonds = new Vector3(8f, 0, 8f);
+            Vector3 carSize = new Vector3(8f, 0, 8f);
 
             // Half the summed lengths: (8 + 2) / 2 = 5 units. A car closer than this along the
             // road can overlap the bike.
-            float collisionForwardOffset = (trackDiamonds.z + dimensions.z) / 2f;
+            float collisionForwardOffset = (carSize.z + dimensions.z) / 2f;
             float curTime = World.instance.GetCurrentTime();
 
             List<World.CarCollisionObject> lane = World.instance.carCollisionLanes[track];
@@ -267,7 +267,7 @@ public class Bike : MonoBehaviour {
             for (i = 0; i < World.instance.DisplayObjects.Count; i++) {
                 World.WorldCollisionObject obj = World.instance.DisplayObjects[i];
                 Vector3 pos = World.instance.GetPosition(obj.track, 0, obj.rpdistance);
-                ((CollidableObject)World.instance.DisplayColliderObjects[obj]).SetPosition(pos);
+                World.instance.DisplayColliderObjects[obj].SetPosition(pos);
             }
             for (i = 0; i < count; i++) {
                 World.CarCollisionObject car = lane[i];
@@ -297,10 +297,10 @@ public class Bike : MonoBehaviour {
                             Debug.Log("THREAD THE NEEDLE!!!!!!!");
                             World.instance.threadingTheNeedle++;
                             Vector3 pos = World.instance.GetPosition(car.track, 0, car.rpdistance);
-                            SoundManager.PlayOneShot(World.instance.hornSound[tempSound], pos, 1);
-                            tempSound++;
+                            SoundManager.PlayOneShot(World.instance.hornSound[hornSoundIndex], pos, 1);
+                            hornSoundIndex++;
                             // Cycles through horn sounds 0, 1, 2.
-                            if (tempSound > 2) tempSound = 0;
+                            if (hornSoundIndex > 2) hornSoundIndex = 0;
                             closeHitTime = Time.time;
                             
                         } else {
@@ -325,8 +325,8 @@ public class Bike : MonoBehaviour {
             // Moving collectables get their distance advanced to the current time before the
             // sorted removal scan relies on their order.
             for (i = 0; i < dynamicLane.Count; i++) {
-                World.CollectableCollisionObject clctbl = dynamicLane[i];
-                clctbl.UpdateDistance(curTime);
+                World.CollectableCollisionObject collectable = dynamicLane[i];
+                collectable.UpdateDistance(curTime);
             }
             UpdateCollectableCollisionLane(dynamicLane);
             List<World.CollectableCollisionObject> lane = World.instance.staticCollectableCollision[track];
@@ -352,7 +352,7 @@ public class Bike : MonoBehaviour {
         // remove items behind
         if (despawnIndex != 0) {
             for (i = 0; i < despawnIndex; i++) {
-                World.CollectableCollisionObject removeThis = (World.CollectableCollisionObject) lane[0]; // index = 0 will work since items behind were sorted in beginning of the list
+                World.CollectableCollisionObject removeThis = lane[0]; // index = 0 will work since items behind were sorted in beginning of the list
                 World.instance.DisplayColliderObjects[removeThis].Despawn();
                 World.instance.DisplayColliderObjects.Remove(removeThis);
                 World.instance.DisplayObjects.Remove(removeThis);
@@ -459,15 +459,15 @@ public class Bike : MonoBehaviour {
                     rptrack = rptrack - (age) / laneSwitchTime;
 
                     if (age < laneSwitchTime) {
-                        float angle2;
-                        // angle2 rises 0→1 over the first half of the switch and falls back to 0.
+                        float lean;
+                        // lean rises 0→1 over the first half of the switch and falls back to 0.
                         // The lean peaks mid-switch and the bike ends straight.
-                        if (age < laneSwitchTime / 2f) angle2 = 2f * age / laneSwitchTime;
-                        else angle2 = 2f - 2f * age / laneSwitchTime;
-                        float z = Mathf.Lerp(0, turnAngle, angle2);
-                        transform.Rotate(Vector3.up, 360 - z);
-                        float w = Mathf.Lerp(0, rotateAngle, angle2);
-                        transform.Rotate(Vector3.forward, w);
+                        if (age < laneSwitchTime / 2f) lean = 2f * age / laneSwitchTime;
+                        else lean = 2f - 2f * age / laneSwitchTime;
+                        float yaw = Mathf.Lerp(0, turnAngle, lean);
+                        transform.Rotate(Vector3.up, 360 - yaw);
+                        float roll = Mathf.Lerp(0, rotateAngle, lean);
+                        transform.Rotate(Vector3.forward, roll);
                     }
 
                     break;
@@ -480,13 +480,13 @@ public class Bike : MonoBehaviour {
                     rptrack += (age) / laneSwitchTime;
 
                     if (age < laneSwitchTime) {
-                        float angle2;
-                        if (age < laneSwitchTime / 2f) angle2 = 2f * age / laneSwitchTime;
-                        else angle2 = 2f - 2f * age / laneSwitchTime;
-                        float z = Mathf.Lerp(0, turnAngle, angle2);
-                        transform.Rotate(Vector3.up, z);
-                        float w = Mathf.Lerp(0, rotateAngle, angle2);
-                        transform.Rotate(Vector3.forward, 360 - w);
+                        float lean;
+                        if (age < laneSwitchTime / 2f) lean = 2f * age / laneSwitchTime;
+                        else lean = 2f - 2f * age / laneSwitchTime;
+                        float yaw = Mathf.Lerp(0, turnAngle, lean);
+                        transform.Rotate(Vector3.up, yaw);
+                        float roll = Mathf.Lerp(0, rotateAngle, lean);
+                        transform.Rotate(Vector3.forward, 360 - roll);
                     }
                     break;
                 case BikeEvent.Kind.Pedal:
@@ -719,7 +719,7 @@ public class Bike : MonoBehaviour {
                 }
                 Debug.Log("networkBusy: " + networkBusy);
                 if (!networkBusy) {
-                    RestartCoroutine(true);
+                    ActivateResults(true);
                 }
 
                 ChallengeManager.instance.SetScore("Big Finish", World.instance.finishesInARow);
@@ -733,7 +733,7 @@ public class Bike : MonoBehaviour {
         // after it.
         if (crashed && !replayMode && !networkBusy && (World.instance.GetCurrentTime() - crashed_time) >= 2f) {
             wasRevived = false;
-            RestartCoroutine(false);
+            ActivateResults(false);
         }
 
         if (crashEffect != null && crashEffectTimer <= 0) {
@@ -800,10 +800,10 @@ public class Bike : MonoBehaviour {
         return Mathf.Lerp(before.Value, after.Value, lerp);
     }
 
-    private void RestartCoroutine(bool victory) {
+    private void ActivateResults(bool victory) {
         // A gem revive is offered only after a crash with more than 60 units still to go.
-        bool bUseGem = (!victory && (InventoryManager.instance.GetItemCount(626345063) > 0 && rpdistance < World.instance.distance - 60));
-        Progression.instance.inGame.ActivateResults(victory, bUseGem);
+        bool allowRevive = (!victory && (InventoryManager.instance.GetItemCount(626345063) > 0 && rpdistance < World.instance.distance - 60));
+        Progression.instance.inGame.ActivateResults(victory, allowRevive);
     }
 
     private void OnDrawGizmos() {
@@ -911,10 +911,10 @@ public class Bike : MonoBehaviour {
 
         wasRevived = true;
 
-        Collectable var = Pool.Instantiate(headStartInvincibility, Vector3.zero, Quaternion.identity).GetComponent<Collectable>();
-        var.duration = 1f;
-        var.Hit(false);
-        var.duration = headStartInvincibility.GetComponent<Collectable>().duration;
+        Collectable shield = Pool.Instantiate(headStartInvincibility, Vector3.zero, Quaternion.identity).GetComponent<Collectable>();
+        shield.duration = 1f;
+        shield.Hit(false);
+        shield.duration = headStartInvincibility.GetComponent<Collectable>().duration;
 
         crashed = false;
         crashed_time = -1f;
