@@ -231,17 +231,17 @@ public class World : MonoBehaviour
 					
 					carDistance += newDistance;
 					
-					int pathChoice = UnityEngine.Random.Range (0, carPrefabs.Length);
+					int carChoice = UnityEngine.Random.Range (0, carPrefabs.Length);
 
 					CarCollisionObject collisionCAR = new CarCollisionObject();
-					collisionCAR.prefabTransform = (Transform)carPrefabs[pathChoice];
-					CarData cd = (CarData)collisionCAR.prefabTransform.GetComponent(typeof(CarData));
+					collisionCAR.prefabTransform = carPrefabs[carChoice];
+					CarData carData = (CarData)collisionCAR.prefabTransform.GetComponent(typeof(CarData));
 					
 					collisionCAR.speed = currentCarSpeed * speedMult;
 					collisionCAR.track = path - (numPaths - 1) / 2;
 					collisionCAR.startDistance = carDistance;
-					collisionCAR.dimensions = cd.dimensions;
-					collisionCAR.closeDimensions = cd.closeDimensions;
+					collisionCAR.dimensions = carData.dimensions;
+					collisionCAR.closeDimensions = carData.closeDimensions;
 					Vector3 outPos = GetPosition (collisionCAR.track, 0, 0);
 					collisionCAR.x = outPos.x;
 					
@@ -254,16 +254,16 @@ public class World : MonoBehaviour
 					
 					if (dice < powerupChance + diceOddsAddition) {
 						CollectableCollisionObject collisionCOLL = new CollectableCollisionObject();
-						collisionCOLL.prefabTransform = (Transform)collectablePrefabs[collectableChoice];
-						Collectable col = (Collectable)collisionCOLL.prefabTransform.GetComponent(typeof(Collectable));
+						collisionCOLL.prefabTransform = collectablePrefabs[collectableChoice];
+						Collectable collectable = (Collectable)collisionCOLL.prefabTransform.GetComponent(typeof(Collectable));
 						
 						collisionCOLL.speed = currentCarSpeed * speedMult;
 						collisionCOLL.track = path - (numPaths - 1) / 2;
 						// The powerup is placed 15 units plus the car's length behind the car's
 						// start, and it moves at the car's speed, so the gap between them stays
 						// fixed.
-						collisionCOLL.startDistance = carDistance - (cd.dimensions.z)*1f - 15;
-						collisionCOLL.magnetRadius = col.magnetRadius;
+						collisionCOLL.startDistance = carDistance - (carData.dimensions.z)*1f - 15;
+						collisionCOLL.magnetRadius = collectable.magnetRadius;
 						collisionCOLL.x = outPos.x;
 						
 						tmpCollectables.Add(collisionCOLL);
@@ -347,15 +347,15 @@ public class World : MonoBehaviour
 					int collectableChoice = 0;
 					
 					CollectableCollisionObject collisionCOLL = new CollectableCollisionObject();
-					collisionCOLL.prefabTransform = (Transform)collectablePrefabs[collectableChoice];
-					Collectable col = (Collectable)collisionCOLL.prefabTransform.GetComponent(typeof(Collectable));
+					collisionCOLL.prefabTransform = collectablePrefabs[collectableChoice];
+					Collectable collectable = (Collectable)collisionCOLL.prefabTransform.GetComponent(typeof(Collectable));
 					
 					collisionCOLL.track = path - (numPaths - 1) / 2;
 					// Each string runs backward from its anchor at 3-unit steps, so a string of
 					// length n covers 3n units before carDistance.
 					collisionCOLL.startDistance = carDistance - (collectableCount*3);
 					collisionCOLL.speed = 0;
-					collisionCOLL.magnetRadius = col.magnetRadius;
+					collisionCOLL.magnetRadius = collectable.magnetRadius;
 					Vector3 outPos = GetPosition (collisionCOLL.track, 0, 0);
 					collisionCOLL.x = outPos.x;
 					
@@ -411,8 +411,8 @@ public class World : MonoBehaviour
 				ghostsBehindPlayer += 1;
 			}
 			Vector3 location = ghosts [i].transform.position + 4 * Vector3.up;
-			Vector2 tmp = Camera.mainCamera.WorldToScreenPoint (location);
-			Vector3 myPos = MUISystem.instance.camera.ScreenToWorldPoint(new Vector3(tmp.x, tmp.y, 200));
+			Vector2 screenPoint = Camera.mainCamera.WorldToScreenPoint (location);
+			Vector3 myPos = MUISystem.instance.camera.ScreenToWorldPoint(new Vector3(screenPoint.x, screenPoint.y, 200));
 			rankObjects [ghosts [i]].transform.position = myPos;
 		}
 
@@ -437,20 +437,20 @@ public class World : MonoBehaviour
 
 	void LateUpdate(){
 		int i = 1;
-		foreach (Bike it in sortedRacers) {
-			if(it != player) {
-				Vector3 location = it.transform.position + 4 * Vector3.up;
-				Vector2 tmp = Camera.mainCamera.WorldToScreenPoint (location);
-				Vector3 myPos = MUISystem.instance.camera.ScreenToWorldPoint(new Vector3(tmp.x, tmp.y, 200));
-				rankObjects [it].transform.position = myPos;
+		foreach (Bike racer in sortedRacers) {
+			if(racer != player) {
+				Vector3 location = racer.transform.position + 4 * Vector3.up;
+				Vector2 screenPoint = Camera.mainCamera.WorldToScreenPoint (location);
+				Vector3 myPos = MUISystem.instance.camera.ScreenToWorldPoint(new Vector3(screenPoint.x, screenPoint.y, 200));
+				rankObjects [racer].transform.position = myPos;
 
 				string replayName = string.Empty;
 				// Ghost names are shown only during gameplay, not during camera transitions.
 				if (BikeCamera.instance.GetState () == BikeCamera.State.Game &&
-					replayNames.ContainsKey(it.replay)) {
-					replayName = replayNames[it.replay];
+					replayNames.ContainsKey(racer.replay)) {
+					replayName = replayNames[racer.replay];
 				}
-				rankObjects [it].SetText(replayName);
+				rankObjects [racer].SetText(replayName);
 			}
 			++i;
 		}
@@ -609,9 +609,9 @@ public class World : MonoBehaviour
 				Bike ghost = ((Transform)Instantiate (ghostBikePrefab)).GetComponent<Bike> ();
 				ghost.MakeGhost (ghostReplays [i]);
 				ghosts.Add (ghost);
-				BitmapTextRenderer rp = ((Transform)Instantiate (rankPrefab)).GetComponent<BitmapTextRenderer> ();
-				rp.SetText ("ghost " + i);
-				rankObjects.Add (ghost, rp);
+				BitmapTextRenderer rankLabel = ((Transform)Instantiate (rankPrefab)).GetComponent<BitmapTextRenderer> ();
+				rankLabel.SetText ("ghost " + i);
+				rankObjects.Add (ghost, rankLabel);
 				sortedRacers.Add (ghost);
 			}
 		}
@@ -630,8 +630,7 @@ public class World : MonoBehaviour
 		if (randomStartingLane && !tutorial_mode) {
 			// Picks a lane from the frame count rather than UnityEngine.Random, so the seeded
 			// track layout is not disturbed.
-			int ret = (Time.frameCount % numPaths) - (numPaths - 1) / 2;
-			return ret;
+			return (Time.frameCount % numPaths) - (numPaths - 1) / 2;
 		} else {
 			return 0;
 		}
@@ -866,8 +865,8 @@ public class World : MonoBehaviour
 		UnityEngine.Debug.LogError("Request Score");
 		// Score is the bonus plus the distance at the end of the run, each truncated to an
 		// integer.
-		int oldScore = (int)instance.player.end_bonus + (int)instance.player.end_distance;
-		metadata["score"] = new BGUser.BGPlayMetric(oldScore, "pts", "Score: " + oldScore);
+		int score = (int)instance.player.end_bonus + (int)instance.player.end_distance;
+		metadata["score"] = new BGUser.BGPlayMetric(score, "pts", "Score: " + score);
 
 		int diamonds = instance.player.coinCount;
 		metadata["custom1"] = new BGUser.BGPlayMetric(diamonds, "diamonds", "" + diamonds + (diamonds == 1 ? " diamond" : " diamonds"));
