@@ -29,11 +29,11 @@ public class BikeEvent
     {
       {
         "kind",
-        (object) this.kind.ToString()
+        this.kind.ToString()
       },
       {
         "time",
-        (object) this.time
+        this.time
       }
     };
   }
@@ -41,7 +41,7 @@ public class BikeEvent
   public static BikeEvent fromDict(Dictionary<string, object> dict)
   {
     BikeEvent bikeEvent = new BikeEvent();
-    object obj = (object) null;
+    object obj = null;
     dict.TryGetValue("kind", out obj);
     // Enum.Parse throws on a name that is not a Kind member.
     bikeEvent.kind = (BikeEvent.Kind) Enum.Parse(typeof (BikeEvent.Kind), (string) obj);

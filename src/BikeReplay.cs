@@ -29,25 +29,25 @@ public class BikeReplay
     this.startingLane = cpy.startingLane;
     this.victory = cpy.victory;
     this.victoryTime = cpy.victoryTime;
-    this.events = new List<BikeEvent>((IEnumerable<BikeEvent>) cpy.events);
-    this.extraDistance = new Dictionary<float, float>((IDictionary<float, float>) cpy.extraDistance);
+    this.events = new List<BikeEvent>(cpy.events);
+    this.extraDistance = new Dictionary<float, float>(cpy.extraDistance);
   }
 
   public Dictionary<string, object> toDict()
   {
-    List<object> objectList = new List<object>();
+    List<object> eventList = new List<object>();
     foreach (BikeEvent bikeEvent in this.events)
-      objectList.Add((object) bikeEvent.toDict());
+      eventList.Add(bikeEvent.toDict());
     // The dictionary is written as two parallel lists, time and position, at matching indexes;
     // fromDict relies on this pairing.
-    List<float> floatList1 = new List<float>();
-    List<float> floatList2 = new List<float>();
+    List<float> distanceTimes = new List<float>();
+    List<float> distancePositions = new List<float>();
     foreach (KeyValuePair<float, float> keyValuePair in this.extraDistance)
     {
-      floatList1.Add(keyValuePair.Key);
-      floatList2.Add(keyValuePair.Value);
+      distanceTimes.Add(keyValuePair.Key);
+      distancePositions.Add(keyValuePair.Value);
     }
-    return new Dictionary<string, object>() { { "startingLane", (object) this.startingLane }, { "victory", (object) this.victory }, { "victoryTime", (object) this.victoryTime }, { "events", (object) objectList }, { "distanceTimes", (object) floatList1 }, { "distancePos", (object) floatList2 } };
+    return new Dictionary<string, object>() { { "startingLane", this.startingLane }, { "victory", this.victory }, { "victoryTime", this.victoryTime }, { "events", eventList }, { "distanceTimes", distanceTimes }, { "distancePos", distancePositions } };
   }
 
   /// <summary>
@@ -57,21 +57,21 @@ public class BikeReplay
   public BikeReplay trim()
   {
     BikeReplay bikeReplay = new BikeReplay(this);
-    Dictionary<float, float> dictionary = new Dictionary<float, float>();
-    List<KeyValuePair<float, float>> list = new List<KeyValuePair<float, float>>((IEnumerable<KeyValuePair<float, float>>) this.extraDistance);
+    Dictionary<float, float> keptSamples = new Dictionary<float, float>();
+    List<KeyValuePair<float, float>> samples = new List<KeyValuePair<float, float>>(this.extraDistance);
     // Dictionary order is not defined, so sorting by time is needed before the gap test.
-    list.Sort((Comparison<KeyValuePair<float, float>>) ((lhs, rhs) => lhs.Key.CompareTo(rhs.Key)));
+    samples.Sort((lhs, rhs) => lhs.Key.CompareTo(rhs.Key));
     // -1 marks that nothing has been kept yet, so the first sample is always kept.
-    float num = -1f;
-    foreach (KeyValuePair<float, float> keyValuePair in list)
+    float lastKeptTime = -1f;
+    foreach (KeyValuePair<float, float> keyValuePair in samples)
     {
-      if ((double) num == -1.0 || (double) keyValuePair.Key - (double) num >= 0.25)
+      if (lastKeptTime == -1f || (double) keyValuePair.Key - (double) lastKeptTime >= 0.25)
       {
-        num = keyValuePair.Key;
-        dictionary[keyValuePair.Key] = keyValuePair.Value;
+        lastKeptTime = keyValuePair.Key;
+        keptSamples[keyValuePair.Key] = keyValuePair.Value;
       }
     }
-    bikeReplay.extraDistance = dictionary;
+    bikeReplay.extraDistance = keptSamples;
     return bikeReplay;
   }
 
@@ -81,7 +81,7 @@ public class BikeReplay
   public static BikeReplay fromDict(Dictionary<string, object> dict)
   {
     BikeReplay bikeReplay = new BikeReplay();
-    object obj = (object) null;
+    object obj = null;
     dict.TryGetValue("startingLane", out obj);
     bikeReplay.startingLane = (int) Util.CastToDouble(obj);
     dict.TryGetValue("victory", out obj);
@@ -89,15 +89,15 @@ public class BikeReplay
     dict.TryGetValue("victoryTime", out obj);
     bikeReplay.victoryTime = (float) Util.CastToDouble(obj);
     dict.TryGetValue("distanceTimes", out obj);
-    List<object> objectList1 = (List<object>) obj;
+    List<object> distanceTimes = (List<object>) obj;
     dict.TryGetValue("distancePos", out obj);
-    List<object> objectList2 = (List<object>) obj;
+    List<object> distancePositions = (List<object>) obj;
     // Walks distanceTimes by index and reads distancePos at the same index, so the second list
     // must be at least as long as the first.
-    for (int index = 0; index < objectList1.Count; ++index)
+    for (int index = 0; index < distanceTimes.Count; ++index)
     {
-      float time = (float) Util.CastToDouble(objectList1[index]);
-      float pos = (float) Util.CastToDouble(objectList2[index]);
+      float time = (float) Util.CastToDouble(distanceTimes[index]);
+      float pos = (float) Util.CastToDouble(distancePositions[index]);
       bikeReplay.extraDistance[time] = pos;
     }
     dict.TryGetValue("events", out obj);
