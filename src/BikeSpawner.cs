@@ -11,7 +11,7 @@ public class BikeSpawner : ProgressionSpawner
     protected override IEnumerator SpawnProgression()
     {
       // Must run first so the base spawning finds the world already present.
-      UnityEngine.Object.Instantiate((UnityEngine.Object) this.world);
-      yield return (object) this.StartCoroutine(this.BaseSpawnProgression());
+      UnityEngine.Object.Instantiate(this.world);
+      yield return this.StartCoroutine(this.BaseSpawnProgression());
     }
   }

@@ -25,7 +25,7 @@ public class FormattedTimeString
     public static string GetStringInDictionary(int seconds)
     {
       if (!FormattedTimeString.secondsTimeConversion.ContainsKey(seconds))
-        FormattedTimeString.secondsTimeConversion[seconds] = string.Format("{0}:{1:00}", (object) (seconds / 60), (object) (seconds % 60));
+        FormattedTimeString.secondsTimeConversion[seconds] = string.Format("{0}:{1:00}", seconds / 60, seconds % 60);
       return FormattedTimeString.secondsTimeConversion[seconds];
     }
 
@@ -47,7 +47,7 @@ public class FormattedTimeString
     /// </summary>
     public static string GetStringForSecondsWithHundredths(float seconds)
     {
-      int seconds1 = (int) seconds;
-      return string.Format("{0}:{1:00}", (object) FormattedTimeString.GetStringInDictionary(seconds1), (object) ((int) (((double) seconds - (double) seconds1) * 100.0) % 100));
+      int wholeSeconds = (int) seconds;
+      return string.Format("{0}:{1:00}", FormattedTimeString.GetStringInDictionary(wholeSeconds), (int) (((double) seconds - (double) wholeSeconds) * 100.0) % 100);
     }
   }

@@ -16,7 +16,7 @@ public class TriggerAnim : MonoBehaviour
     // Collected again on each enable so meshes added since the last run are included.
     this.mrs = this.GetComponentsInChildren<MeshRenderer>();
     foreach (MeshRenderer meshRenderer in this.mrs)
-      ((Renderer) meshRenderer).enabled = false;
+      meshRenderer.enabled = false;
     this.StartCoroutine(this.animationCoroutine());
   }
 
@@ -26,9 +26,9 @@ public class TriggerAnim : MonoBehaviour
     // Speed 0 at time 0 shows the first frame without the clip moving during the delay.
     this.animation[this.animName].speed = 0.0f;
     this.animation[this.animName].time = 0.0f;
-    yield return (object) new WaitForSeconds(this.delay);
+    yield return new WaitForSeconds(this.delay);
     foreach (MeshRenderer mr in this.mrs)
-      ((Renderer) mr).enabled = true;
+      mr.enabled = true;
     this.animation[this.animName].speed = 1f;
   }
 }
