@@ -66,10 +66,10 @@ public class Collectable : CollidableObject
 					transform.localScale = new Vector3(0, 0, 0);
 					if (blinkDuration < 0)
 					{
-						float v1 = Time.time + 0.5f;
-						float v2 = Time.time + (experationTime - Time.time) * 0.025f;
+						float halfSecondEnd = Time.time + 0.5f;
+						float fractionEnd = Time.time + (experationTime - Time.time) * 0.025f;
 						// Stays hidden for 0.5 s or 2.5% of remaining time, whichever is shorter.
-						blinkDuration = v1 < v2 ? v1 : v2;
+						blinkDuration = halfSecondEnd < fractionEnd ? halfSecondEnd : fractionEnd;
 					}
 					if (Time.time >= blinkDuration)
 					{

@@ -24,10 +24,10 @@ public class Probe {
 	private Ray ray;
 	
 	//This initializes the trace with a mask.
-	public Probe(int m) {
+	public Probe(int layerMask) {
 		// Layer bitmask passed to Physics.Raycast, so only colliders on those layers count in the
 		// scene-wide test.
-		mask = m;
+		mask = layerMask;
 	}
 	
 	//This function allows us to fire the probe at something and checks with collision
