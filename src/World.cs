@@ -262,7 +262,7 @@ public class World : MonoBehaviour
 						// The powerup is placed 15 units plus the car's length behind the car's
 						// start, and it moves at the car's speed, so the gap between them stays
 						// fixed.
-						collisionCOLL.startDistance = carDistance - (carData.dimensions.z)*1f - 15;
+						collisionCOLL.startDistance = carDistance - carData.dimensions.z - 15;
 						collisionCOLL.magnetRadius = collectable.magnetRadius;
 						collisionCOLL.x = outPos.x;
 						
