@@ -13,7 +13,7 @@ public class InGameProgression : MonoBehaviour
   {
     get
     {
-      if ((Object) InGameProgression._instance == (Object) null)
+      if (InGameProgression._instance == null)
         InGameProgression._instance = Object.FindObjectOfType(typeof (InGameProgression)) as InGameProgression;
       return InGameProgression._instance;
     }

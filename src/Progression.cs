@@ -8,7 +8,7 @@ using UnityEngine;
 public class Progression : MonoBehaviour
 {
   internal static bool self_req_sent = false;
-  private static Progression _instance = (Progression) null;
+  private static Progression _instance = null;
   public UIMainScreen mainScreen;
   public UIObjectives objectives;
   public UIStats stats;
@@ -26,7 +26,7 @@ public class Progression : MonoBehaviour
   {
     get
     {
-      if ((UnityEngine.Object) Progression._instance == (UnityEngine.Object) null)
+      if (Progression._instance == null)
         Progression._instance = UnityEngine.Object.FindObjectOfType(typeof (Progression)) as Progression;
       return Progression._instance;
     }
@@ -56,7 +56,7 @@ public class Progression : MonoBehaviour
   public IEnumerator DelayedStart()
   {
     while (!ProgressionSpawner.instance.finishedSpawning || !MasterObject.initialized)
-      yield return (object) 0;
+      yield return 0;
     BGUser.ReadyToShowLogin();
     this.mainScreen.SetEnabled(true);
   }

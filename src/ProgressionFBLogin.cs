@@ -12,7 +12,7 @@ public class ProgressionFBLogin : MonoBehaviour
   {
     get
     {
-      if ((Object) ProgressionFBLogin._instance == (Object) null)
+      if (ProgressionFBLogin._instance == null)
         ProgressionFBLogin._instance = Object.FindObjectOfType(typeof (ProgressionFBLogin)) as ProgressionFBLogin;
       return ProgressionFBLogin._instance;
     }

@@ -14,7 +14,7 @@ public class ProgressionInGame : MonoBehaviour
   {
     get
     {
-      if ((Object) ProgressionInGame._instance == (Object) null)
+      if (ProgressionInGame._instance == null)
         ProgressionInGame._instance = Object.FindObjectOfType(typeof (ProgressionInGame)) as ProgressionInGame;
       return ProgressionInGame._instance;
     }
