@@ -29,7 +29,7 @@ public class ProgressionSpawner : MonoBehaviour
     {
         // An existing MasterObject in the scene is reused; the prefab is loaded only when none is
         // found.
-        MasterObject mo = (MasterObject)(object)Util.FindExpensivelyObjectOfType(typeof(MasterObject));
+        MasterObject mo = (MasterObject)Util.FindExpensivelyObjectOfType(typeof(MasterObject));
         if(mo == null)
         {
             Object o = Instantiate(Resources.Load("Prefabs/MasterObject"));
@@ -54,7 +54,7 @@ public class ProgressionSpawner : MonoBehaviour
         bool foundMainCamera = false;
         // FindObjectsOfTypeAll also returns inactive cameras, so an inactive camera tagged
         // MainCamera still counts and blocks a second one.
-        Camera[] cameras = (Camera[])(object)Resources.FindObjectsOfTypeAll(typeof(Camera));
+        Camera[] cameras = (Camera[])Resources.FindObjectsOfTypeAll(typeof(Camera));
         foreach (Camera c in cameras)
         {
             if (c.gameObject.tag == "MainCamera")
