@@ -27,10 +27,10 @@ public class ChallengeEntry : ListEntryData
 		// Completion is looked up live, so the text and the Complete marker follow the saved score
 		// on every refresh.
 		bool isComplete = ChallengeManager.instance.IsComplete(id);
-		Dictionary<string,object> dictionary = new Dictionary<string, object>();
-		dictionary["heading"] = displayName;
-		dictionary["details"] = isComplete ? descriptionComplete : descriptionIncomplete;
-		Util.DoReplacements (t, dictionary);
+		Dictionary<string,object> tokens = new Dictionary<string, object>();
+		tokens["heading"] = displayName;
+		tokens["details"] = isComplete ? descriptionComplete : descriptionIncomplete;
+		Util.DoReplacements (t, tokens);
 
 		MUIScreen screen = t.GetComponent<MUIScreen>();
 		if (screen != null)

@@ -81,14 +81,14 @@ public abstract class Saveable : MonoBehaviour
 
     private void UpdateDictionaryFromObject(object objectIn, UpdateDictionary callback, string name)
     {
-        Type PublicInstanceFields = objectIn.GetType();
-        foreach (FieldInfo field in PublicInstanceFields.GetFields())
+        Type objectType = objectIn.GetType();
+        foreach (FieldInfo field in objectType.GetFields())
         {
             if (field.IsPublic)
             {
                 // The key is built from the name, the full type name and the field, so the same
                 // object type saved under two names does not collide.
-                callback(name + "_" + PublicInstanceFields + "_" + field.Name, field.GetValue(objectIn));
+                callback(name + "_" + objectType + "_" + field.Name, field.GetValue(objectIn));
             }
         }
     }
@@ -103,12 +103,12 @@ public abstract class Saveable : MonoBehaviour
         // For reference types this creates a new instance. For value types it uses default(T),
         // boxed once so that SetValue fills the copy that is returned.
         object newT = ((default(T) == null) ? new T() : default(T));
-        Type PublicInstanceFields = typeof(T);
-        foreach (FieldInfo field in PublicInstanceFields.GetFields())
+        Type objectType = typeof(T);
+        foreach (FieldInfo field in objectType.GetFields())
         {
             if (field.IsPublic)
             {
-                string key = name + "_" + PublicInstanceFields + "_" + field.Name;
+                string key = name + "_" + objectType + "_" + field.Name;
                 object o = GetDictionaryValue(key, dictIn);
                 if (o != null)
                 {
