@@ -79,7 +79,7 @@ public class EquippableEntry : SimplePurchasableData
 				EquipmentManager.instance.equipmentSlots[slot.id] = (int)item;
 			}
 		}
-		else if (itemCount == 1 && (int)EquipmentManager.instance.equipmentSlots[slot.id] != (int)item)
+		else if (itemCount == 1 && EquipmentManager.instance.equipmentSlots[slot.id] != (int)item)
 		{
 			EquipmentManager.instance.equipmentSlots[slot.id] = (int)item;
 		}

@@ -58,22 +58,22 @@ public class SimpleInventoryManager : InventoryManager
     {
         foreach( ItemListing item in items )
         {
-            if( inventory.ContainsKey( ( int )item.id ) )
+            if( inventory.ContainsKey( item.id ) )
             {
-                inventory[ ( int )item.id ] += item.numberOfItems;
+                inventory[ item.id ] += item.numberOfItems;
             }
             else
             {
-                inventory[ ( int )item.id ] = item.numberOfItems;
+                inventory[ item.id ] = item.numberOfItems;
             }
 
-            if( purchases.ContainsKey( ( int )item.id ) )
+            if( purchases.ContainsKey( item.id ) )
             {
-                purchases[ ( int )item.id ] += item.numberOfItems;
+                purchases[ item.id ] += item.numberOfItems;
             }
             else
             {
-                purchases[ ( int )item.id ] = item.numberOfItems;
+                purchases[ item.id ] = item.numberOfItems;
             }
         }
     }
