@@ -160,7 +160,7 @@ public class AssetManager : MonoBehaviour
         if (obj == null && isRequired)
             GeneratedPlugin.DebugLogError("couldn't find asset " + name);
 
-        return (T)obj;
+        return obj;
     }
 
     /// <summary>

@@ -221,19 +221,19 @@ public class BasicGame : MonoBehaviour {
 			// same unit.
 			double distInKm = CastToDouble(value.value)*1.60934;
 			string distance = distInKm + " km";
-			return new BGPlayMetric((double)distInKm, "km", distance);
+			return new BGPlayMetric(distInKm, "km", distance);
 		} else if (value.units == "joules") {
 			// Joules are divided by 4.184 and truncated, so 100 joules becomes 23 calories.
 			int calories = (int)(CastToDouble(value.value)/4.184);
 			string calorieText = calories+(calories == 1 ? " cal" : " cals");
-			return new BGPlayMetric((int)calories, "calories", calorieText);
+			return new BGPlayMetric(calories, "calories", calorieText);
 		} else {
 			return value;
 		}
 	}
 
 	private void SetReplayMetadataFromCurrentSession(Dictionary<string, BGPlayMetric> metadata) {
-		metadata["score"] = new BGPlayMetric((int)currentScore, "points", currentScore+(currentScore == 1 ? " point" : " points"));
+		metadata["score"] = new BGPlayMetric(currentScore, "points", currentScore+(currentScore == 1 ? " point" : " points"));
 		BGPlayMetric elapsedTime = BGUser.getSessionTimeActive();
 		BGPlayMetric distance = BGUser.getSessionDistanceTravelled();
 		BGPlayMetric effort = BGUser.getSessionCaloriesBurned();

@@ -9,6 +9,6 @@ public class StopAnimationOnLowEnd : MonoBehaviour
   {
     if (!SystemIdentifier.instance.IsLowEndGraphicsDevice())
       return;
-    ((Behaviour) this.animation).enabled = false;
+    this.animation.enabled = false;
   }
 }

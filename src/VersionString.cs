@@ -19,7 +19,7 @@ public class VersionString : MonoBehaviour
   {
     get
     {
-      if ((Object) this.bitmapTextRenderer == (Object) null)
+      if (this.bitmapTextRenderer == null)
         this.bitmapTextRenderer = this.GetComponent<BitmapTextRenderer>();
       return this.bitmapTextRenderer;
     }
