@@ -110,8 +110,8 @@ public class AssetManager : MonoBehaviour
             // transform instead of failing the cast.
             if (assets[name].GetType() == typeof(GameObject) && typeof(T) == typeof(Transform))
             {
-                var gameObject = ((GameObject)assets[name]);
-                obj = gameObject.transform as T;
+                var assetObject = ((GameObject)assets[name]);
+                obj = assetObject.transform as T;
             }
             else
                 obj = assets[name] as T;

@@ -43,12 +43,12 @@ public static class BoneTableGenerator
                 {
                     // The parent has a mirror, so the match is looked for among the mirror
                     // parent's children, e.g. LeftFoot under RightLeg.
-                    Transform rootBonePair = bonePairLookup[currentBoneParent];
+                    Transform mirroredParent = bonePairLookup[currentBoneParent];
 
-                    Transform[] children = new Transform[rootBonePair.childCount];
-                    for (int i = 0; i < rootBonePair.childCount; i++)
+                    Transform[] children = new Transform[mirroredParent.childCount];
+                    for (int i = 0; i < mirroredParent.childCount; i++)
                     {
-                        children[i] = rootBonePair.GetChild(i);
+                        children[i] = mirroredParent.GetChild(i);
                     }
 
                     // A difference of 2 lets through names that differ in a single character, such

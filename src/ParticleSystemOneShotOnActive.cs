@@ -8,7 +8,7 @@ public class ParticleSystemOneShotOnActive : MonoBehaviour {
     public float minVolume = 1.0F;
     public float maxVolume = 1.0F;
 
-    private int i;
+    private int cueIndex;
 
     static bool hasPlayedOnce = false;
     void Start() {
@@ -19,17 +19,17 @@ public class ParticleSystemOneShotOnActive : MonoBehaviour {
         // hasPlayedOnce is static and shared by all instances, so the first enable of any instance
         // is silent.
         if (hasPlayedOnce) {
-            AudioClip tempClip = soundCue [i];
+            AudioClip tempClip = soundCue [cueIndex];
             float tempPitch = Random.Range(minPitch, maxPitch);
             float tempVolume = Random.Range(minVolume, maxVolume);
             SoundManager.PlayOneShot(tempClip, Camera.mainCamera.transform.position, tempVolume, tempPitch, 0);
 
-            // i alternates between 0 and 1, so soundCue must hold at least two clips.
-            if (i == 0) {
-                i++;
+            // cueIndex alternates between 0 and 1, so soundCue must hold at least two clips.
+            if (cueIndex == 0) {
+                cueIndex++;
             }
             else {
-                i = 0;
+                cueIndex = 0;
             }
         }
         hasPlayedOnce = true;
